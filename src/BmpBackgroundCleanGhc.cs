@@ -4,7 +4,7 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
 using Rhino.Geometry;
-using DM.Properties;
+using RENRITIA.Properties;
 
 namespace RENRITIA.DMComponent
 {

@@ -1,4 +1,4 @@
-using DM.Properties;
+using RENRITIA.Properties;
 using Grasshopper.GUI.Base;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;

@@ -9,7 +9,7 @@ using Rhino.Geometry;
 using Rhino.Render;
 using Rhino;
 using Grasshopper.Kernel;
-using DM.Properties;
+using RENRITIA.Properties;
 
 namespace RENRITIA.DMComponent
 {

@@ -5,7 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Drawing;
 using Grasshopper.Kernel;
-using DM.Properties;
+using RENRITIA.Properties;
 using RENRITIA.DMClass.DMDM;
 
 namespace RENRITIA.DMComponent

@@ -8,7 +8,7 @@ using Grasshopper;
 
 using Rhino;
 
-using DM.Properties;
+using RENRITIA.Properties;
 using DMLicenseCore;
 using Grasshopper.Kernel.Special;
 using GH_IO.Serialization;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
-using DM.Properties;
+using RENRITIA.Properties;
 using Rhino.DocObjects;
 using Rhino.Render;
 using GH_IO.Serialization;

@@ -1,4 +1,4 @@
-using DM.Properties;
+using RENRITIA.Properties;
 using Grasshopper.Kernel;
 using NAudio.Wave;
 using System;
