@@ -1,7 +1,7 @@
 // Plain stand-in of RhinoCommon (the host's document): an in-memory document, no CAD system behind it.
 namespace Rhino
 {
-    public class RhinoDoc
+    public partial class RhinoDoc
     {
         private static RhinoDoc s_active;
         /// <summary>The one document of this stand-in, created on first use.</summary>

@@ -68,7 +68,7 @@ namespace Grasshopper.Kernel
         public void OnParametersChanged() { }
     }
 
-    public abstract class GH_ParamManager
+    public abstract partial class GH_ParamManager
     {
         protected readonly GH_Component m_owner;
         internal GH_ParamManager(GH_Component owner) { m_owner = owner; }

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace Rhino.Geometry
 {
-    public struct Interval : IEquatable<Interval>
+    public partial struct Interval : IEquatable<Interval>
     {
         public double T0, T1;
         public Interval(double t0, double t1) { T0 = t0; T1 = t1; }
@@ -43,7 +43,7 @@ namespace Rhino.Geometry
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1}", T0, T1);
     }
 
-    public struct BoundingBox
+    public partial struct BoundingBox
     {
         public Point3d Min, Max;
         public BoundingBox(Point3d min, Point3d max) { Min = min; Max = max; }

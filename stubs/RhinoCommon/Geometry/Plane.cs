@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Rhino.Geometry
 {
-    public struct Plane
+    public partial struct Plane
     {
         private Point3d m_origin;
         private Vector3d m_x, m_y, m_z;
@@ -82,7 +82,7 @@ namespace Rhino.Geometry
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "O({0}) Z({1})", m_origin, m_z);
     }
 
-    public struct Transform
+    public partial struct Transform
     {
         public double M00, M01, M02, M03, M10, M11, M12, M13, M20, M21, M22, M23, M30, M31, M32, M33;
         public Transform(double diagonal) : this() { M00 = M11 = M22 = M33 = diagonal; }
