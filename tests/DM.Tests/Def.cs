@@ -12,13 +12,26 @@ namespace DM.Tests
         public Runner Runner { get; }
         public StringWriter Output { get; } = new StringWriter();
 
-        public Def(params string[] lines)
+        public Def(params string[] lines) : this(null, lines) { }
+
+        /// <summary>With a path: the definition's file path, as DMRun gives the document.</summary>
+        public static Def At(string filePath, params string[] lines) => new Def(filePath, lines);
+
+        private Def(string filePath, string[] lines)
         {
             Runner = new Runner(typeof(RENRITIA.DMInfo).Assembly, Output);
+            Runner.Document.FilePath = filePath;
             Runner.Execute(lines);
         }
 
+        public void Run(params string[] lines) => Runner.Execute(lines);
+
+        public IGH_DocumentObject Obj(string id) => Runner.Objects[id];
+
         public GH_Component this[string id] => (GH_Component)Runner.Objects[id];
+
+        /// <summary>The objects of a type that a menu click added to the document.</summary>
+        public T[] Added<T>() => Runner.Document.Objects.OfType<T>().ToArray();
 
         /// <summary>The items of one output ("id.NICK"), flattened.</summary>
         public object[] Out(string wire)

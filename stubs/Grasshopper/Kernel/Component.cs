@@ -160,7 +160,7 @@ namespace Grasshopper.Kernel
         public static double DocumentTolerance() => Rhino.RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.001;
         public static double DocumentAngleTolerance() => Rhino.RhinoDoc.ActiveDoc?.ModelAngleToleranceRadians ?? Math.PI / 180;
 
-        internal override IEnumerable<GH_ActiveObject> DownstreamObjects() => Params.Output.Cast<GH_ActiveObject>();
+        internal override IEnumerable<GH_ActiveObject> DownstreamObjects() => Params.Output.OfType<GH_ActiveObject>().SelectMany(p => p.DownstreamObjects());
         public override void ClearData()
         {
             base.ClearData();
@@ -172,6 +172,13 @@ namespace Grasshopper.Kernel
         /// <summary>Runs SolveInstance once per iteration: item inputs along the longest list, list inputs per branch, tree inputs whole.</summary>
         public override void ComputeData()
         {
+            Compute();
+            Phase = GH_SolutionPhase.Computed;
+            foreach (var p in Params.Input.Concat(Params.Output)) p.Phase = GH_SolutionPhase.Computed;
+        }
+
+        private void Compute()
+        {
             foreach (var p in Params.Output) p.ClearData();
             foreach (var p in Params.Input)
                 foreach (var m in p.AllMessagesOf()) AddRuntimeMessage(m.Key, m.Value);
@@ -181,7 +188,6 @@ namespace Grasshopper.Kernel
                 if (!p.Optional && p.VolatileData.IsEmpty)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, string.Format("Input parameter {0} failed to collect data", p.NickName));
-                    Phase = GH_SolutionPhase.Computed;
                     return;
                 }
             }
@@ -195,7 +201,6 @@ namespace Grasshopper.Kernel
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + e.Message);
             }
             AfterSolveInstance();
-            Phase = GH_SolutionPhase.Computed;
         }
     }
 

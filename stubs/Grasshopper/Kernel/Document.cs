@@ -164,8 +164,9 @@ namespace Grasshopper.Kernel
         public virtual void ExpireDownStreamObjects()
         {
             if (Phase == GH_SolutionPhase.Blank) return;
+            var next = DownstreamObjects().ToList();
             ClearData();
-            foreach (var r in DownstreamObjects()) r.ExpireDownStreamObjects();
+            foreach (var r in next) r.ExpireDownStreamObjects();
         }
         internal virtual IEnumerable<GH_ActiveObject> DownstreamObjects() => Enumerable.Empty<GH_ActiveObject>();
         internal virtual void RecipientAdded(IGH_Param recipient) { }
@@ -232,6 +233,7 @@ namespace Grasshopper.Kernel
         {
             var todo = m_scheduled.ToList(); m_scheduled.Clear();
             foreach (var cb in todo) cb?.Invoke(this);
+            foreach (var timer in m_objects.OfType<Special.GH_Timer>().ToList()) timer.Tick(this);
             NewSolution(false);
         }
 
@@ -295,5 +297,14 @@ namespace Grasshopper.Kernel
         public Rhino.Display.DisplayMaterial ShadeMaterial { get; } = new Rhino.Display.DisplayMaterial(Color.FromArgb(150, 0, 0), 0.5);
         public Rhino.Display.DisplayMaterial ShadeMaterial_Selected { get; } = new Rhino.Display.DisplayMaterial(Color.FromArgb(0, 150, 0), 0.5);
         public int DefaultCurveThickness => 2;
+    }
+}
+
+namespace Grasshopper
+{
+    public static class CentralSettings
+    {
+        /// <summary>Whether the canvas shows full names instead of nicknames (off, as Grasshopper ships).</summary>
+        public static bool CanvasFullNames { get; set; }
     }
 }

@@ -16,8 +16,8 @@ namespace Grasshopper.Kernel
         IList<IGH_Param> Sources { get; }
         int SourceCount { get; }
         IList<IGH_Param> Recipients { get; }
-        void AddSource(IGH_Param source);
-        void AddSource(IGH_Param source, int index);
+        bool AddSource(IGH_Param source);
+        bool AddSource(IGH_Param source, int index);
         void RemoveSource(IGH_Param source);
         void RemoveAllSources();
         IGH_Structure VolatileData { get; }
@@ -67,13 +67,14 @@ namespace Grasshopper.Kernel
         public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
         public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
 
-        public void AddSource(IGH_Param source) => AddSource(source, m_sources.Count);
-        public void AddSource(IGH_Param source, int index)
+        public bool AddSource(IGH_Param source) => AddSource(source, m_sources.Count);
+        public bool AddSource(IGH_Param source, int index)
         {
-            if (source == null || m_sources.Contains(source)) return;
+            if (source == null || m_sources.Contains(source)) return false;
             m_sources.Insert(Math.Min(index, m_sources.Count), source);
             if (source is GH_ActiveObject a) a.RecipientAdded(this);
             ExpireSolution(false);
+            return true;
         }
         public void RemoveSource(IGH_Param source)
         {
