@@ -72,7 +72,7 @@ namespace RENRITIA.DMComponent
             // rebuilt from scratch.
             if (this.snExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpEdgeGradientGhcOB>(this.snExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpEdgeGradientGhcOB>(this.snExist[0].InstanceGuid, false) == null)
                 {
                     this.snExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 200f, base.Params.Input[0].Attributes.Pivot.Y + 24f);
                     base.OnPingDocument().AddObject(this.snExist[0], false, int.MaxValue);
@@ -117,7 +117,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.concateExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpConcatenateGhcOB>(this.concateExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpConcatenateGhcOB>(this.concateExist[0].InstanceGuid, false) == null)
                 {
                     this.concateExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 340f, base.Params.Input[0].Attributes.Pivot.Y - 90f);
                     base.OnPingDocument().AddObject(this.concateExist[0], false, int.MaxValue);
@@ -158,7 +158,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.ewExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpEdgeGradientGhcOB>(this.ewExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpEdgeGradientGhcOB>(this.ewExist[0].InstanceGuid, false) == null)
                 {
                     this.ewExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 500f, base.Params.Input[0].Attributes.Pivot.Y + 24f);
                     base.OnPingDocument().AddObject(this.ewExist[0], false, int.MaxValue);
@@ -199,7 +199,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.invertExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpColourInvertGhc>(this.invertExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpColourInvertGhc>(this.invertExist[0].InstanceGuid, false) == null)
                 {
                     this.invertExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 800f, base.Params.Input[0].Attributes.Pivot.Y + 50f);
                     base.OnPingDocument().AddObject(this.invertExist[0], false, int.MaxValue);
@@ -240,7 +240,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.enhanceExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpBWEnhanceGhc>(this.enhanceExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpBWEnhanceGhc>(this.enhanceExist[0].InstanceGuid, false) == null)
                 {
                     this.enhanceExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 920f, base.Params.Input[0].Attributes.Pivot.Y + 10f);
                     base.OnPingDocument().AddObject(this.enhanceExist[0], false, int.MaxValue);
@@ -281,7 +281,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.bgCleanExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpBackgroundCleanGhcOB>(this.bgCleanExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpBackgroundCleanGhcOB>(this.bgCleanExist[0].InstanceGuid, false) == null)
                 {
                     this.bgCleanExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 1060f, base.Params.Input[0].Attributes.Pivot.Y - 125f);
                     base.OnPingDocument().AddObject(this.bgCleanExist[0], false, int.MaxValue);
@@ -322,7 +322,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.loadExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpReadGhc>(this.loadExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpReadGhc>(this.loadExist[0].InstanceGuid, false) == null)
                 {
                     this.loadExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 1210f, base.Params.Input[0].Attributes.Pivot.Y - 200f);
                     base.OnPingDocument().AddObject(this.loadExist[0], false, int.MaxValue);
@@ -363,7 +363,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.resizeExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<BmpResizeGhcOB>(this.resizeExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<BmpResizeGhcOB>(this.resizeExist[0].InstanceGuid, false) == null)
                 {
                     this.resizeExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 550f, base.Params.Input[0].Attributes.Pivot.Y + 200f);
                     base.OnPingDocument().AddObject(this.resizeExist[0], false, int.MaxValue);
@@ -404,7 +404,7 @@ namespace RENRITIA.DMComponent
             }
             if (this.disExist.Count > 0)
             {
-                if (base.OnPingDocument().FindObject<DisplayBitmapGhcOBB>(this.disExist[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<DisplayBitmapGhcOBB>(this.disExist[0].InstanceGuid, false) == null)
                 {
                     this.disExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 420f, base.Params.Input[0].Attributes.Pivot.Y + 217f);
                     base.OnPingDocument().AddObject(this.disExist[0], false, int.MaxValue);

@@ -32,8 +32,8 @@ namespace RENRITIA.DMComponent
             if (bdpExist.Count > 0)
             {
                 // The cached instance is added back only when the document no longer holds an
-                // object with its ComponentGuid; if it is still present nothing is done.
-                var ghc = OnPingDocument().FindObject<BmpPlaneGhc>(bdpExist[0].ComponentGuid, false);
+                // object with its InstanceGuid; if it is still present nothing is done.
+                var ghc = OnPingDocument().FindObject<BmpPlaneGhc>(bdpExist[0].InstanceGuid, false);
                 if (ghc == null)
                 {
                     bdpExist[0].Attributes.Pivot = new PointF(pre.Attributes.Pivot.X + 100, pre.Attributes.Pivot.Y + 23);

@@ -33,7 +33,7 @@ namespace RENRITIA.DMComponent
             // A preview node that is already recorded but is no longer in the document is re-added
             // at the output. The pivot is placed 100 right and 40 down from the output grip, and
             // then it is reconnected.
-            if (bdpExist.Count > 0) if (OnPingDocument().FindObject<BmpPlaneGhcOB>(bdpExist[0].ComponentGuid, false) == null)
+            if (bdpExist.Count > 0) if (OnPingDocument().FindObject<BmpPlaneGhcOB>(bdpExist[0].InstanceGuid, false) == null)
                 {
                     bdpExist[0].Attributes.Pivot = new PointF(paraOut.Attributes.Pivot.X + 100, paraOut.Attributes.Pivot.Y + 40);
                     ExpireSolution(true);
@@ -43,7 +43,7 @@ namespace RENRITIA.DMComponent
 
                     // Nicknames are switched to full names only when the canvas shows full names,
                     // so the added node matches its neighbours.
-                    if (CentralSettings.CanvasFullNames)
+                    if (Grasshopper.CentralSettings.CanvasFullNames)
                     {
                         bdpExist[0].NickName = bdpExist[0].Name;
                         foreach (IGH_Param para in bdpExist[0].Params.Input)
@@ -68,7 +68,7 @@ namespace RENRITIA.DMComponent
 
                 bdp.Params.Input[0].AddSource(Params.Output[0]);
 
-                if (CentralSettings.CanvasFullNames)
+                if (Grasshopper.CentralSettings.CanvasFullNames)
                 {
                     bdp.NickName = bdp.Name;
                     foreach (IGH_Param para in bdp.Params.Input)
@@ -103,7 +103,7 @@ namespace RENRITIA.DMComponent
                         Doc.AddObject(BmpCrtOB, false);
                         param.AddSource(BmpCrtOB.Params.Output[0]);
 
-                        if (CentralSettings.CanvasFullNames)
+                        if (Grasshopper.CentralSettings.CanvasFullNames)
                         {
                             BmpCrtOB.NickName = BmpCrtOB.Name;
                             foreach (IGH_Param p in BmpCrtOB.Params.Input)

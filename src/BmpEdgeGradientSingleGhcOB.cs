@@ -349,7 +349,7 @@ namespace RENRITIA.DMComponent
                 {
                     // The source is drawn first. The brush then alpha-blends over it, since the
                     // default compositing mode is SourceOver.
-                    gf.DrawImage(srcBmp, new Point(0, 0));
+                    gf.DrawImage(srcBmp, new System.Drawing.Point(0, 0));
                     // Only one brush can be non-null, because dir picks exactly one edge.
                     if (eastBrush != null) gf.FillRectangle(eastBrush, new Rectangle(srcW - dist, 0, dist, srcH));
                     if (southBrush != null) gf.FillRectangle(southBrush, new Rectangle(0, srcH - dist, srcW, dist));

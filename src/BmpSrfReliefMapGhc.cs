@@ -53,7 +53,7 @@ namespace RENRITIA.DMComponent
             // is added back at its layout position instead of a new one being created.
             if (ghc.snExist.Count > 0)
             {
-                if (doc.FindObject<BmpEdgeGradientGhcOB>(ghc.snExist[0].ComponentGuid, false) == null)
+                if (doc.FindObject<BmpEdgeGradientGhcOB>(ghc.snExist[0].InstanceGuid, false) == null)
                 {
                     // Helper positions are offsets from input 0's pivot: this one is 200 px left
                     // and 20 px down, the concatenate 340 left, the second gradient 500, the
@@ -105,7 +105,7 @@ namespace RENRITIA.DMComponent
             }
             if (ghc.concateExist.Count > 0)
             {
-                if (doc.FindObject<BmpConcatenateGhcOB>(ghc.concateExist[0].ComponentGuid, false) == null)
+                if (doc.FindObject<BmpConcatenateGhcOB>(ghc.concateExist[0].InstanceGuid, false) == null)
                 {
                     ghc.concateExist[0].Attributes.Pivot = new PointF(base.Params.Input[0].Attributes.Pivot.X - 340f, base.Params.Input[0].Attributes.Pivot.Y - 30f);
                     doc.AddObject(ghc.concateExist[0], false, int.MaxValue);
@@ -148,7 +148,7 @@ namespace RENRITIA.DMComponent
             }
             if (ghc.ewExist.Count > 0)
             {
-                if (doc.FindObject<BmpEdgeGradientGhcOB>(ghc.ewExist[0].ComponentGuid, false) == null)
+                if (doc.FindObject<BmpEdgeGradientGhcOB>(ghc.ewExist[0].InstanceGuid, false) == null)
                 {
                     ghc.ewExist[0].Attributes.Pivot = new PointF(ghc.Params.Input[0].Attributes.Pivot.X - 500f, ghc.Params.Input[0].Attributes.Pivot.Y + 20f);
                     doc.AddObject(ghc.ewExist[0], false, int.MaxValue);
@@ -192,7 +192,7 @@ namespace RENRITIA.DMComponent
 
             if (ghc.invertExist.Count > 0)
             {
-                if (doc.FindObject<BmpColourInvertGhc>(ghc.invertExist[0].ComponentGuid, false) == null)
+                if (doc.FindObject<BmpColourInvertGhc>(ghc.invertExist[0].InstanceGuid, false) == null)
                 {
                     ghc.invertExist[0].Attributes.Pivot = new PointF(ghc.Params.Input[0].Attributes.Pivot.X - 650f, ghc.Params.Input[0].Attributes.Pivot.Y - 16f);
                     doc.AddObject(ghc.invertExist[0], false, int.MaxValue);
@@ -235,7 +235,7 @@ namespace RENRITIA.DMComponent
             }
             if (ghc.loadExist.Count > 0)
             {
-                if (doc.FindObject<BmpReadGhc>(ghc.loadExist[0].ComponentGuid, false) == null)
+                if (doc.FindObject<BmpReadGhc>(ghc.loadExist[0].InstanceGuid, false) == null)
                 {
                     ghc.loadExist[0].Attributes.Pivot = new PointF(ghc.Params.Input[0].Attributes.Pivot.X - 800f, ghc.Params.Input[0].Attributes.Pivot.Y - 39f);
                     doc.AddObject(ghc.loadExist[0], false, int.MaxValue);

@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Rhino.Collections;
 using GH_IO.Serialization;
 using Grasshopper.Kernel.Parameters;
-using RENRITIA.Params;
 using Grasshopper.Kernel.Types;
 
 using Rhino;

@@ -9,8 +9,6 @@ using Grasshopper.Kernel.Data;
 using Grasshopper;
 using Rhino;
 
-using RENRITIA.Misc;
-using RENRITIA.DMModel;
 namespace RENRITIA.DMComponent
 {
     /// <summary>

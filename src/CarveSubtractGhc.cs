@@ -14,7 +14,6 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using Grasshopper;
 
-using RENRITIA.DMModel;
 
 namespace RENRITIA.DMComponent
 {

@@ -7,8 +7,7 @@ using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
 
 using RENRITIA.DMClass;
-using RENRITIA.DMComponent.GhcGoo;
-using RENRITIA.DMClass.DMDM;
+using static RENRITIA.DMClass.DMDM;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Special;
 using Rhino.Display;
@@ -72,7 +71,7 @@ namespace RENRITIA.DMComponent
             // It is re-added at the same offset, not recreated, so only one bottom component is
             // ever tracked.
             if (cupBtmExist.Count > 0)
-                if (OnPingDocument().FindObject<CupBottomBrepGhc>(cupBtmExist[0].ComponentGuid, false) == null)
+                if (OnPingDocument().FindObject<CupBottomBrepGhc>(cupBtmExist[0].InstanceGuid, false) == null)
                 {
                     // Offsets of 210 right and 70 down place the bottom component beside the Brep
                     // parameter. The inner component uses 590 so the two do not overlap.
@@ -117,7 +116,7 @@ namespace RENRITIA.DMComponent
 
             // Same re-add rule as the bottom component, at a larger horizontal offset.
             if (cupInnerExist.Count > 0)
-                if (OnPingDocument().FindObject<CupInnerBrepGhc>(cupInnerExist[0].ComponentGuid, false) == null)
+                if (OnPingDocument().FindObject<CupInnerBrepGhc>(cupInnerExist[0].InstanceGuid, false) == null)
                 {
                     cupInnerExist[0].Attributes.Pivot = new PointF(component.Attributes.Pivot.X + 590, component.Attributes.Pivot.Y + 70);
                     ExpireSolution(true);
@@ -514,7 +513,7 @@ namespace RENRITIA.DMComponent
                     // Output 5 is the basic Brep. Its parameter is re-added if the cached one was
                     // deleted, or created once if none exists yet.
                     if (brepExist.Count > 0)
-                        if (doc.FindObject<Param_Brep>(brepExist[0].ComponentGuid, false) == null)
+                        if (doc.FindObject<Param_Brep>(brepExist[0].InstanceGuid, false) == null)
                             SetBrep(brepExist[0], 5);
 
                     if (brepExist.Count == 0)

@@ -7,7 +7,7 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
-using RENRITIA.DMClass.DMDM;
+using static RENRITIA.DMClass.DMDM;
 using Rhino;
 
 namespace RENRITIA.DMComponent
@@ -315,8 +315,8 @@ namespace RENRITIA.DMComponent
                 {
                     // The mask is drawn over the image itself, so the outside of the ellipse
                     // becomes black while the inside is unchanged.
-                    gc.DrawImage(bitmap, new Point(0, 0));
-                    gc.DrawImage(chart1, new Point(0, 0));
+                    gc.DrawImage(bitmap, new System.Drawing.Point(0, 0));
+                    gc.DrawImage(chart1, new System.Drawing.Point(0, 0));
                 }
                 chart1.Dispose();
 

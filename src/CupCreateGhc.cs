@@ -8,8 +8,6 @@ using Grasshopper.Kernel.Types;
 using Rhino.Display;
 using Rhino.Geometry;
 using RENRITIA.DMClass;
-using RENRITIA.DMProperties;
-using RENRITIA.DMDM;
 using static RENRITIA.DMClass.DMDM;
 
 namespace RENRITIA.DMComponent
@@ -65,7 +63,7 @@ namespace RENRITIA.DMComponent
             // lookup returns null. This keeps repeated menu clicks from stacking duplicates.
             if (brepExist.Count > 0)
             {
-                var panel = OnPingDocument().FindObject<GH_Panel>(brepExist[0].ComponentGuid, false);
+                var panel = OnPingDocument().FindObject<GH_Panel>(brepExist[0].InstanceGuid, false);
                 if (panel == null)
                 {
                     brepExist[0].Name = objs.Name;

@@ -10,7 +10,6 @@ using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Geometry;
-using RENRITIA.Magnet;
 using System.Security.Cryptography;
 
 namespace RENRITIA.DMComponent

@@ -171,7 +171,7 @@ namespace RENRITIA.DMComponent
                     // The remembered Param_Brep is placed again only if it was deleted from the
                     // document. Otherwise a second click would leave it alone and not duplicate
                     // it.
-                    if (brepExist.Count > 0) if (doc.FindObject<Grasshopper.Kernel.Parameters.Param_Brep>(brepExist[0].ComponentGuid, false) == null) SetBrep(brepExist[0], 1);
+                    if (brepExist.Count > 0) if (doc.FindObject<Grasshopper.Kernel.Parameters.Param_Brep>(brepExist[0].InstanceGuid, false) == null) SetBrep(brepExist[0], 1);
                     if (brepExist.Count == 0)
                     {
                         Grasshopper.Kernel.Parameters.Param_Brep component = new Grasshopper.Kernel.Parameters.Param_Brep();
@@ -182,7 +182,7 @@ namespace RENRITIA.DMComponent
 
                     // The same reuse rule applies to the SurfaceJoin node. It is anchored to
                     // output 0, the curve list, while the brep param is anchored to output 1.
-                    if (joinExist.Count > 0) if (doc.FindObject<SurfaceJoinGhc>(joinExist[0].ComponentGuid, false) == null) SetJoin(joinExist[0], 0);
+                    if (joinExist.Count > 0) if (doc.FindObject<SurfaceJoinGhc>(joinExist[0].InstanceGuid, false) == null) SetJoin(joinExist[0], 0);
                     if (joinExist.Count == 0)
                     {
                         SurfaceJoinGhc component = new SurfaceJoinGhc();

@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Drawing;
 using Grasshopper.Kernel;
 using RENRITIA.Properties;
-using RENRITIA.DMClass.DMDM;
+using static RENRITIA.DMClass.DMDM;
 
 namespace RENRITIA.DMComponent
 {

@@ -13,7 +13,6 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Collections;
-using RENRITIA.Helpers;
 
 using Rhino.Render;
 using System.Drawing.Imaging;

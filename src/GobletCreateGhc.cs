@@ -11,7 +11,7 @@ using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Rhino.Display;
 
-using RENRITIA.DMClass.DMDM;
+using static RENRITIA.DMClass.DMDM;
 
 namespace RENRITIA.DMComponent
 {

@@ -13,7 +13,6 @@ using Grasshopper.GUI.Base;
 using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Data;
 
-using RENRITIA.Clippers;
 using System.Linq;
 using System.Windows.Forms;
 

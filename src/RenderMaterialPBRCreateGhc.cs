@@ -63,7 +63,7 @@ namespace RENRITIA.DMComponent
             {
                 // If the stored preview was deleted from the document, the same object is placed
                 // again at a fixed offset, not a new one.
-                if (base.OnPingDocument().FindObject<GH_CustomPreviewComponent>(custPreviews[0].ComponentGuid, false) == null)
+                if (base.OnPingDocument().FindObject<GH_CustomPreviewComponent>(custPreviews[0].InstanceGuid, false) == null)
                 {
                     custPreviews[0].Attributes.Pivot = new PointF(base.Params.Input[1].Attributes.Pivot.X + 200.0f, (base.Params.Input[1].Attributes.Pivot.Y - 20f));
                     base.OnPingDocument().AddObject(custPreviews[0], false, int.MaxValue);

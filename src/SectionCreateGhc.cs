@@ -4,7 +4,6 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using System.Windows.Forms;
-using DM.DMType;
 
 namespace RENRITIA.DMComponent
 {

@@ -1,4 +1,3 @@
-using DM.DMType;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using DM.DMType;
 
 namespace RENRITIA.DMComponent
 {

@@ -56,10 +56,8 @@ namespace RENRITIA.DMComponent
         {
             if (bcbsExist.Count > 0)
             {
-                // This lookup uses ComponentGuid, which identifies the component type, not this
-                // particular instance. A match can therefore be any component of the same type in
-                // the document.
-                BmpClampBySurfaceGhc regularExisting = OnPingDocument().FindObject(bcbsExist[0].ComponentGuid, false) as BmpClampBySurfaceGhc;
+                // This lookup uses InstanceGuid, which identifies this particular instance.
+                BmpClampBySurfaceGhc regularExisting = OnPingDocument().FindObject(bcbsExist[0].InstanceGuid, false) as BmpClampBySurfaceGhc;
                 if (regularExisting == null)
                 {
                     bcbsExist[0].Attributes.Pivot = new PointF((float)Params.Input[1].Attributes.Pivot.X - 350f, (float)Params.Input[1].Attributes.Pivot.Y + 41f);
@@ -107,7 +105,7 @@ namespace RENRITIA.DMComponent
 
             if (aiExist.Count > 0)
             {
-                BmpAIFilterGhc regularExisting = OnPingDocument().FindObject(aiExist[0].ComponentGuid, false) as BmpAIFilterGhc;
+                BmpAIFilterGhc regularExisting = OnPingDocument().FindObject(aiExist[0].InstanceGuid, false) as BmpAIFilterGhc;
                 if (regularExisting == null)
                 {
                     aiExist[0].Attributes.Pivot = new PointF((float)Params.Input[2].Attributes.Pivot.X - 140f, (float)Params.Input[2].Attributes.Pivot.Y - 80f);
@@ -156,7 +154,7 @@ namespace RENRITIA.DMComponent
 
             if (outBrepExist.Count > 0)
             {
-                Param_Brep regularExisting = OnPingDocument().FindObject(outBrepExist[0].ComponentGuid, false) as Param_Brep;
+                Param_Brep regularExisting = OnPingDocument().FindObject(outBrepExist[0].InstanceGuid, false) as Param_Brep;
                 if (regularExisting == null)
                 {
                     outBrepExist[0].Attributes.Pivot = new PointF((float)Params.Output[0].Attributes.Pivot.X + 100f, (float)Params.Output[0].Attributes.Pivot.Y - 50f);
@@ -191,7 +189,7 @@ namespace RENRITIA.DMComponent
 
             if (tcExist.Count > 0)
             {
-                BmpTextureClampGhcOBB regularExisting = OnPingDocument().FindObject(tcExist[0].ComponentGuid, false) as BmpTextureClampGhcOBB;
+                BmpTextureClampGhcOBB regularExisting = OnPingDocument().FindObject(tcExist[0].InstanceGuid, false) as BmpTextureClampGhcOBB;
                 if (regularExisting == null)
                 {
                     tcExist[0].Attributes.Pivot = new PointF((float)Params.Output[0].Attributes.Pivot.X + 140f, (float)Params.Output[0].Attributes.Pivot.Y + 36f);
@@ -238,7 +236,7 @@ namespace RENRITIA.DMComponent
 
             if (transExist.Count > 0)
             {
-                BmpTransparencyGhc regularExisting = OnPingDocument().FindObject(transExist[0].ComponentGuid, false) as BmpTransparencyGhc;
+                BmpTransparencyGhc regularExisting = OnPingDocument().FindObject(transExist[0].InstanceGuid, false) as BmpTransparencyGhc;
                 if (regularExisting == null)
                 {
                     transExist[0].Attributes.Pivot = new PointF((float)Params.Output[0].Attributes.Pivot.X + 300f, (float)Params.Output[0].Attributes.Pivot.Y + 110f);
@@ -284,7 +282,7 @@ namespace RENRITIA.DMComponent
 
             if (matExist.Count > 0)
             {
-                DisplayMaterialSimpleGhc regularExisting = OnPingDocument().FindObject(matExist[0].ComponentGuid, false) as DisplayMaterialSimpleGhc;
+                DisplayMaterialSimpleGhc regularExisting = OnPingDocument().FindObject(matExist[0].InstanceGuid, false) as DisplayMaterialSimpleGhc;
                 if (regularExisting == null)
                 {
                     matExist[0].Attributes.Pivot = new PointF((float)Params.Input[0].Attributes.Pivot.X + 380f, (float)Params.Input[0].Attributes.Pivot.Y + 25f);
@@ -330,7 +328,7 @@ namespace RENRITIA.DMComponent
 
             if (dtExist.Count > 0)
             {
-                DisplayTextureGhcOB regularExisting = OnPingDocument().FindObject(dtExist[0].ComponentGuid, false) as DisplayTextureGhcOB;
+                DisplayTextureGhcOB regularExisting = OnPingDocument().FindObject(dtExist[0].InstanceGuid, false) as DisplayTextureGhcOB;
                 if (regularExisting == null)
                 {
                     dtExist[0].Attributes.Pivot = new PointF((float)Params.Output[0].Attributes.Pivot.X + 450f, (float)Params.Output[0].Attributes.Pivot.Y + 51f);
@@ -376,7 +374,7 @@ namespace RENRITIA.DMComponent
 
             if (disExist.Count > 0)
             {
-                DisplayGeometryGhc regularExisting = OnPingDocument().FindObject(disExist[0].ComponentGuid, false) as DisplayGeometryGhc;
+                DisplayGeometryGhc regularExisting = OnPingDocument().FindObject(disExist[0].InstanceGuid, false) as DisplayGeometryGhc;
                 if (regularExisting == null)
                 {
                     disExist[0].Attributes.Pivot = new PointF((float)Params.Output[0].Attributes.Pivot.X + 650f, (float)Params.Output[0].Attributes.Pivot.Y + 36f);

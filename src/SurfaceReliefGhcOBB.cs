@@ -64,9 +64,9 @@ namespace RENRITIA.DMComponent
             //BmpSrfReliefMapGhc
             if (mapExist.Count > 0)
             {
-                // The lookup uses the helper's ComponentGuid. When it finds nothing, the stored
+                // The lookup uses the helper's InstanceGuid. When it finds nothing, the stored
                 // instance is put back at the same offset.
-                if (!(OnPingDocument().FindObject<BmpSrfReliefMapGhc>(mapExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<BmpSrfReliefMapGhc>(mapExist[0].InstanceGuid, false) != null))
                 {
                     // The offsets are fixed pixel distances from this component's input and output
                     // grips. Moving the grips moves the helpers.
@@ -106,7 +106,7 @@ namespace RENRITIA.DMComponent
             //Param_Surface
             if (outBrepExist.Count > 0)
             {
-                if (!(OnPingDocument().FindObject<Param_Surface>(outBrepExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<Param_Surface>(outBrepExist[0].InstanceGuid, false) != null))
                 {
                     outBrepExist[0].Attributes.Pivot = new PointF(Params.Output[0].Attributes.Pivot.X + 130, Params.Output[0].Attributes.Pivot.Y - 130);
                     OnPingDocument().AddObject(outBrepExist[0], false, int.MaxValue);
@@ -139,7 +139,7 @@ namespace RENRITIA.DMComponent
             //MeshHQByBrepGhc
             if (s2mExist.Count > 0)
             {
-                if (!(OnPingDocument().FindObject<MeshHQByBrepGhc>(s2mExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<MeshHQByBrepGhc>(s2mExist[0].InstanceGuid, false) != null))
                 {
                     s2mExist[0].Attributes.Pivot = new PointF(Params.Input[0].Attributes.Pivot.X + 325, Params.Input[0].Attributes.Pivot.Y + 50);
                     OnPingDocument().AddObject(s2mExist[0], false, int.MaxValue);
@@ -174,7 +174,7 @@ namespace RENRITIA.DMComponent
 
             if (matExist.Count > 0)
             {
-                if (!(OnPingDocument().FindObject<DisplayMaterialSimpleGhc>(matExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<DisplayMaterialSimpleGhc>(matExist[0].InstanceGuid, false) != null))
                 {
                     matExist[0].Attributes.Pivot = new PointF(Params.Input[0].Attributes.Pivot.X + 202, Params.Input[0].Attributes.Pivot.Y + 110);
                     OnPingDocument().AddObject(matExist[0], false, int.MaxValue);
@@ -208,7 +208,7 @@ namespace RENRITIA.DMComponent
             //DisplayTextureGhcOBB
             if (textureExist.Count > 0)
             {
-                if (!(OnPingDocument().FindObject<DisplayTextureGhcOBB>(textureExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<DisplayTextureGhcOBB>(textureExist[0].InstanceGuid, false) != null))
                 {
                     textureExist[0].Attributes.Pivot = new PointF(Params.Output[0].Attributes.Pivot.X + 255, Params.Output[0].Attributes.Pivot.Y + 160);
                     OnPingDocument().AddObject(textureExist[0], false, int.MaxValue);
@@ -242,7 +242,7 @@ namespace RENRITIA.DMComponent
             //DisplayGeometryGhc
             if (disGeoExist.Count > 0)
             {
-                if (!(OnPingDocument().FindObject<DisplayGeometryGhc>(disGeoExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<DisplayGeometryGhc>(disGeoExist[0].InstanceGuid, false) != null))
                 {
                     disGeoExist[0].Attributes.Pivot = new PointF(Params.Output[0].Attributes.Pivot.X + 440, Params.Output[0].Attributes.Pivot.Y + 49);
                     OnPingDocument().AddObject(disGeoExist[0], false, int.MaxValue);
@@ -276,7 +276,7 @@ namespace RENRITIA.DMComponent
             //BmpResizeGhcOB
             if (resizeExist.Count > 0)
             {
-                if (!(OnPingDocument().FindObject<BmpResizeGhcOB>(resizeExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<BmpResizeGhcOB>(resizeExist[0].InstanceGuid, false) != null))
                 {
                     resizeExist[0].Attributes.Pivot = new PointF(Params.Input[0].Attributes.Pivot.X + 325, Params.Input[0].Attributes.Pivot.Y + 310);
                     OnPingDocument().AddObject(resizeExist[0], false, int.MaxValue);
@@ -310,7 +310,7 @@ namespace RENRITIA.DMComponent
             //DisplayBitmapGhcOBB
             if (disBmpExist.Count > 0)
             {
-                if (!(OnPingDocument().FindObject<DisplayBitmapGhcOBB>(disBmpExist[0].ComponentGuid, false) != null))
+                if (!(OnPingDocument().FindObject<DisplayBitmapGhcOBB>(disBmpExist[0].InstanceGuid, false) != null))
                 {
                     disBmpExist[0].Attributes.Pivot = new PointF(Params.Input[0].Attributes.Pivot.X + 505, Params.Input[0].Attributes.Pivot.Y + 340);
                     OnPingDocument().AddObject(disBmpExist[0], false, int.MaxValue);

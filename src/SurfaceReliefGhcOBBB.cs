@@ -39,7 +39,7 @@ namespace RENRITIA.DMComponent
         /// Lays out and wires the companion components: bitmap reader, brep-to-mesh, display
         /// material, texture, geometry display and bitmap display. For each one, the first pass
         /// creates it and later passes re-add the same instance only if FindObject no longer sees
-        /// its ComponentGuid in the document. Every block must run before the wiring at the end,
+        /// its InstanceGuid in the document. Every block must run before the wiring at the end,
         /// which indexes [0] of all six lists.
         /// </summary>
         private void Set()
@@ -47,9 +47,9 @@ namespace RENRITIA.DMComponent
             #region Bitmap load
             if (loadExist.Count > 0)
             {
-                // The lookup uses the helper's type GUID, so any component of the same type in the
-                // document counts as present, not only this particular instance.
-                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(loadExist[0].ComponentGuid, false);
+                // The lookup uses the helper's InstanceGuid, so only this particular instance counts
+                // as present.
+                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(loadExist[0].InstanceGuid, false);
                 if (docObj1 == null)
                 {
                     // Offsets are in canvas units from this component's first input grip, so the
@@ -94,7 +94,7 @@ namespace RENRITIA.DMComponent
             #region s2m load
             if (s2mExist.Count > 0)
             {
-                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(s2mExist[0].ComponentGuid, false);
+                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(s2mExist[0].InstanceGuid, false);
                 if (docObj1 == null)
                 {
                     s2mExist[0].Attributes.Pivot = new PointF(Params.Input[0].Attributes.Pivot.X + 351, Params.Input[0].Attributes.Pivot.Y + 30);
@@ -131,7 +131,7 @@ namespace RENRITIA.DMComponent
             #region Display Material load
             if (matExist.Count > 0)
             {
-                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(matExist[0].ComponentGuid, false);
+                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(matExist[0].InstanceGuid, false);
                 if (docObj1 == null)
                 {
                     matExist[0].Attributes.Pivot = new PointF(Params.Input[0].Attributes.Pivot.X + 235, Params.Input[0].Attributes.Pivot.Y + 111);
@@ -168,7 +168,7 @@ namespace RENRITIA.DMComponent
             #region Texture load
             if (textureExist.Count > 0)
             {
-                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(textureExist[0].ComponentGuid, false);
+                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(textureExist[0].InstanceGuid, false);
                 if (docObj1 == null)
                 {
                     // The texture and geometry display helpers are placed relative to the first
@@ -207,7 +207,7 @@ namespace RENRITIA.DMComponent
             #region Display Geometry load
             if (disGeoExist.Count > 0)
             {
-                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(disGeoExist[0].ComponentGuid, false);
+                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(disGeoExist[0].InstanceGuid, false);
                 if (docObj1 == null)
                 {
                     disGeoExist[0].Attributes.Pivot = new PointF(Params.Output[0].Attributes.Pivot.X + 460, Params.Output[0].Attributes.Pivot.Y + 49);
@@ -244,7 +244,7 @@ namespace RENRITIA.DMComponent
             #region Display Bitmap load
             if (disBmpExist.Count > 0)
             {
-                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(disBmpExist[0].ComponentGuid, false);
+                IGH_DocumentObject docObj1 = OnPingDocument().FindObject(disBmpExist[0].InstanceGuid, false);
                 if (docObj1 == null)
                 {
                     disBmpExist[0].Attributes.Pivot = new PointF(Params.Input[0].Attributes.Pivot.X + 542, Params.Input[0].Attributes.Pivot.Y + 249);

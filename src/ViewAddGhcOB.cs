@@ -301,7 +301,7 @@ namespace RENRITIA.DMComponent
 
         protected override void SolveInstance(Grasshopper.Kernel.IGH_DataAccess DA)
         {
-            RENRITIA.DMComponent.DM_Camera camera = null;
+            RENRITIA.DM_Camera camera = null;
             string viewName = null;
             int width = 0;
             int height = 0;

@@ -48,7 +48,7 @@ namespace RENRITIA.DMComponent
                 // The stored capture component is added again only if it is no longer in the
                 // document, for example after the user deleted it. A component still present is
                 // only rewired.
-                if (OnPingDocument().FindObject<ViewCaptureGhc>(vcExist[0].ComponentGuid, false) == null)
+                if (OnPingDocument().FindObject<ViewCaptureGhc>(vcExist[0].InstanceGuid, false) == null)
                 {
                     // The new component is placed 200 units right and 90 units down from the View
                     // output grip.

@@ -4,7 +4,6 @@ using System.Windows;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using System.Drawing;
-using RENRITIA.Class;
 using System.Windows.Forms;
 using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;

@@ -56,7 +56,7 @@ namespace RENRITIA.DMComponent
             // still on the canvas is left untouched.
             if (panelExist.Count > 0)
             {
-                if (OnPingDocument().FindObject<GH_Panel>(panelExist[0].ComponentGuid, false)
+                if (OnPingDocument().FindObject<GH_Panel>(panelExist[0].InstanceGuid, false)
                     == null)
                 {
                     panelExist[0].Name = outputParam.Name;

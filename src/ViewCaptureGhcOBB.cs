@@ -56,7 +56,7 @@ namespace RENRITIA.DMComponent
             // FindObject returning null means the cached panel was removed from the canvas, so it
             // is placed back instead of building a second one.
             if (panelExist.Count > 0)
-                if (OnPingDocument().FindObject<GH_Panel>(panelExist[0].ComponentGuid, false) == null)
+                if (OnPingDocument().FindObject<GH_Panel>(panelExist[0].InstanceGuid, false) == null)
                 {
                     panelExist[0].Name = param.Name;
                     panelExist[0].NickName = param.Name;

@@ -14,7 +14,7 @@ using GH_IO.Types;
 
 namespace RENRITIA
 {
-    public class DM_PolygonNurbsCurve : IGH_Goo, GH_ISerializable
+    public class DM_PolygonNurbsCurve : IGH_Goo, GH_IO.GH_ISerializable
     {
         #region Properties & Constructors
 
@@ -268,7 +268,7 @@ namespace RENRITIA
 
             // The plane is stored as origin plus X and Y axes; Read rebuilds it from the same nine
             // values, and the normal follows from the two axes.
-            GH_Plane PN = new GH_Plane(
+            GH_IO.Types.GH_Plane PN = new GH_IO.Types.GH_Plane(
                 this.BasePlane.OriginX, this.BasePlane.OriginY, this.BasePlane.OriginZ,
                 this.BasePlane.XAxis.X, this.BasePlane.XAxis.Y, this.BasePlane.XAxis.Z,
                 this.BasePlane.YAxis.X, this.BasePlane.YAxis.Y, this.BasePlane.YAxis.Z
@@ -294,7 +294,7 @@ namespace RENRITIA
         {
             bool flag = true;
 
-            GH_Plane planeGet = reader.GetPlane("BasePlane");
+            GH_IO.Types.GH_Plane planeGet = reader.GetPlane("BasePlane");
             this.BasePlane = new Plane(
                 new Point3d(planeGet.Origin.x, planeGet.Origin.y, planeGet.Origin.z),
                 new Vector3d(planeGet.XAxis.x, planeGet.XAxis.y, planeGet.XAxis.z),

@@ -816,7 +816,7 @@ namespace RENRITIA
             bool flag = true;
 
             // Plane Write
-            GH_Plane gH_Plane = new GH_Plane(BasePlane.OriginX, BasePlane.OriginY, BasePlane.OriginZ, BasePlane.XAxis.X, BasePlane.XAxis.Y, BasePlane.XAxis.Z, BasePlane.YAxis.X, BasePlane.YAxis.Y, BasePlane.YAxis.Z);
+            GH_IO.Types.GH_Plane gH_Plane = new GH_IO.Types.GH_Plane(BasePlane.OriginX, BasePlane.OriginY, BasePlane.OriginZ, BasePlane.XAxis.X, BasePlane.XAxis.Y, BasePlane.XAxis.Z, BasePlane.YAxis.X, BasePlane.YAxis.Y, BasePlane.YAxis.Z);
             writer.SetPlane("BasePlane", gH_Plane);
 
             // Radius
@@ -859,7 +859,7 @@ namespace RENRITIA
             bool flag = true;
 
             // Plane Read
-            GH_Plane gH_Plane = reader.GetPlane("BasePlane");
+            GH_IO.Types.GH_Plane gH_Plane = reader.GetPlane("BasePlane");
             // The normal is rebuilt from the stored X and Y axes.
             BasePlane = new Plane(new Point3d(gH_Plane.Origin.x, gH_Plane.Origin.y, gH_Plane.Origin.z), new Vector3d(gH_Plane.XAxis.x, gH_Plane.XAxis.y, gH_Plane.XAxis.z), new Vector3d(gH_Plane.YAxis.x, gH_Plane.YAxis.y, gH_Plane.YAxis.z));
 

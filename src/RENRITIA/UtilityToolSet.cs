@@ -183,10 +183,10 @@ namespace RENRITIA
                             uBox.Union(mBox);
                         }
                         // Box 
-                        GH_Box box = item as GH_Box;
-                        if (box != null)
+                        GH_Box gBox = item as GH_Box;
+                        if (gBox != null)
                         {
-                            var bBox = box.ClippingBox;
+                            var bBox = gBox.ClippingBox;
                             uBox.Union(bBox);
                         }
                         // Surface

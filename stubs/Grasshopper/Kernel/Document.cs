@@ -308,3 +308,18 @@ namespace Grasshopper
         public static bool CanvasFullNames { get; set; }
     }
 }
+
+namespace Grasshopper
+{
+    /// <summary>Grasshopper's settings: values stored by key; a key never stored gives the default asked for.</summary>
+    public class GH_SettingsServer
+    {
+        private readonly System.Collections.Generic.Dictionary<string, object> m_values = new System.Collections.Generic.Dictionary<string, object>();
+        public double GetValue(string key, double defaultValue) => m_values.TryGetValue(key, out var v) && v is double d ? d : defaultValue;
+    }
+
+    public static class Instances
+    {
+        public static GH_SettingsServer Settings { get; } = new GH_SettingsServer();
+    }
+}
