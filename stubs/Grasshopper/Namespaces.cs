@@ -11,3 +11,4 @@ namespace Grasshopper.Kernel.Undo { public partial class GH_UndoRecord { } }
 namespace Grasshopper.Kernel.Undo.Actions { public abstract class GH_UndoAction { } }
 namespace Grasshopper.Kernel.Geometry { public static partial class Node2List { } }
 namespace Grasshopper.Documentation { public partial class GH_Documentation { } }
+namespace Grasshopper.Plugin { public partial class GH_RhinoScriptInterface { } }

@@ -6,3 +6,4 @@ namespace Rhino.Input { public static partial class RhinoGet { } }
 namespace Rhino.Input.Custom { public partial class GetObject { } }
 namespace Rhino.Commands { public enum Result { Success, Cancel, Nothing, Failure } }
 namespace Rhino.FileIO { public partial class File3dm { } }
+namespace Rhino.ApplicationSettings { public static partial class AppearanceSettings { } }
