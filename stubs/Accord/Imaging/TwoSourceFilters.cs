@@ -81,25 +81,3 @@ namespace Accord.Imaging.Filters
         }
     }
 }
-
-namespace Accord.Imaging.Filters
-{
-    /// <summary>Puts the overlay image to the right of the image (height of the taller one, the rest black);
-    /// for the gap BmpConcatenateGhcOB (reference/gaps.md 6).</summary>
-    public class Concatenate : BaseFilter
-    {
-        readonly Bitmap overlay;
-        public Concatenate(Bitmap overlayImage) { overlay = overlayImage; }
-
-        internal override Img Process(Img s)
-        {
-            var o = Img.Read(overlay).WithChannels(s.C);
-            if (s.A == null && o.A != null) o.A = null;
-            var r = s.Like(s.W + o.W, System.Math.Max(s.H, o.H));
-            if (r.A != null && o.A == null) for (int i = 0; i < r.A.Length; i++) r.A[i] = 255;
-            for (int y = 0; y < s.H; y++) for (int x = 0; x < s.W; x++) Geo.CopyPixel(s, y * s.W + x, r, y * r.W + x);
-            for (int y = 0; y < o.H; y++) for (int x = 0; x < o.W; x++) Geo.CopyPixel(o, y * o.W + x, r, y * r.W + s.W + x);
-            return r;
-        }
-    }
-}
