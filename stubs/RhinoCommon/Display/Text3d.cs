@@ -44,6 +44,6 @@ namespace Rhino.Display
         }
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Text3d \"{0}\" height {1} at {2} ({3}{4}{5})",
-            Text, Height, TextPlane.Origin, FontFace, Bold ? " bold" : "", Italic ? " italic" : "");
+            (Text ?? "").Replace("\r", "").Replace("\n", "\\n"), Height, TextPlane.Origin, FontFace, Bold ? " bold" : "", Italic ? " italic" : "");
     }
 }

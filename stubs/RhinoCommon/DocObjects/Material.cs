@@ -68,6 +68,7 @@ namespace Rhino.DocObjects
         public Texture GetEnvironmentTexture() => GetTexture(TextureType.Emap);
         internal Texture GetTexture(TextureType which) => m_textures.TryGetValue(which, out var t) ? t.Copy() : null;
         internal IEnumerable<KeyValuePair<TextureType, Texture>> Textures => m_textures;
+        internal void ClearTextures() => m_textures.Clear();
 
         public void CopyFrom(Material other)
         {

@@ -26,11 +26,11 @@ namespace Rhino.DocObjects
         internal bool IsDeleted { get; set; }
         internal string Kind => Shape is Rhino.Display.Text3d ? "Text" : Shape.GetType().Name;
 
-        internal string Describe(RhinoDoc doc)
+        internal string Describe(RhinoDoc doc, bool withSelection = true)
         {
             var layer = doc.Layers.FindIndex(Attributes.LayerIndex);
             return Kind + ": " + Shape + " | layer " + (layer == null ? Attributes.LayerIndex.ToString() : layer.Name)
-                + (RenderMaterial == null ? "" : " | material " + RenderMaterial.Name) + (IsSelected ? " | selected" : "");
+                + (RenderMaterial == null ? "" : " | material " + RenderMaterial.Name) + (withSelection && IsSelected ? " | selected" : "");
         }
     }
 

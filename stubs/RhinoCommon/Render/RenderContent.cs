@@ -151,6 +151,7 @@ namespace Rhino.Render
         {
             if (material == null) return null;
             var rm = new RenderMaterial(typeName, material.Duplicate());
+            rm.m_material.ClearTextures(); // the textures live in the child slots
             foreach (StandardChildSlots slot in Enum.GetValues(typeof(StandardChildSlots)))
             {
                 var tex = Usage(slot, rm.IsPbr) is TextureType tt ? material.GetTexture(tt) : null;
