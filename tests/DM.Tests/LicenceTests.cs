@@ -26,11 +26,27 @@ namespace DM.Tests
         public void License_WithAFile_IsRefused()
         {
             string path = RefusedFile();
-            var d = new Def("l = Lic P=\"" + path + "\"", "o = LicOBB P=\"" + path + "\"");
+            var d = new Def("l = Lic P=\"" + path + "\"", "o = LicOBB P=\"" + path + "\"", "ob = LicOB P=\"" + path + "\"");
             Assert.Empty(d.Messages("l", GH_RuntimeMessageLevel.Warning));
             Assert.Empty(d.Out("l.L"));
             Assert.Empty(d.Out("o.L"));
             Assert.Empty(d.Out("o.I"));
+            Assert.Empty(d.Out("ob.L"));
+        }
+
+        [Fact]
+        public void OldLicense_WithoutFile_ReportsAnError()
+        {
+            var d = new Def("ob = LicOB");
+            Assert.Equal(new[] { "License NOT found" }, d.Messages("ob", GH_RuntimeMessageLevel.Error));
+            Assert.Empty(d.Out("ob.L"));
+        }
+
+        [Fact]
+        public void HiddenLicenseValue_WithItsDefaultInput_StaysUndefined()
+        {
+            var d = new Def("v = V");
+            Assert.Equal("UNDEFINED", d.Out("v.L")[0].ToString());
         }
 
         [Fact]

@@ -78,40 +78,41 @@ namespace Grasshopper.Kernel
         public IGH_Param this[int index] => List[index];
         public IGH_Param Param(int index) => List[index];
 
-        protected int Add<P>(P p, string name, string nick, string desc, GH_ParamAccess access) where P : IGH_Param
+        /// <summary>Adds a parameter and hands it back (older Grasshopper returned the parameter, so `.Optional` may follow).</summary>
+        protected IGH_Param Add<P>(P p, string name, string nick, string desc, GH_ParamAccess access) where P : IGH_Param
         {
             p.Name = name; p.NickName = nick; p.Description = desc; p.Access = access;
             if (IsInput) m_owner.Params.RegisterInputParam(p); else m_owner.Params.RegisterOutputParam(p);
-            return List.Count - 1;
+            return p;
         }
-        protected int AddWithDefault<P, G>(P p, string name, string nick, string desc, GH_ParamAccess access, IEnumerable values) where P : GH_PersistentParam<G> where G : class, IGH_Goo
+        protected IGH_Param AddWithDefault<P, G>(P p, string name, string nick, string desc, GH_ParamAccess access, IEnumerable values) where P : GH_PersistentParam<G> where G : class, IGH_Goo
         {
-            int i = Add(p, name, nick, desc, access);
+            Add(p, name, nick, desc, access);
             if (values != null) { var list = values.Cast<object>().ToArray(); if (list.Length > 0) p.SetPersistentData(list); }
-            return i;
+            return p;
         }
-        public int AddParameter(IGH_Param p, string name, string nick, string desc, GH_ParamAccess access) => Add(p, name, nick, desc, access);
+        public IGH_Param AddParameter(IGH_Param p, string name, string nick, string desc, GH_ParamAccess access) => Add(p, name, nick, desc, access);
         public void AddParameter(IGH_Param p) { if (IsInput) m_owner.Params.RegisterInputParam(p); else m_owner.Params.RegisterOutputParam(p); }
 
-        public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number(), n, k, d, a);
-        public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, new[] { v });
-        public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<double> v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, v);
-        public int AddAngleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number { AngleParameter = true }, n, k, d, a);
-        public int AddAngleParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number { AngleParameter = true }, n, k, d, a, new[] { v });
-        public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Integer(), n, k, d, a);
-        public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, int v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, new[] { v });
-        public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<int> v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, v);
-        public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Boolean(), n, k, d, a);
-        public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, bool v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, new[] { v });
-        public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<bool> v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, v);
-        public int AddTextParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_String(), n, k, d, a);
-        public int AddTextParameter(string n, string k, string d, GH_ParamAccess a, string v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, new[] { v });
-        public int AddTextParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<string> v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, v);
-        public int AddColourParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Colour(), n, k, d, a);
-        public int AddColourParameter(string n, string k, string d, GH_ParamAccess a, Color v) => AddWithDefault<Param_Colour, GH_Colour>(new Param_Colour(), n, k, d, a, new[] { v });
-        public int AddIntervalParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Interval(), n, k, d, a);
-        public int AddIntervalParameter(string n, string k, string d, GH_ParamAccess a, Interval v) => AddWithDefault<Param_Interval, GH_Interval>(new Param_Interval(), n, k, d, a, new[] { v });
-        public int AddGenericParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_GenericObject(), n, k, d, a);
+        public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number(), n, k, d, a);
+        public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, new[] { v });
+        public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<double> v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, v);
+        public IGH_Param AddAngleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number { AngleParameter = true }, n, k, d, a);
+        public IGH_Param AddAngleParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number { AngleParameter = true }, n, k, d, a, new[] { v });
+        public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Integer(), n, k, d, a);
+        public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, int v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, new[] { v });
+        public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<int> v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, v);
+        public IGH_Param AddBooleanParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Boolean(), n, k, d, a);
+        public IGH_Param AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, bool v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, new[] { v });
+        public IGH_Param AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<bool> v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, v);
+        public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_String(), n, k, d, a);
+        public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a, string v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, new[] { v });
+        public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<string> v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, v);
+        public IGH_Param AddColourParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Colour(), n, k, d, a);
+        public IGH_Param AddColourParameter(string n, string k, string d, GH_ParamAccess a, Color v) => AddWithDefault<Param_Colour, GH_Colour>(new Param_Colour(), n, k, d, a, new[] { v });
+        public IGH_Param AddIntervalParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Interval(), n, k, d, a);
+        public IGH_Param AddIntervalParameter(string n, string k, string d, GH_ParamAccess a, Interval v) => AddWithDefault<Param_Interval, GH_Interval>(new Param_Interval(), n, k, d, a, new[] { v });
+        public IGH_Param AddGenericParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_GenericObject(), n, k, d, a);
     }
 
     public abstract partial class GH_Component : GH_ActiveObject, IGH_Component, IGH_PreviewObject
