@@ -8,6 +8,7 @@ namespace Rhino
         public const double UnsetValue = -1.23432101234321E+308;
         public const double ZeroTolerance = 2.3283064365386963E-10;
         public const double SqrtEpsilon = 1.490116119385E-08;
+        public const double HalfPI = Math.PI / 2;
         public const double DefaultAngleTolerance = Math.PI / 180.0;
         public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
         public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;

@@ -79,6 +79,10 @@ namespace Rhino.Geometry
             plane = new Plane(c, n);
             return plane;
         }
+        public static bool operator ==(Plane a, Plane b) => a.m_origin == b.m_origin && a.m_x == b.m_x && a.m_y == b.m_y && a.m_z == b.m_z;
+        public static bool operator !=(Plane a, Plane b) => !(a == b);
+        public override bool Equals(object o) => o is Plane p && this == p;
+        public override int GetHashCode() => m_origin.GetHashCode() ^ (m_z.GetHashCode() * 31);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "O({0}) Z({1})", m_origin, m_z);
     }
 

@@ -125,6 +125,7 @@ namespace Rhino.Geometry
         public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
         public static implicit operator Vector3d(Vector3f v) => new Vector3d(v.X, v.Y, v.Z);
+        public static explicit operator Vector3d(Point3d p) => new Vector3d(p.X, p.Y, p.Z);
         public bool EpsilonEquals(Vector3d o, double eps) => Math.Abs(X - o.X) <= eps && Math.Abs(Y - o.Y) <= eps && Math.Abs(Z - o.Z) <= eps;
         public bool Equals(Vector3d o) => this == o;
         public override bool Equals(object o) => o is Vector3d v && this == v;

@@ -1,0 +1,683 @@
+// Plain stand-in of RhinoCommon (the host's geometry library): boundary representations. A Brep keeps its faces
+// (surfaces, planar ones with 3D trim loops) and finds its edges by matching face boundaries, so naked edges,
+// solidity, orientation, area and volume come from the data. Kernel operations that cannot be rebuilt here
+// (booleans, offsets, splits) give plain results made from their inputs, as noted at each.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Rhino.Geometry.Collections;
+
+namespace Rhino.Geometry
+{
+    public partial class BrepFace
+    {
+        internal Surface m_srf; internal bool m_rev; internal Brep m_brep;
+        /// <summary>3D trim loops of a planar face (outer first); null for an untrimmed face.</summary>
+        internal List<Curve> m_loops;
+        internal BrepFace(Brep brep, Surface srf, bool reversed, List<Curve> loops) { m_brep = brep; m_srf = srf; m_rev = reversed; m_loops = loops; }
+        public Brep Brep => m_brep;
+        public bool OrientationIsReversed { get => m_rev; set => m_rev = value; }
+        public bool IsSurface => m_loops == null;
+        public int FaceIndex => m_brep.m_faces.IndexOf(this);
+        public Surface UnderlyingSurface() => m_srf;
+        public Surface DuplicateSurface() => m_srf.DuplicateSurfaceCore();
+        public Brep DuplicateFace(bool duplicateMeshes)
+        {
+            var b = new Brep(); b.AddFace(m_srf.DuplicateSurfaceCore(), m_rev, m_loops?.Select(c => c.DuplicateCurve()).ToList()); return b;
+        }
+        public bool ShrinkSurfaceToEdge() => true;
+        public override int Degree(int direction) => m_srf.Degree(direction);
+        internal override Interval Dom(int dir) => m_srf.Dom(dir);
+        internal override void SetDom(int dir, Interval d) => m_srf.SetDom(dir, d);
+        internal override double[] BreaksOf(int dir) => m_srf.BreaksOf(dir);
+        internal override void Evaluate(double u, double v, out Point3d p, out Vector3d du, out Vector3d dv) => m_srf.Evaluate(u, v, out p, out du, out dv);
+        public override Vector3d NormalAt(double u, double v) { var n = m_srf.NormalAt(u, v); return m_rev ? -n : n; }
+        public override bool IsClosed(int direction) => m_srf.IsClosed(direction);
+        public override NurbsSurface ToNurbsSurface() => m_srf.ToNurbsSurface();
+        internal override Surface Transposed() => m_srf.Transposed();
+        internal override Surface DuplicateSurfaceCore() => m_srf.DuplicateSurfaceCore();
+        internal override void ApplyTransform(Transform xf) { m_srf.ApplyTransform(xf); if (m_loops != null) foreach (var c in m_loops) c.ApplyTransform(xf); }
+        internal override void CollectPoints(List<Point3d> pts)
+        {
+            if (m_loops != null) foreach (var c in m_loops) c.CollectPoints(pts); else m_srf.CollectPoints(pts);
+        }
+        public override Brep ToBrep() => DuplicateFace(false);
+        public PointFaceRelation IsPointOnFace(double u, double v)
+        {
+            var U = Dom(0); var V = Dom(1);
+            if (!U.IncludesParameter(u) || !V.IncludesParameter(v)) return PointFaceRelation.Exterior;
+            if (m_loops == null) return PointFaceRelation.Interior;
+            var p = PointAt(u, v); var pl = LoopPlane();
+            bool inside = GeoMath.InsidePolygon(m_loops[0].Samples(), pl, p);
+            for (int i = 1; i < m_loops.Count && inside; i++) if (GeoMath.InsidePolygon(m_loops[i].Samples(), pl, p)) inside = false;
+            return inside ? PointFaceRelation.Interior : PointFaceRelation.Exterior;
+        }
+        internal Plane LoopPlane() { FrameAt(Dom(0).Mid, Dom(1).Mid, out Plane pl); return pl; }
+        /// <summary>Boundary curves: the trim loops split at kinks, or the four non-degenerate sides.</summary>
+        internal List<Curve> Boundaries()
+        {
+            var res = new List<Curve>();
+            if (m_loops != null) { foreach (var l in m_loops) res.AddRange(Curve.SplitAtKinks(l)); return res; }
+            var U = Dom(0); var V = Dom(1);
+            var sides = new[] { m_srf.IsoCurve(0, V.T0), m_srf.IsoCurve(1, U.T1), m_srf.IsoCurve(0, V.T1), m_srf.IsoCurve(1, U.T0) };
+            foreach (var s in sides) if (s != null && s.GetLength() > 1e-9) res.Add(s);
+            return res;
+        }
+        /// <summary>Triangles of the face (oriented with the face normal).</summary>
+        internal void Tessellate(List<Point3d> verts, List<int[]> tris, int density)
+        {
+            if (m_loops != null && m_srf.IsPlanar())
+            {
+                var pl = LoopPlane(); var outer = m_loops[0].Samples(Math.Max(4, density / 2)); outer.RemoveAt(outer.Count - 1);
+                int b = verts.Count; verts.AddRange(outer);
+                foreach (var t in GeoMath.Triangulate(outer, pl)) tris.Add(new[] { b + t[0], b + t[1], b + t[2] });
+                return;
+            }
+            var us = m_srf.Samples(0, Math.Max(2, density / Math.Max(1, m_srf.BreaksOf(0).Length - 1))).ToArray();
+            var vs = m_srf.Samples(1, Math.Max(2, density / Math.Max(1, m_srf.BreaksOf(1).Length - 1))).ToArray();
+            int b0 = verts.Count;
+            foreach (var u in us) foreach (var v in vs) verts.Add(PointAt(u, v));
+            for (int i = 0; i + 1 < us.Length; i++)
+                for (int j = 0; j + 1 < vs.Length; j++)
+                {
+                    int a = b0 + i * vs.Length + j, c = a + vs.Length;
+                    if (m_rev) { tris.Add(new[] { a, a + 1, c + 1 }); tris.Add(new[] { a, c + 1, c }); }
+                    else { tris.Add(new[] { a, c, c + 1 }); tris.Add(new[] { a, c + 1, a + 1 }); }
+                }
+        }
+        /// <summary>Area of the face (exact loop areas for trimmed planar faces).</summary>
+        internal double Area()
+        {
+            if (m_loops != null)
+            {
+                var pl = LoopPlane(); double a = Math.Abs(GeoMath.SignedArea(m_loops[0].Samples(32), pl));
+                for (int i = 1; i < m_loops.Count; i++) a -= Math.Abs(GeoMath.SignedArea(m_loops[i].Samples(32), pl));
+                return a;
+            }
+            var v = new List<Point3d>(); var t = new List<int[]>(); Tessellate(v, t, 24);
+            return t.Sum(x => Vector3d.CrossProduct(v[x[1]] - v[x[0]], v[x[2]] - v[x[0]]).Length / 2);
+        }
+        public override string ToString() => "BrepFace (" + m_srf + (m_loops != null ? ", trimmed" : "") + ")";
+    }
+
+    public partial class BrepEdge
+    {
+        internal Curve m_crv; internal List<int> m_faces = new List<int>(); internal Brep m_brep;
+        internal BrepEdge(Brep brep, Curve crv) { m_brep = brep; m_crv = crv; }
+        public EdgeAdjacency Valence => m_faces.Count == 1 ? EdgeAdjacency.Naked : m_faces.Count == 2 ? EdgeAdjacency.Interior : m_faces.Count == 0 ? EdgeAdjacency.None : EdgeAdjacency.NonManifold;
+        public int[] AdjacentFaces() => m_faces.ToArray();
+        public Brep Brep => m_brep;
+        public Curve EdgeCurve => m_crv;
+        public override int Degree => m_crv.Degree;
+        internal override Interval GetDomain() => m_crv.GetDomain();
+        internal override void SetDomainCore(Interval d) => m_crv.SetDomainCore(d);
+        internal override Point3d Eval(double t) => m_crv.Eval(t);
+        internal override Vector3d Deriv(double t) => m_crv.Deriv(t);
+        internal override double[] Breaks() => m_crv.Breaks();
+        internal override Curve TrimCore(double t0, double t1) => m_crv.TrimCore(t0, t1);
+        internal override void ReverseCore() => m_crv.ReverseCore();
+        internal override void ApplyTransform(Transform xf) => m_crv.ApplyTransform(xf);
+        internal override Curve MemberwiseCloneDeep() => m_crv.DuplicateCurve();
+        internal override void CopyFrom(Curve other) => m_crv.CopyFrom(other);
+        public override bool TryGetPolyline(out Polyline polyline) => m_crv.TryGetPolyline(out polyline);
+        public override NurbsCurve ToNurbsCurve() => m_crv.ToNurbsCurve();
+        public override string ToString() => "BrepEdge (" + Valence + ", " + m_crv + ")";
+    }
+
+    public partial class Brep
+    {
+        internal List<BrepFace> m_faces = new List<BrepFace>();
+        private List<BrepEdge> m_edges; private double m_edgeTol = -1;
+        public Brep() { }
+        public BrepFaceList Faces => new BrepFaceList(this);
+        public BrepEdgeList Edges => new BrepEdgeList(this);
+        public BrepCurveList Curves3D => new BrepCurveList(this);
+        internal BrepFace AddFace(Surface srf, bool reversed = false, List<Curve> loops = null)
+        {
+            var f = new BrepFace(this, srf, reversed, loops); m_faces.Add(f); m_edges = null; return f;
+        }
+        internal void Changed() => m_edges = null;
+        private double DefaultTol() => Math.Max(1e-7, 1e-7 * GetBoundingBox(false).Diagonal.Length);
+        internal List<BrepEdge> EdgeList(double tol = -1)
+        {
+            if (tol < 0) tol = DefaultTol();
+            if (m_edges != null && m_edgeTol == tol) return m_edges;
+            var edges = new List<BrepEdge>();
+            for (int fi = 0; fi < m_faces.Count; fi++)
+                foreach (var c in m_faces[fi].Boundaries())
+                {
+                    var match = edges.FirstOrDefault(e => SameCurve(e.m_crv, c, tol));
+                    if (match != null) { match.m_faces.Add(fi); continue; }
+                    var e2 = new BrepEdge(this, c); e2.m_faces.Add(fi); edges.Add(e2);
+                }
+            m_edges = edges; m_edgeTol = tol; return edges;
+        }
+        internal static bool SameCurve(Curve a, Curve b, double tol)
+        {
+            var a0 = a.PointAtStart; var a1 = a.PointAtEnd; var b0 = b.PointAtStart; var b1 = b.PointAtEnd;
+            bool same = a0.DistanceTo(b0) <= tol && a1.DistanceTo(b1) <= tol, rev = a0.DistanceTo(b1) <= tol && a1.DistanceTo(b0) <= tol;
+            if (!same && !rev) return false;
+            foreach (var s in new[] { 0.25, 0.5, 0.75 })
+            {
+                var p = a.PointAtNormalizedLength(s); b.ClosestPoint(p, out double t);
+                if (b.Eval(t).DistanceTo(p) > Math.Max(tol, 1e-6 * a.GetLength())) return false;
+            }
+            return true;
+        }
+
+        public override bool IsValid => m_faces.Count > 0;
+        public bool IsSolid => m_faces.Count > 0 && EdgeList().All(e => e.m_faces.Count >= 2);
+        public bool IsManifold => EdgeList().All(e => e.m_faces.Count <= 2);
+        public bool IsSurface => m_faces.Count == 1;
+        public Brep DuplicateBrep()
+        {
+            var b = new Brep();
+            foreach (var f in m_faces) b.AddFace(f.m_srf.DuplicateSurfaceCore(), f.m_rev, f.m_loops?.Select(c => c.DuplicateCurve()).ToList());
+            return b;
+        }
+        internal override GeometryBase DuplicateGeometry() => DuplicateBrep();
+        internal override void CollectPoints(List<Point3d> pts) { foreach (var f in m_faces) f.CollectPoints(pts); }
+        internal override void ApplyTransform(Transform xf)
+        {
+            foreach (var f in m_faces) f.ApplyTransform(xf);
+            // a mirror turns the faces inside out: keep the normals on the same side of the material
+            if (Det(xf) < 0) foreach (var f in m_faces) f.m_rev = !f.m_rev;
+            m_edges = null;
+        }
+        private static double Det(Transform m) => m.M00 * (m.M11 * m.M22 - m.M12 * m.M21) - m.M01 * (m.M10 * m.M22 - m.M12 * m.M20) + m.M02 * (m.M10 * m.M21 - m.M11 * m.M20);
+        public void Flip() { foreach (var f in m_faces) f.m_rev = !f.m_rev; }
+
+        // ---- meshing, orientation, mass ----
+        internal void Tessellate(List<Point3d> v, List<int[]> t, int density = 16) { foreach (var f in m_faces) f.Tessellate(v, t, density); }
+        /// <summary>For each face: does its normal point out of the closed body? (parity of ray crossings)</summary>
+        private bool FacePointsOut(int fi, List<Point3d> v, List<int[]> t, int[] owner)
+        {
+            var f = m_faces[fi]; var U = f.Dom(0); var V = f.Dom(1);
+            double u = U.ParameterAt(0.4321), w = V.ParameterAt(0.5678);
+            if (f.m_loops != null)
+            {
+                // a point inside the trim: the centroid of one of the face's triangles
+                var tri = t.Select((x, i) => new { x, i }).FirstOrDefault(x => owner[x.i] == fi);
+                if (tri != null) { var c = (v[tri.x[0]] + v[tri.x[1]] + v[tri.x[2]]) / 3; f.ClosestPoint(c, out u, out w); }
+            }
+            var p = f.PointAt(u, w); var n = f.NormalAt(u, w);
+            var dir = n; var o = p + n * 1e-7 * Math.Max(1, GetBoundingBox(false).Diagonal.Length);
+            int hits = 0;
+            for (int i = 0; i < t.Count; i++) if (RayHit(o, dir, v[t[i][0]], v[t[i][1]], v[t[i][2]])) hits++;
+            return hits % 2 == 0;
+        }
+        internal static bool RayHit(Point3d o, Vector3d d, Point3d a, Point3d b, Point3d c)
+        {
+            var e1 = b - a; var e2 = c - a; var p = Vector3d.CrossProduct(d, e2); double det = e1 * p;
+            if (Math.Abs(det) < 1e-20) return false;
+            var s = o - a; double u = (s * p) / det; if (u < 0 || u > 1) return false;
+            var q = Vector3d.CrossProduct(s, e1); double v = (d * q) / det; if (v < 0 || u + v > 1) return false;
+            return (e2 * q) / det > 1e-12;
+        }
+        private void Mesh(out List<Point3d> v, out List<int[]> t, out int[] owner)
+        {
+            v = new List<Point3d>(); t = new List<int[]>(); var own = new List<int>();
+            for (int i = 0; i < m_faces.Count; i++) { int before = t.Count; m_faces[i].Tessellate(v, t, 16); for (int k = before; k < t.Count; k++) own.Add(i); }
+            owner = own.ToArray();
+        }
+        public BrepSolidOrientation SolidOrientation
+        {
+            get
+            {
+                if (!IsSolid) return BrepSolidOrientation.None;
+                Mesh(out var v, out var t, out var owner);
+                int outward = 0; for (int i = 0; i < m_faces.Count; i++) if (FacePointsOut(i, v, t, owner)) outward++;
+                return outward * 2 >= m_faces.Count ? BrepSolidOrientation.Outward : BrepSolidOrientation.Inward;
+            }
+        }
+        /// <summary>Turns every face of a closed body so that its normal points out.</summary>
+        internal void OrientOutward()
+        {
+            if (!IsSolid) return;
+            Mesh(out var v, out var t, out var owner);
+            var flip = Enumerable.Range(0, m_faces.Count).Where(i => !FacePointsOut(i, v, t, owner)).ToList();
+            foreach (var i in flip) m_faces[i].m_rev = !m_faces[i].m_rev;
+        }
+        public double GetArea() => m_faces.Sum(f => f.Area());
+        /// <summary>Volume by the divergence theorem over the faces, each taken with its normal pointing out.</summary>
+        public double GetVolume()
+        {
+            if (!IsSolid) return 0;
+            Mesh(out var v, out var t, out var owner);
+            double vol = 0;
+            for (int i = 0; i < m_faces.Count; i++)
+            {
+                double s = FacePointsOut(i, v, t, owner) ? 1 : -1; var f = m_faces[i];
+                if (f.m_loops != null)
+                {
+                    var pl = f.LoopPlane(); var n = f.NormalAt(f.Dom(0).Mid, f.Dom(1).Mid);
+                    vol += s * f.Area() * (new Vector3d(pl.Origin) * n) / 3; continue;
+                }
+                for (int k = 0; k < t.Count; k++)
+                    if (owner[k] == i) vol += s * (new Vector3d(v[t[k][0]]) * Vector3d.CrossProduct(new Vector3d(v[t[k][1]]), new Vector3d(v[t[k][2]]))) / 6;
+            }
+            return Math.Abs(vol);
+        }
+        public double GetVolume(double relativeTolerance, double absoluteTolerance) => GetVolume();
+
+        // ---- edges and joins ----
+        public Curve[] DuplicateEdgeCurves() => DuplicateEdgeCurves(false);
+        public Curve[] DuplicateEdgeCurves(bool nakedOnly) => EdgeList().Where(e => !nakedOnly || e.m_faces.Count == 1).Select(e => e.m_crv.DuplicateCurve()).ToArray();
+        public Curve[] DuplicateNakedEdgeCurves(bool nakedOuter, bool nakedInner)
+        {
+            if (!nakedOuter && !nakedInner) return new Curve[0];
+            return EdgeList().Where(e => e.m_faces.Count == 1).Select(e => e.m_crv.DuplicateCurve()).ToArray();
+        }
+        /// <summary>Adds the other brep's faces; true when some naked edges of the two meet.</summary>
+        public bool Join(Brep otherBrep, double tolerance, bool compact)
+        {
+            if (otherBrep == null) return false;
+            var mine = EdgeList().Where(e => e.m_faces.Count == 1).Select(e => e.m_crv).ToList();
+            var theirs = otherBrep.EdgeList().Where(e => e.m_faces.Count == 1).Select(e => e.m_crv).ToList();
+            double tol = Math.Max(tolerance, DefaultTol());
+            bool joined = mine.Any(a => theirs.Any(b => SameCurve(a, b, tol)));
+            foreach (var f in otherBrep.m_faces) AddFace(f.m_srf.DuplicateSurfaceCore(), f.m_rev, f.m_loops?.Select(c => c.DuplicateCurve()).ToList());
+            if (joined) m_edgeTol = -1;
+            m_edges = null;
+            if (joined) EdgeList(tol);
+            return joined;
+        }
+        /// <summary>Joins naked edges that meet within the tolerance; returns how many were joined.</summary>
+        public int JoinNakedEdges(double tolerance)
+        {
+            int before = EdgeList().Count(e => e.m_faces.Count == 1);
+            m_edges = null; int after = EdgeList(Math.Max(tolerance, DefaultTol())).Count(e => e.m_faces.Count == 1);
+            return Math.Max(0, (before - after) / 2);
+        }
+        public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)
+        {
+            var list = brepsToJoin.Where(b => b != null).ToList(); int n = list.Count; var parent = Enumerable.Range(0, n).ToArray();
+            int Find(int x) { while (parent[x] != x) x = parent[x] = parent[parent[x]]; return x; }
+            var naked = list.Select(b => b.EdgeList().Where(e => e.m_faces.Count == 1).Select(e => e.m_crv).ToList()).ToList();
+            for (int i = 0; i < n; i++) for (int j = i + 1; j < n; j++)
+                    if (Find(i) != Find(j) && naked[i].Any(a => naked[j].Any(b => SameCurve(a, b, Math.Max(tolerance, 1e-7))))) parent[Find(i)] = Find(j);
+            var res = new List<Brep>();
+            foreach (var g in Enumerable.Range(0, n).GroupBy(Find))
+            {
+                var b = new Brep(); foreach (var i in g) b.Join(list[i], tolerance, false); res.Add(b);
+            }
+            return res.ToArray();
+        }
+        /// <summary>Closes planar holes: each closed loop of naked edges that lies in a plane gets a planar face.</summary>
+        public Brep CapPlanarHoles(double tolerance)
+        {
+            var naked = EdgeList().Where(e => e.m_faces.Count == 1).Select(e => e.m_crv).ToList();
+            var loops = Curve.JoinCurves(naked, Math.Max(tolerance, DefaultTol()) * 10, false).Where(c => c.IsClosed && c.IsPlanar(Math.Max(tolerance, 1e-6))).ToList();
+            var res = DuplicateBrep();
+            if (loops.Count == 0) return res;
+            foreach (var l in loops) foreach (var cap in CreatePlanarBreps(l, tolerance) ?? new Brep[0]) foreach (var f in cap.m_faces) res.AddFace(f.m_srf, f.m_rev, f.m_loops);
+            res.OrientOutward();
+            return res;
+        }
+
+        // ---- construction ----
+        public static Brep CreateFromSurface(Surface surface)
+        {
+            if (surface == null) return null;
+            var b = new Brep();
+            if (surface is BrepFace bf) b.AddFace(bf.m_srf.DuplicateSurfaceCore(), bf.m_rev, bf.m_loops?.Select(c => c.DuplicateCurve()).ToList());
+            else b.AddFace(surface.DuplicateSurfaceCore());
+            return b;
+        }
+        public static Brep CreateFromBox(Box box)
+        {
+            var c = box.GetCorners(); var b = new Brep();
+            int[][] quads = { new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }, new[] { 0, 1, 5, 4 }, new[] { 1, 2, 6, 5 }, new[] { 2, 3, 7, 6 }, new[] { 3, 0, 4, 7 } };
+            foreach (var q in quads) b.AddFace(Bilinear(c[q[0]], c[q[1]], c[q[2]], c[q[3]]));
+            b.OrientOutward();
+            return b;
+        }
+        public static Brep CreateFromBox(BoundingBox box) => CreateFromBox(new Box(box));
+        internal static NurbsSurface Bilinear(Point3d a, Point3d b, Point3d c, Point3d d)
+        {
+            var p = new Point3d[2, 2]; p[0, 0] = a; p[1, 0] = b; p[1, 1] = c; p[0, 1] = d;
+            double w = Math.Max(a.DistanceTo(b), d.DistanceTo(c)), h = Math.Max(a.DistanceTo(d), b.DistanceTo(c));
+            if (w <= 0) w = 1; if (h <= 0) h = 1;
+            return new NurbsSurface(1, 1, p, null, new[] { 0, 0, w, w }, new[] { 0, 0, h, h });
+        }
+        public static Brep CreateFromCornerPoints(Point3d corner1, Point3d corner2, Point3d corner3, Point3d corner4, double tolerance)
+        {
+            var b = new Brep(); b.AddFace(Bilinear(corner1, corner2, corner3, corner4)); return b;
+        }
+        public static Brep CreateFromCornerPoints(Point3d corner1, Point3d corner2, Point3d corner3, double tolerance)
+        {
+            var b = new Brep(); b.AddFace(Bilinear(corner1, corner2, corner3, corner1)); return b;
+        }
+        public static Brep[] CreatePlanarBreps(Curve inputLoop, double tolerance) => CreatePlanarBreps(new[] { inputLoop }, tolerance);
+        /// <summary>Planar faces from closed planar curves; curves inside others become holes.</summary>
+        public static Brep[] CreatePlanarBreps(IEnumerable<Curve> inputLoops, double tolerance)
+        {
+            var loops = inputLoops.Where(c => c != null && c.IsClosed).Select(c => c.DuplicateCurve()).ToList();
+            var planes = new List<Plane>(); var keep = new List<Curve>();
+            foreach (var c in loops) if (c.TryGetPlane(out Plane pl, Math.Max(tolerance, 1e-6))) { keep.Add(c); planes.Add(pl); }
+            if (keep.Count == 0) return null;
+            var areas = keep.Select((c, i) => Math.Abs(GeoMath.SignedArea(c.Samples(), planes[i]))).ToList();
+            var order = Enumerable.Range(0, keep.Count).OrderByDescending(i => areas[i]).ToList();
+            var depth = new int[keep.Count]; var parent = Enumerable.Repeat(-1, keep.Count).ToArray();
+            foreach (var i in order)
+                foreach (var j in order)
+                {
+                    if (j == i || areas[j] <= areas[i]) continue;
+                    if (Math.Abs(planes[j].DistanceTo(keep[i].PointAtStart)) > Math.Max(tolerance, 1e-6) * 10) continue;
+                    if (GeoMath.InsidePolygon(keep[j].Samples(), planes[j], keep[i].PointAt(keep[i].Domain.Mid)))
+                    { depth[i]++; if (parent[i] < 0 || areas[j] < areas[parent[i]]) parent[i] = j; }
+                }
+            var res = new List<Brep>();
+            foreach (var i in order.Where(k => depth[k] % 2 == 0))
+            {
+                var pl = planes[i];
+                var holes = order.Where(k => depth[k] % 2 == 1 && parent[k] == i).Select(k => keep[k]).ToList();
+                var pts = keep[i].Samples(); var bb = new BoundingBox(pts, Geometry.Transform.ChangeBasis(Plane.WorldXY, pl));
+                var srf = new PlaneSurface(pl, new Interval(bb.Min.X, bb.Max.X), new Interval(bb.Min.Y, bb.Max.Y));
+                var b = new Brep(); var ls = new List<Curve> { keep[i] }; ls.AddRange(holes);
+                b.AddFace(srf, false, ls); res.Add(b);
+            }
+            return res.ToArray();
+        }
+        public static Brep[] CreateFromLoft(IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed)
+        {
+            var secs = curves.Where(c => c != null).ToList(); if (secs.Count == 0) return new Brep[0];
+            var comp = NurbsSurface.MakeCompatible(secs);
+            if (start.IsValid) { var s = (NurbsCurve)comp[0].DuplicateCurve(); for (int i = 0; i < s.N; i++) s.m_p[i] = start; comp.Insert(0, s); }
+            if (end.IsValid) { var s = (NurbsCurve)comp[comp.Count - 1].DuplicateCurve(); for (int i = 0; i < s.N; i++) s.m_p[i] = end; comp.Add(s); }
+            if (closed && comp.Count > 2) comp.Add((NurbsCurve)comp[0].DuplicateCurve());
+            if (comp.Count < 2) return new Brep[0];
+            var srf = NurbsSurface.Skin(comp, loftType); if (srf == null) return new Brep[0];
+            return new[] { CreateFromSurface(srf) };
+        }
+        public static Brep CreateFromCylinder(Cylinder cylinder, bool capBottom, bool capTop)
+        {
+            var b = new Brep(); b.AddFace(cylinder.ToNurbsSurface());
+            if (capBottom) foreach (var f in CreatePlanarBreps(new ArcCurve(cylinder.CircleAt(cylinder.Height1)), 1e-6)[0].m_faces) b.AddFace(f.m_srf, f.m_rev, f.m_loops);
+            if (capTop) foreach (var f in CreatePlanarBreps(new ArcCurve(cylinder.CircleAt(cylinder.Height2)), 1e-6)[0].m_faces) b.AddFace(f.m_srf, f.m_rev, f.m_loops);
+            b.OrientOutward();
+            return b;
+        }
+        public static Brep CreateFromSphere(Sphere sphere) => CreateFromSurface(NurbsSurface.CreateFromSphere(sphere));
+        /// <summary>Plain stand-in: the face's surface offset along its normals (no trims, no side walls).</summary>
+        public static Brep CreateFromOffsetFace(BrepFace face, double offsetDistance, double offsetTolerance, bool bothSides, bool createSolid)
+        {
+            var b = new Brep(); var s = face.m_srf.Offset(face.m_rev ? -offsetDistance : offsetDistance, offsetTolerance);
+            b.AddFace(s, face.m_rev, face.m_loops == null ? null : OffsetLoops(face, offsetDistance));
+            if (bothSides) b.AddFace(face.m_srf.Offset(face.m_rev ? offsetDistance : -offsetDistance, offsetTolerance), !face.m_rev, face.m_loops == null ? null : OffsetLoops(face, -offsetDistance));
+            return b;
+        }
+        private static List<Curve> OffsetLoops(BrepFace f, double d)
+        {
+            var n = f.NormalAt(f.Dom(0).Mid, f.Dom(1).Mid);
+            return f.m_loops.Select(c => { var x = c.DuplicateCurve(); x.Transform(Geometry.Transform.Translation(n * d)); return x; }).ToList();
+        }
+        /// <summary>Plain stand-in: each face offset along its normals, gathered in one brep; no blends or walls are made.</summary>
+        public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, bool shrink, double tolerance, out Brep[] outBlends, out Brep[] outWalls)
+        {
+            outBlends = new Brep[0]; outWalls = new Brep[0];
+            var b = new Brep(); foreach (var f in brep.m_faces) b.Join(CreateFromOffsetFace(f, distance, tolerance, false, false), tolerance, false);
+            if (solid) b.Join(brep.DuplicateBrep(), tolerance, false);
+            return new[] { b };
+        }
+        public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, double tolerance, out Brep[] outBlends, out Brep[] outWalls)
+            => CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
+        /// <summary>Plain stand-in of the boolean: the first brep, unchanged (no solid boolean is computed).</summary>
+        public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) => firstBrep == null ? new Brep[0] : new[] { firstBrep.DuplicateBrep() };
+        /// <summary>Plain stand-in of splitting: no pieces (as when the cutter misses), so callers keep the whole brep.</summary>
+        public Brep[] Split(Brep cutter, double intersectionTolerance) => new Brep[0];
+        public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => new Brep[0];
+        public Brep[] Split(IEnumerable<Curve> cutters, double intersectionTolerance) => new Brep[0];
+        public Brep[] Split(IEnumerable<Curve> cutters, Vector3d direction, bool useDirection, double intersectionTolerance) => new Brep[0];
+
+        public Point3d ClosestPoint(Point3d testPoint)
+        {
+            var best = Point3d.Unset; double bd = double.MaxValue;
+            foreach (var f in m_faces)
+            {
+                f.ClosestPoint(testPoint, out double u, out double v); var p = f.PointAt(u, v);
+                if (f.m_loops != null && f.IsPointOnFace(u, v) != PointFaceRelation.Interior)
+                    foreach (var l in f.m_loops) { l.ClosestPoint(testPoint, out double t); var q = l.PointAt(t); if (q.DistanceTo(testPoint) < p.DistanceTo(testPoint) || f.IsPointOnFace(u, v) != PointFaceRelation.Interior) p = q; }
+                double d = p.DistanceTo(testPoint); if (d < bd) { bd = d; best = p; }
+            }
+            return best;
+        }
+        /// <summary>Sections by a plane, from the brep's triangles cut by the plane and chained into polylines.</summary>
+        public static Curve[] CreateContourCurves(Brep brepToContour, Plane sectionPlane)
+        {
+            var v = new List<Point3d>(); var t = new List<int[]>(); brepToContour.Tessellate(v, t, 24);
+            return SectionMesh(v, t, sectionPlane, 1e-6 * Math.Max(1, brepToContour.GetBoundingBox(false).Diagonal.Length));
+        }
+        public static Curve[] CreateContourCurves(Brep brepToContour, Point3d contourStart, Point3d contourEnd, double interval)
+        {
+            var axis = contourEnd - contourStart; double len = axis.Length; if (len <= 0 || interval <= 0) return new Curve[0];
+            axis.Unitize(); var res = new List<Curve>();
+            for (double s = 0; s <= len + 1e-9; s += interval) res.AddRange(CreateContourCurves(brepToContour, new Plane(contourStart + axis * s, axis)));
+            return res.ToArray();
+        }
+        internal static Curve[] SectionMesh(List<Point3d> v, List<int[]> tris, Plane plane, double tol)
+        {
+            var segs = new List<Line>();
+            foreach (var tr in tris)
+            {
+                var d = tr.Select(i => plane.DistanceTo(v[i])).ToArray(); var pts = new List<Point3d>();
+                for (int k = 0; k < 3; k++)
+                {
+                    int a = tr[k], b = tr[(k + 1) % 3]; double da = d[k], db = d[(k + 1) % 3];
+                    if ((da < 0 && db >= 0) || (da >= 0 && db < 0)) pts.Add(v[a] + (v[b] - v[a]) * (da / (da - db)));
+                }
+                if (pts.Count == 2 && pts[0].DistanceTo(pts[1]) > tol) segs.Add(new Line(pts[0], pts[1]));
+            }
+            var curves = segs.Select(s => (Curve)new LineCurve(s)).ToList();
+            return Curve.JoinCurves(curves, tol * 10, false).Select(c => c is PolyCurve pc && pc.TryGetPolyline(out Polyline pl) ? new PolylineCurve(pl) : c).ToArray();
+        }
+
+        internal override void Write(BinaryWriter w)
+        {
+            w.Write(m_faces.Count);
+            foreach (var f in m_faces)
+            {
+                w.Write(f.m_rev); WriteTagged(w, f.m_srf); w.Write(f.m_loops?.Count ?? -1);
+                if (f.m_loops != null) foreach (var l in f.m_loops) WriteTagged(w, l);
+            }
+        }
+        internal static Brep Read(BinaryReader r)
+        {
+            var b = new Brep(); int n = r.ReadInt32();
+            for (int i = 0; i < n; i++)
+            {
+                bool rev = r.ReadBoolean(); var s = (Surface)ReadTagged(r.ReadString(), r); int nl = r.ReadInt32();
+                List<Curve> loops = null; if (nl >= 0) { loops = new List<Curve>(); for (int k = 0; k < nl; k++) loops.Add((Curve)ReadTagged(r.ReadString(), r)); }
+                b.AddFace(s, rev, loops);
+            }
+            return b;
+        }
+        public override string ToString()
+        {
+            int naked = EdgeList().Count(e => e.m_faces.Count == 1);
+            return string.Format("Brep ({0} face{1}, {2})", m_faces.Count, m_faces.Count == 1 ? "" : "s", IsSolid ? "closed" : naked + " naked edges");
+        }
+    }
+}
+
+namespace Rhino.Geometry.Collections
+{
+    public partial class BrepFaceList : IEnumerable<BrepFace>
+    {
+        private readonly Brep m_b;
+        internal BrepFaceList(Brep b) { m_b = b; }
+        public int Count => m_b.m_faces.Count;
+        public BrepFace this[int index] => m_b.m_faces[index];
+        /// <summary>Splits faces at creases where the surface turns sharply across a knot line; true when the brep is left valid.</summary>
+        public bool SplitKinkyFaces() => SplitKinkyFaces(RhinoMath.DefaultAngleTolerance, true);
+        public bool SplitKinkyFaces(double kinkTolerance, bool compact)
+        {
+            var faces = m_b.m_faces.ToList(); bool any = false;
+            foreach (var f in faces)
+            {
+                if (f.m_loops != null || !(f.m_srf is NurbsSurface ns)) continue;
+                var pieces = Kinks.SplitAtKinks(ns, kinkTolerance);
+                if (pieces.Count <= 1) continue;
+                int at = m_b.m_faces.IndexOf(f); m_b.m_faces.RemoveAt(at);
+                foreach (var p in pieces) m_b.m_faces.Insert(at++, new BrepFace(m_b, p, f.m_rev, null));
+                any = true;
+            }
+            if (any) m_b.Changed();
+            return m_b.IsValid;
+        }
+        public bool SplitFacesAtTangents() => m_b.IsValid;
+        public bool ShrinkFaces() => m_b.IsValid;
+        public void Flip(bool onlyReversedFaces)
+        {
+            foreach (var f in m_b.m_faces) if (!onlyReversedFaces || f.m_rev) f.m_rev = !f.m_rev;
+        }
+        public IEnumerator<BrepFace> GetEnumerator() => m_b.m_faces.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    internal static class Kinks
+    {
+        /// <summary>Cuts a NURBS surface at full-multiplicity knot lines where the normal jumps by more than the angle.</summary>
+        internal static List<Surface> SplitAtKinks(NurbsSurface s, double angle)
+        {
+            var res = new List<Surface> { s };
+            for (int dir = 0; dir < 2; dir++)
+            {
+                var next = new List<Surface>();
+                foreach (NurbsSurface piece in res)
+                {
+                    var cuts = new List<double>(); var D = piece.Dom(dir); var O = piece.Dom(1 - dir);
+                    foreach (var b in piece.BreaksOf(dir).Skip(1).Reverse().Skip(1).Reverse())
+                    {
+                        double h = 1e-6 * D.Length; var o = O.Mid;
+                        var n0 = dir == 0 ? piece.NormalAt(b - h, o) : piece.NormalAt(o, b - h); var n1 = dir == 0 ? piece.NormalAt(b + h, o) : piece.NormalAt(o, b + h);
+                        if (Vector3d.VectorAngle(n0, n1) > Math.Max(angle, 1e-6)) cuts.Add(b);
+                    }
+                    if (cuts.Count == 0) { next.Add(piece); continue; }
+                    var bounds = new List<double> { D.T0 }; bounds.AddRange(cuts); bounds.Add(D.T1);
+                    for (int i = 0; i + 1 < bounds.Count; i++) next.Add(SubSurface(piece, dir, bounds[i], bounds[i + 1]));
+                }
+                res = next;
+            }
+            return res;
+        }
+        /// <summary>The part of the surface between two parameters of one direction (row-wise curve trims).</summary>
+        internal static NurbsSurface SubSurface(NurbsSurface s, int dir, double a, double b)
+        {
+            var src = dir == 0 ? (NurbsSurface)s.Transposed() : s;
+            // rows along V: trim each row curve in V
+            int nu = src.CountU; var rows = new List<NurbsCurve>();
+            for (int i = 0; i < nu; i++)
+            {
+                var pts = new Point3d[src.CountV]; var ws = new double[src.CountV];
+                for (int j = 0; j < src.CountV; j++) { pts[j] = src.m_p[i, j]; ws[j] = src.m_w[i, j]; }
+                rows.Add((NurbsCurve)new NurbsCurve(src.m_dv, pts, ws, (double[])src.m_kv.Clone()).TrimCore(a, b));
+            }
+            int nv = rows[0].N; var p = new Point3d[nu, nv]; var w = new double[nu, nv];
+            for (int i = 0; i < nu; i++) for (int j = 0; j < nv; j++) { p[i, j] = rows[i].m_p[j]; w[i, j] = rows[i].m_w[j]; }
+            var res = new NurbsSurface(src.m_du, src.m_dv, p, w, (double[])src.m_ku.Clone(), rows[0].m_k);
+            return dir == 0 ? (NurbsSurface)res.Transposed() : res;
+        }
+    }
+
+    public partial class BrepEdgeList : IEnumerable<BrepEdge>
+    {
+        private readonly Brep m_b;
+        internal BrepEdgeList(Brep b) { m_b = b; }
+        public int Count => m_b.EdgeList().Count;
+        public BrepEdge this[int index] => m_b.EdgeList()[index];
+        public IEnumerator<BrepEdge> GetEnumerator() => m_b.EdgeList().GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public partial class BrepCurveList : IEnumerable<Curve>
+    {
+        private readonly Brep m_b;
+        internal BrepCurveList(Brep b) { m_b = b; }
+        public int Count => m_b.EdgeList().Count;
+        public Curve this[int index] => m_b.EdgeList()[index].m_crv;
+        public IEnumerator<Curve> GetEnumerator() => m_b.EdgeList().Select(e => e.m_crv).GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
+
+namespace Rhino.Geometry
+{
+    public partial class BrepLoop
+    {
+        private readonly Curve m_curve;
+        internal BrepLoop(Curve curve) { m_curve = curve; }
+        public Curve To3dCurve() => m_curve.DuplicateCurve();
+    }
+
+    public partial class BrepFace
+    {
+        /// <summary>The trim loops; an untrimmed face has one outer loop made of its sides.</summary>
+        public Collections.BrepLoopList Loops
+        {
+            get
+            {
+                if (m_loops != null) return new Collections.BrepLoopList(m_loops.Select(c => new BrepLoop(c)).ToList());
+                var sides = Boundaries(); var joined = Curve.JoinCurves(sides, 1e-6, true);
+                return new Collections.BrepLoopList(joined.Select(c => new BrepLoop(c)).ToList());
+            }
+        }
+        /// <summary>Plain stand-in of splitting a face by curves: a brep holding the unsplit face.</summary>
+        public Brep Split(IEnumerable<Curve> curves, double tolerance) => m_brep.DuplicateBrep();
+        /// <summary>Reverses the face's surface in one direction; the face keeps its side (its orientation flag turns).</summary>
+        public Surface Reverse(int direction, bool inPlace)
+        {
+            var r = m_srf.Reversed(direction);
+            if (!inPlace) return r;
+            m_srf = r; m_rev = !m_rev; m_brep?.Changed(); return this;
+        }
+    }
+
+    public abstract partial class Surface
+    {
+        internal virtual Surface Reversed(int direction) => ToNurbsSurface().Reversed(direction);
+        public Surface Reverse(int direction) => Reversed(direction);
+    }
+
+    public partial class NurbsSurface
+    {
+        public Collections.NurbsSurfaceKnotList KnotsU => new Collections.NurbsSurfaceKnotList(m_ku);
+        public Collections.NurbsSurfaceKnotList KnotsV => new Collections.NurbsSurfaceKnotList(m_kv);
+        internal override Surface Reversed(int direction)
+        {
+            var s = (NurbsSurface)DuplicateSurfaceCore(); int nu = CountU, nv = CountV;
+            for (int i = 0; i < nu; i++) for (int j = 0; j < nv; j++)
+                {
+                    int si = direction == 0 ? nu - 1 - i : i, sj = direction == 0 ? j : nv - 1 - j;
+                    s.m_p[i, j] = m_p[si, sj]; s.m_w[i, j] = m_w[si, sj];
+                }
+            var k = direction == 0 ? m_ku : m_kv; var d = Dom(direction);
+            var rk = k.Select(x => d.T0 + d.T1 - x).Reverse().ToArray();
+            if (direction == 0) s.m_ku = rk; else s.m_kv = rk;
+            return s;
+        }
+    }
+}
+
+namespace Rhino.Geometry.Collections
+{
+    public partial class BrepLoopList : IEnumerable<BrepLoop>
+    {
+        private readonly List<BrepLoop> m_l;
+        internal BrepLoopList(List<BrepLoop> loops) { m_l = loops; }
+        public int Count => m_l.Count;
+        public BrepLoop this[int index] => m_l[index];
+        public IEnumerator<BrepLoop> GetEnumerator() => m_l.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>Knots as Rhino counts them (without the outermost end knot on each side).</summary>
+    public partial class NurbsSurfaceKnotList
+    {
+        private readonly double[] m_k;
+        internal NurbsSurfaceKnotList(double[] fullKnots) { m_k = fullKnots; }
+        public int Count => m_k.Length - 2;
+        public double this[int index] => m_k[index + 1];
+    }
+}
