@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Rhino.Geometry;
+using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino.Collections;
 using GH_IO.Serialization;

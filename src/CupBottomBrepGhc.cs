@@ -229,7 +229,7 @@ namespace RENRITIA.DMComponent
             pManager.AddIntegerParameter("曲面阶数", "D", "Degree override, will not replace cup degree.", GH_ParamAccess.item, 0);
             // The default tolerance is read from the Grasshopper settings each time the inputs are
             // registered, falling back to the library default.
-            pManager.AddNumberParameter("精度", "T", "Tolerance for computing breps", GH_ParamAccess.item, Instances.Settings.GetValue(CupConstraint.ToleranceModel, DefaultValues.ToleranceModel));
+            pManager.AddNumberParameter("精度", "T", "Tolerance for computing breps", GH_ParamAccess.item, Grasshopper.Instances.Settings.GetValue(CupConstraint.ToleranceModel, DefaultValues.ToleranceModel));
             pManager.AddGenericParameter("DM杯子*", "DM_C*", "DM_Cup", GH_ParamAccess.item);
             pManager.AddBooleanParameter("计算", "R", "True = Run", GH_ParamAccess.item, false);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
 using Rhino.Geometry;

@@ -356,7 +356,7 @@ namespace RENRITIA
                         refBrep.Faces.SplitKinkyFaces(tolerance, true);
                         // A SolidOrientation of -1 means the normals point inward. Flipping makes
                         // the solid face outward, which Boolean cutting depends on.
-                        if (-1 == refBrep.SolidOrientation) refBrep.Flip();
+                        if (BrepSolidOrientation.Inward == refBrep.SolidOrientation) refBrep.Flip();
                         cutterBreps.Add(refBrep);
                     }
                 }
@@ -371,7 +371,7 @@ namespace RENRITIA
                         // An open loft leaves triangular openings at both ends. Planar caps close
                         // them into a solid.
                         refBrep = refBrep.CapPlanarHoles(tolerance);
-                        if (-1 == refBrep.SolidOrientation) refBrep.Flip();
+                        if (BrepSolidOrientation.Inward == refBrep.SolidOrientation) refBrep.Flip();
                         cutterBreps.Add(refBrep);
                     }
                 }
@@ -580,7 +580,7 @@ namespace RENRITIA
                     refBrep.Faces.SplitKinkyFaces(tolerance, true);
                     refBrep = refBrep.CapPlanarHoles(tolerance);
 
-                    if (-1 == refBrep.SolidOrientation) refBrep.Flip();
+                    if (BrepSolidOrientation.Inward == refBrep.SolidOrientation) refBrep.Flip();
                     cutterBreps.Add(refBrep);
                 }
             }
@@ -779,7 +779,7 @@ namespace RENRITIA
                 {
                     Brep refBrep = bTop[0];
                     refBrep.Faces.SplitKinkyFaces(tolerance, true);
-                    if (-1 == refBrep.SolidOrientation) refBrep.Flip();
+                    if (BrepSolidOrientation.Inward == refBrep.SolidOrientation) refBrep.Flip();
                     cutterBreps.Add(refBrep);
                 }
             }

@@ -12,3 +12,9 @@ namespace Grasshopper.Kernel.Undo.Actions { public abstract class GH_UndoAction 
 namespace Grasshopper.Kernel.Geometry { public static partial class Node2List { } }
 namespace Grasshopper.Documentation { public partial class GH_Documentation { } }
 namespace Grasshopper.Plugin { public partial class GH_RhinoScriptInterface { } }
+namespace Grasshopper.Guests { public partial class GH_RhinoScriptInterface { } }
+namespace Grasshopper.Guests.Meshing { public partial class MeshingParameters { } }
+namespace Grasshopper.GUI.Script { public partial class GH_ScriptEditor { } }
+namespace Grasshopper.GUI.HTML { public partial class GH_HtmlFormatter { } }
+namespace Grasshopper.Kernel.Precompiles { public partial class GH_Precompiler { } }
+namespace Grasshopper.Kernel.Components.Primitive { public partial class Component_Number { } }

@@ -49,7 +49,7 @@ namespace RENRITIA.Properties
         internal static Bitmap IOExportBrepIcon => Blank();
         internal static Bitmap IOExportMeshIcon => Blank();
         internal static Bitmap IOOpenFolderIcon => Blank();
-        internal static Bitmap IOSave => Blank();
+        internal static Bitmap IOSave3dmIcon => Blank();
         internal static Bitmap LicenceIcon => Blank();
         internal static Bitmap LicenceUIDIcon => Blank();
         internal static Bitmap MeshHQByBrepIcon => Blank();

@@ -92,6 +92,7 @@ namespace Grasshopper.Kernel
             return p;
         }
         public IGH_Param AddParameter(IGH_Param p, string name, string nick, string desc, GH_ParamAccess access) => Add(p, name, nick, desc, access);
+        public void HideParameter(int index) { if (index >= 0 && index < List.Count) List[index].Hidden = true; }
         public void AddParameter(IGH_Param p) { if (IsInput) m_owner.Params.RegisterInputParam(p); else m_owner.Params.RegisterOutputParam(p); }
 
         public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number(), n, k, d, a);
