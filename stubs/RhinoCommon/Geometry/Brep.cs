@@ -69,9 +69,19 @@ namespace Rhino.Geometry
         {
             if (m_loops != null && m_srf.IsPlanar())
             {
-                var pl = LoopPlane(); var outer = m_loops[0].Samples(Math.Max(4, density / 2)); outer.RemoveAt(outer.Count - 1);
+                var pl = LoopPlane(); var outer = Ring(m_loops[0], pl, density, true);
+                // holes are bridged into the outer ring at their nearest vertices, then the ring is ear-clipped
+                foreach (var hole in m_loops.Skip(1).Select(h => Ring(h, pl, density, false)))
+                {
+                    int bi = 0, bo = 0; double bd = double.MaxValue;
+                    for (int i = 0; i < hole.Count; i++) for (int k = 0; k < outer.Count; k++) { double d = hole[i].DistanceToSquared(outer[k]); if (d < bd) { bd = d; bi = i; bo = k; } }
+                    var spliced = outer.Take(bo + 1).ToList();
+                    for (int i = 0; i <= hole.Count; i++) spliced.Add(hole[(bi + i) % hole.Count]);
+                    spliced.AddRange(outer.Skip(bo)); outer = spliced;
+                }
                 int b = verts.Count; verts.AddRange(outer);
-                foreach (var t in GeoMath.Triangulate(outer, pl)) tris.Add(new[] { b + t[0], b + t[1], b + t[2] });
+                foreach (var t in GeoMath.Triangulate(outer, pl))
+                    tris.Add(m_rev ? new[] { b + t[0], b + t[2], b + t[1] } : new[] { b + t[0], b + t[1], b + t[2] });
                 return;
             }
             var us = m_srf.Samples(0, Math.Max(2, density / Math.Max(1, m_srf.BreaksOf(0).Length - 1))).ToArray();
@@ -86,17 +96,49 @@ namespace Rhino.Geometry
                     else { tris.Add(new[] { a, c, c + 1 }); tris.Add(new[] { a, c + 1, a + 1 }); }
                 }
         }
+        /// <summary>Loop samples without the closing point, counter-clockwise (outer) or clockwise (hole) in the plane.</summary>
+        private static List<Point3d> Ring(Curve loop, Plane pl, int density, bool ccw)
+        {
+            var r = loop.Samples(Math.Max(4, density / 2)); r.RemoveAt(r.Count - 1);
+            if ((GeoMath.SignedArea(r, pl) > 0) != ccw) r.Reverse();
+            return r;
+        }
         /// <summary>Area of the face (exact loop areas for trimmed planar faces).</summary>
         internal double Area()
         {
             if (m_loops != null)
             {
-                var pl = LoopPlane(); double a = Math.Abs(GeoMath.SignedArea(m_loops[0].Samples(32), pl));
-                for (int i = 1; i < m_loops.Count; i++) a -= Math.Abs(GeoMath.SignedArea(m_loops[i].Samples(32), pl));
+                var pl = LoopPlane(); double a = Math.Abs(m_loops[0].PlanarArea(pl));
+                for (int i = 1; i < m_loops.Count; i++) a -= Math.Abs(m_loops[i].PlanarArea(pl));
                 return a;
             }
-            var v = new List<Point3d>(); var t = new List<int[]>(); Tessellate(v, t, 24);
-            return t.Sum(x => Vector3d.CrossProduct(v[x[1]] - v[x[0]], v[x[2]] - v[x[0]]).Length / 2);
+            Integrate(out double area, out _); return area;
+        }
+        /// <summary>Gauss quadrature over the knot spans: the area and the divergence term (1/3) S.(Su x Sv) of the face
+        /// (the latter with the face's own normal).</summary>
+        internal void Integrate(out double area, out double volume)
+        {
+            area = 0; volume = 0;
+            var bu = m_srf.BreaksOf(0); var bv = m_srf.BreaksOf(1); var X = GeoMath.GaussX; var W = GeoMath.GaussW;
+            const int sub = 3;
+            for (int i = 0; i + 1 < bu.Length; i++)
+                for (int si = 0; si < sub; si++)
+                {
+                    double u0 = bu[i] + (bu[i + 1] - bu[i]) * si / sub, u1 = bu[i] + (bu[i + 1] - bu[i]) * (si + 1) / sub, hu = (u1 - u0) / 2;
+                    for (int j = 0; j + 1 < bv.Length; j++)
+                        for (int sj = 0; sj < sub; sj++)
+                        {
+                            double v0 = bv[j] + (bv[j + 1] - bv[j]) * sj / sub, v1 = bv[j] + (bv[j + 1] - bv[j]) * (sj + 1) / sub, hv = (v1 - v0) / 2;
+                            for (int a = 0; a < X.Length; a++)
+                                for (int b = 0; b < X.Length; b++)
+                                {
+                                    m_srf.Evaluate((u0 + u1) / 2 + hu * X[a], (v0 + v1) / 2 + hv * X[b], out var p, out var du, out var dv);
+                                    var n = Vector3d.CrossProduct(du, dv); double wgt = W[a] * W[b] * hu * hv;
+                                    area += n.Length * wgt; volume += (new Vector3d(p) * n) / 3 * wgt;
+                                }
+                        }
+                }
+            if (m_rev) volume = -volume;
         }
         public override string ToString() => "BrepFace (" + m_srf + (m_loops != null ? ", trimmed" : "") + ")";
     }
@@ -254,8 +296,7 @@ namespace Rhino.Geometry
                     var pl = f.LoopPlane(); var n = f.NormalAt(f.Dom(0).Mid, f.Dom(1).Mid);
                     vol += s * f.Area() * (new Vector3d(pl.Origin) * n) / 3; continue;
                 }
-                for (int k = 0; k < t.Count; k++)
-                    if (owner[k] == i) vol += s * (new Vector3d(v[t[k][0]]) * Vector3d.CrossProduct(new Vector3d(v[t[k][1]]), new Vector3d(v[t[k][2]]))) / 6;
+                f.Integrate(out _, out double fv); vol += s * fv;
             }
             return Math.Abs(vol);
         }

@@ -105,6 +105,24 @@ namespace Rhino.Geometry
             LengthTable(out double[] ts, out double[] ls); t = ParamAtLength(ts, ls, s * ls[ls.Length - 1]); return s >= 0 && s <= 1;
         }
 
+        /// <summary>Signed area enclosed in the plane (Green's theorem with Gauss points on each span).</summary>
+        internal double PlanarArea(Plane plane)
+        {
+            double a = 0; var b = Breaks();
+            for (int i = 0; i + 1 < b.Length; i++)
+                for (int k = 0; k < 4; k++)
+                {
+                    double t0 = b[i] + (b[i + 1] - b[i]) * k / 4, t1 = b[i] + (b[i + 1] - b[i]) * (k + 1) / 4, h = (t1 - t0) / 2;
+                    for (int g = 0; g < GeoMath.GaussX.Length; g++)
+                    {
+                        double t = (t0 + t1) / 2 + h * GeoMath.GaussX[g]; var p = Eval(t) - plane.Origin; var d = Deriv(t);
+                        double x = p * plane.XAxis, y = p * plane.YAxis, dx = d * plane.XAxis, dy = d * plane.YAxis;
+                        a += GeoMath.GaussW[g] * h * (x * dy - y * dx) / 2;
+                    }
+                }
+            return a;
+        }
+
         // ---- division ----
         public double[] DivideByCount(int segmentCount, bool includeEnds) => DivideByCount(segmentCount, includeEnds, out _);
         public double[] DivideByCount(int segmentCount, bool includeEnds, out Point3d[] points)
@@ -200,7 +218,8 @@ namespace Rhino.Geometry
             var pl = plane;
             if (pts.Any(p => Math.Abs(pl.DistanceTo(p)) > tol)) return false;
             // straight curves lie in many planes: take the one Rhino takes (through the line, normal as close to Z as possible)
-            var span = pts[pts.Count - 1] - pts[0];
+            var far = pts.OrderByDescending(p => p.DistanceToSquared(pts[0])).First(); var span = far - pts[0];
+            if (span.IsTiny(1e-300)) return false;
             if (pts.All(p => Vector3d.CrossProduct(p - pts[0], span).Length <= tol * Math.Max(1, span.Length)))
             {
                 var x = span; x.Unitize(); var y = Vector3d.CrossProduct(Vector3d.ZAxis, x);

@@ -108,6 +108,7 @@ namespace Rhino.Geometry
                     foreach (int q in idx)
                     {
                         if (q == a || q == b || q == c) continue;
+                        if ((x[q] == x[a] && y[q] == y[a]) || (x[q] == x[b] && y[q] == y[b]) || (x[q] == x[c] && y[q] == y[c])) continue;
                         if (InTri(x[q], y[q], x[a], y[a], x[b], y[b], x[c], y[c])) { empty = false; break; }
                     }
                     if (!empty) continue;
@@ -124,8 +125,8 @@ namespace Rhino.Geometry
             double d1 = (px - bx) * (ay - by) - (ax - bx) * (py - by);
             double d2 = (px - cx) * (by - cy) - (bx - cx) * (py - cy);
             double d3 = (px - ax) * (cy - ay) - (cx - ax) * (py - ay);
-            bool neg = d1 < 0 || d2 < 0 || d3 < 0, pos = d1 > 0 || d2 > 0 || d3 > 0;
-            return !(neg && pos);
+            // strictly inside or on an edge (points on the ear's diagonal block it)
+            return (d1 >= 0 && d2 >= 0 && d3 >= 0) || (d1 <= 0 && d2 <= 0 && d3 <= 0);
         }
 
         /// <summary>Golden-section minimum of f on [a, b].</summary>

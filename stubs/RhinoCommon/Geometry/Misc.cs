@@ -68,7 +68,7 @@ namespace Rhino.Geometry
         {
             if (closedPlanarCurve == null || !closedPlanarCurve.IsClosed || !closedPlanarCurve.TryGetPlane(out Plane pl)) return null;
             var pts = closedPlanarCurve.Samples(32);
-            double a = GeoMath.SignedArea(pts, pl); double cx = 0, cy = 0; int n = pts.Count;
+            double a = closedPlanarCurve.PlanarArea(pl); double cx = 0, cy = 0; int n = pts.Count;
             for (int i = 0; i < n; i++)
             {
                 pl.ClosestParameter(pts[i], out double x0, out double y0); pl.ClosestParameter(pts[(i + 1) % n], out double x1, out double y1);

@@ -139,6 +139,14 @@ namespace Rhino.Geometry
             var o = (NurbsCurve)other.DuplicateCurve(); m_deg = o.m_deg; m_p = o.m_p; m_w = o.m_w; m_k = o.m_k; m_periodic = o.m_periodic;
         }
         public override NurbsCurve ToNurbsCurve() => (NurbsCurve)DuplicateCurve();
+        /// <summary>A degree-1 curve is the polyline of its (clamped) control points.</summary>
+        public override bool TryGetPolyline(out Polyline polyline)
+        {
+            polyline = null; if (m_deg != 1) return false;
+            var c = Clamped(); polyline = new Polyline(c.m_p);
+            for (int i = polyline.Count - 1; i > 0; i--) if (polyline[i].DistanceTo(polyline[i - 1]) == 0) polyline.RemoveAt(i);
+            return polyline.Count > 1;
+        }
         internal override void ReverseCore()
         {
             Array.Reverse(m_p); Array.Reverse(m_w);

@@ -67,6 +67,7 @@ namespace Rhino.Geometry
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public static Vector3d Zero => new Vector3d(0, 0, 0);
         public static Vector3d Unset => new Vector3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
+        public double this[int i] => i == 0 ? X : i == 1 ? Y : Z;
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
         public double SquareLength => X * X + Y * Y + Z * Z;
         public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
@@ -77,11 +78,13 @@ namespace Rhino.Geometry
         public void Transform(Transform xf) { this = xf * this; }
         public bool PerpendicularTo(Vector3d v)
         {
-            // a vector at right angles to v, as Rhino picks it (swap the two largest components)
-            double ax = Math.Abs(v.X), ay = Math.Abs(v.Y), az = Math.Abs(v.Z);
-            if (ax <= ay && ax <= az) this = new Vector3d(0, -v.Z, v.Y);
-            else if (ay <= az) this = new Vector3d(-v.Z, 0, v.X);
-            else this = new Vector3d(-v.Y, v.X, 0);
+            // a vector at right angles to v: the largest component i and the next one j swap (one negated), the
+            // third is zero; ties pick the next axis in turn, so Z gives X, X gives Y and Y gives Z (as Rhino's planes)
+            var a = new[] { Math.Abs(v.X), Math.Abs(v.Y), Math.Abs(v.Z) };
+            int i = a[2] > a[0] && a[2] > a[1] ? 2 : a[1] > a[0] ? 1 : 0;
+            int j1 = (i + 1) % 3, j2 = (i + 2) % 3, j = a[j2] > a[j1] ? j2 : j1;
+            var r = new double[3]; r[i] = -v[j]; r[j] = v[i];
+            this = new Vector3d(r[0], r[1], r[2]);
             return !IsZero;
         }
         public bool Rotate(double angle, Vector3d axis) { this = Geometry.Transform.Rotation(angle, axis, Point3d.Origin) * this; return true; }

@@ -278,7 +278,7 @@ namespace Rhino.Geometry
                 for (int i = 0; i < n; i++)
                 {
                     var rhs = new List<Point3d>(); for (int j = 0; j < m; j++) rhs.Add(new Point3d(new Vector3d(secs[j].m_p[i]) * secs[j].m_w[i]));
-                    var wr = new double[m][]; wr[0] = Enumerable.Range(0, m).Select(j => secs[j].m_w[i]).ToArray();
+                    var wr = new[] { Enumerable.Range(0, m).Select(j => secs[j].m_w[i]).ToArray() };
                     var sol = GeoMath.SolvePoints((double[,])a.Clone(), rhs); GeoMath.Solve((double[,])a.Clone(), wr);
                     for (int j = 0; j < m; j++) { double ww = wr[0][j]; if (Math.Abs(ww) < 1e-12) ww = 1; w[i, j] = ww; p[i, j] = sol == null ? secs[j].m_p[i] : new Point3d(new Vector3d(sol[j]) / ww); }
                 }
