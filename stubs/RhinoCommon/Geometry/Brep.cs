@@ -210,7 +210,6 @@ namespace Rhino.Geometry
 
         public override bool IsValid => m_faces.Count > 0;
         public bool IsSolid => m_faces.Count > 0 && EdgeList().All(e => e.m_faces.Count >= 2);
-        public bool IsManifold => EdgeList().All(e => e.m_faces.Count <= 2);
         public bool IsSurface => m_faces.Count == 1;
         public Brep DuplicateBrep()
         {

@@ -54,11 +54,13 @@ namespace Rhino.Geometry
         }
         public Vector3d TangentAtStart => TangentAt(Domain.T0);
         public Vector3d TangentAtEnd => TangentAt(Domain.T1);
-        public virtual bool IsClosed => PointAtStart.DistanceTo(PointAtEnd) <= RhinoMath.ZeroTolerance * Math.Max(1, GetBoundingBox(false).Diagonal.Length) * 1000;
+        public virtual bool IsClosed
+        {
+            get { var a = PointAtStart; var b = PointAtEnd; double tol = 1e-9 * Math.Max(1, Math.Max(Math.Abs(a.X), Math.Max(Math.Abs(a.Y), Math.Abs(a.Z)))); return a.DistanceTo(b) <= tol && Eval(Domain.Mid).DistanceTo(a) > tol; }
+        }
         public virtual bool IsPeriodic => false;
         public override bool IsValid { get { var d = Domain; return d.IsValid && d.Length > 0 && Eval(d.T0).IsValid; } }
         public bool Reverse() { ReverseCore(); return true; }
-        public bool SetStartPoint(Point3d p) => false;
 
         // ---- length ----
         private double SegmentLength(double a, double b)

@@ -28,7 +28,6 @@ namespace Rhino.Geometry
     {
         public static MeshingParameters Default => new MeshingParameters();
         public static MeshingParameters DefaultAnalysisMesh => new MeshingParameters { m_density = 24 };
-        public static MeshingParameters FastRenderMesh => new MeshingParameters { m_density = 8 };
         internal int m_density = 16;
         public double Tolerance { get; set; }
         public bool JaggedSeams { get; set; }
@@ -192,7 +191,6 @@ namespace Rhino.Geometry
             for (int j = 0; j < yCount; j++) for (int i = 0; i < xCount; i++) { int a = j * (xCount + 1) + i; m.m_f.Add(new MeshFace(a, a + 1, a + xCount + 2, a + xCount + 1)); }
             return m;
         }
-        public static Mesh CreateFromBox(Box box, int xCount, int yCount, int zCount) { var m = new Mesh(); m.Append(CreateFromBrep(box.ToBrep(), null)); return m; }
         /// <summary>The SubD's limit approximated by Catmull-Clark steps of its control mesh.</summary>
         public static Mesh CreateFromSubD(SubD subd, int displayDensity)
         {

@@ -20,7 +20,6 @@ namespace Rhino.Geometry
         public Color Diffuse { get; set; } = Color.White;
         public Color Specular { get; set; } = Color.White;
         public double Intensity { get; set; } = 1;
-        public bool IsEnabled { get; set; } = true;
         internal override void CollectPoints(List<Point3d> pts) { pts.Add(Location); if (!Length.IsZero || !Width.IsZero) { pts.Add(Location + Length); pts.Add(Location + Width); pts.Add(Location + Length + Width); } }
         internal override void ApplyTransform(Transform xf)
         {
@@ -33,12 +32,9 @@ namespace Rhino.Geometry
     public partial class Hatch
     {
         internal List<Curve> m_loops = new List<Curve>();
-        public int PatternIndex { get; set; }
-        public double PatternRotation { get; set; }
-        public double PatternScale { get; set; } = 1;
         internal override void CollectPoints(List<Point3d> pts) { foreach (var c in m_loops) c.CollectPoints(pts); }
         internal override void ApplyTransform(Transform xf) { foreach (var c in m_loops) c.ApplyTransform(xf); }
-        internal override GeometryBase DuplicateGeometry() => new Hatch { m_loops = m_loops.Select(c => c.DuplicateCurve()).ToList(), PatternIndex = PatternIndex, PatternRotation = PatternRotation, PatternScale = PatternScale };
+        internal override GeometryBase DuplicateGeometry() => new Hatch { m_loops = m_loops.Select(c => c.DuplicateCurve()).ToList() };
         public override string ToString() => string.Format("Hatch ({0} loops)", m_loops.Count);
     }
 
@@ -117,7 +113,6 @@ namespace Rhino.Geometry
         public Unroller(Surface surface) { m_brep = surface?.ToBrep(); }
         public double AbsoluteTolerance { get; set; } = 0.01;
         public double RelativeTolerance { get; set; }
-        public bool ExplodeOutput { get; set; }
         public Brep[] PerformUnroll(out Curve[] unrolledCurves, out Point3d[] unrolledPoints, out TextDot[] unrolledDots)
         {
             unrolledCurves = new Curve[0]; unrolledPoints = new Point3d[0]; unrolledDots = new TextDot[0];
