@@ -78,40 +78,41 @@ namespace Grasshopper.Kernel
         public IGH_Param this[int index] => List[index];
         public IGH_Param Param(int index) => List[index];
 
-        protected int Add<P>(P p, string name, string nick, string desc, GH_ParamAccess access) where P : IGH_Param
+        /// <summary>Adds a parameter and hands it back (older Grasshopper returned the parameter, so `.Optional` may follow).</summary>
+        protected IGH_Param Add<P>(P p, string name, string nick, string desc, GH_ParamAccess access) where P : IGH_Param
         {
             p.Name = name; p.NickName = nick; p.Description = desc; p.Access = access;
             if (IsInput) m_owner.Params.RegisterInputParam(p); else m_owner.Params.RegisterOutputParam(p);
-            return List.Count - 1;
+            return p;
         }
-        protected int AddWithDefault<P, G>(P p, string name, string nick, string desc, GH_ParamAccess access, IEnumerable values) where P : GH_PersistentParam<G> where G : class, IGH_Goo
+        protected IGH_Param AddWithDefault<P, G>(P p, string name, string nick, string desc, GH_ParamAccess access, IEnumerable values) where P : GH_PersistentParam<G> where G : class, IGH_Goo
         {
-            int i = Add(p, name, nick, desc, access);
+            Add(p, name, nick, desc, access);
             if (values != null) { var list = values.Cast<object>().ToArray(); if (list.Length > 0) p.SetPersistentData(list); }
-            return i;
+            return p;
         }
-        public int AddParameter(IGH_Param p, string name, string nick, string desc, GH_ParamAccess access) => Add(p, name, nick, desc, access);
+        public IGH_Param AddParameter(IGH_Param p, string name, string nick, string desc, GH_ParamAccess access) => Add(p, name, nick, desc, access);
         public void AddParameter(IGH_Param p) { if (IsInput) m_owner.Params.RegisterInputParam(p); else m_owner.Params.RegisterOutputParam(p); }
 
-        public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number(), n, k, d, a);
-        public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, new[] { v });
-        public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<double> v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, v);
-        public int AddAngleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number { AngleParameter = true }, n, k, d, a);
-        public int AddAngleParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number { AngleParameter = true }, n, k, d, a, new[] { v });
-        public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Integer(), n, k, d, a);
-        public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, int v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, new[] { v });
-        public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<int> v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, v);
-        public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Boolean(), n, k, d, a);
-        public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, bool v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, new[] { v });
-        public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<bool> v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, v);
-        public int AddTextParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_String(), n, k, d, a);
-        public int AddTextParameter(string n, string k, string d, GH_ParamAccess a, string v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, new[] { v });
-        public int AddTextParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<string> v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, v);
-        public int AddColourParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Colour(), n, k, d, a);
-        public int AddColourParameter(string n, string k, string d, GH_ParamAccess a, Color v) => AddWithDefault<Param_Colour, GH_Colour>(new Param_Colour(), n, k, d, a, new[] { v });
-        public int AddIntervalParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Interval(), n, k, d, a);
-        public int AddIntervalParameter(string n, string k, string d, GH_ParamAccess a, Interval v) => AddWithDefault<Param_Interval, GH_Interval>(new Param_Interval(), n, k, d, a, new[] { v });
-        public int AddGenericParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_GenericObject(), n, k, d, a);
+        public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number(), n, k, d, a);
+        public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, new[] { v });
+        public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<double> v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, v);
+        public IGH_Param AddAngleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number { AngleParameter = true }, n, k, d, a);
+        public IGH_Param AddAngleParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number { AngleParameter = true }, n, k, d, a, new[] { v });
+        public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Integer(), n, k, d, a);
+        public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, int v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, new[] { v });
+        public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<int> v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, v);
+        public IGH_Param AddBooleanParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Boolean(), n, k, d, a);
+        public IGH_Param AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, bool v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, new[] { v });
+        public IGH_Param AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<bool> v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, v);
+        public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_String(), n, k, d, a);
+        public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a, string v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, new[] { v });
+        public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<string> v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, v);
+        public IGH_Param AddColourParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Colour(), n, k, d, a);
+        public IGH_Param AddColourParameter(string n, string k, string d, GH_ParamAccess a, Color v) => AddWithDefault<Param_Colour, GH_Colour>(new Param_Colour(), n, k, d, a, new[] { v });
+        public IGH_Param AddIntervalParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Interval(), n, k, d, a);
+        public IGH_Param AddIntervalParameter(string n, string k, string d, GH_ParamAccess a, Interval v) => AddWithDefault<Param_Interval, GH_Interval>(new Param_Interval(), n, k, d, a, new[] { v });
+        public IGH_Param AddGenericParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_GenericObject(), n, k, d, a);
     }
 
     public abstract partial class GH_Component : GH_ActiveObject, IGH_Component, IGH_PreviewObject
@@ -160,7 +161,7 @@ namespace Grasshopper.Kernel
         public static double DocumentTolerance() => Rhino.RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.001;
         public static double DocumentAngleTolerance() => Rhino.RhinoDoc.ActiveDoc?.ModelAngleToleranceRadians ?? Math.PI / 180;
 
-        internal override IEnumerable<GH_ActiveObject> DownstreamObjects() => Params.Output.Cast<GH_ActiveObject>();
+        internal override IEnumerable<GH_ActiveObject> DownstreamObjects() => Params.Output.OfType<GH_ActiveObject>().SelectMany(p => p.DownstreamObjects());
         public override void ClearData()
         {
             base.ClearData();
@@ -172,6 +173,13 @@ namespace Grasshopper.Kernel
         /// <summary>Runs SolveInstance once per iteration: item inputs along the longest list, list inputs per branch, tree inputs whole.</summary>
         public override void ComputeData()
         {
+            Compute();
+            Phase = GH_SolutionPhase.Computed;
+            foreach (var p in Params.Input.Concat(Params.Output)) p.Phase = GH_SolutionPhase.Computed;
+        }
+
+        private void Compute()
+        {
             foreach (var p in Params.Output) p.ClearData();
             foreach (var p in Params.Input)
                 foreach (var m in p.AllMessagesOf()) AddRuntimeMessage(m.Key, m.Value);
@@ -181,7 +189,6 @@ namespace Grasshopper.Kernel
                 if (!p.Optional && p.VolatileData.IsEmpty)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, string.Format("Input parameter {0} failed to collect data", p.NickName));
-                    Phase = GH_SolutionPhase.Computed;
                     return;
                 }
             }
@@ -195,7 +202,6 @@ namespace Grasshopper.Kernel
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + e.Message);
             }
             AfterSolveInstance();
-            Phase = GH_SolutionPhase.Computed;
         }
     }
 
