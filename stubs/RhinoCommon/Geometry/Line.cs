@@ -46,6 +46,15 @@ namespace Rhino.Geometry
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Line ({0} - {1}, length {2:0.###})", From, To, Length);
     }
 
+    public struct Triangle3d
+    {
+        public Point3d A, B, C;
+        public Triangle3d(Point3d a, Point3d b, Point3d c) { A = a; B = b; C = c; }
+        public double Area => Vector3d.CrossProduct(B - A, C - A).Length / 2;
+        public Polyline ToPolyline() => new Polyline(new[] { A, B, C, A });
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Triangle ({0}; {1}; {2})", A, B, C);
+    }
+
     public partial struct Circle
     {
         private Plane m_plane; private double m_radius;

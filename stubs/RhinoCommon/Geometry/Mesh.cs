@@ -6,11 +6,6 @@ using System.IO;
 using System.Linq;
 using Rhino.Geometry.Collections;
 
-namespace Rhino.FileIO
-{
-    public partial class TextLog { }
-}
-
 namespace Rhino.Geometry
 {
     public struct MeshFace

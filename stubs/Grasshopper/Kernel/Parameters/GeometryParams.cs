@@ -100,21 +100,21 @@ namespace Grasshopper.Kernel
 {
     public abstract partial class GH_ParamManager
     {
-        public int AddPointParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Point(), n, k, d, a);
-        public int AddVectorParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Vector(), n, k, d, a);
-        public int AddVectorParameter(string n, string k, string d, GH_ParamAccess a, Vector3d v) => AddWithDefault<Param_Vector, GH_Vector>(new Param_Vector(), n, k, d, a, new[] { v });
-        public int AddPlaneParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Plane(), n, k, d, a);
-        public int AddPlaneParameter(string n, string k, string d, GH_ParamAccess a, Plane v) => AddWithDefault<Param_Plane, GH_Plane>(new Param_Plane(), n, k, d, a, new[] { v });
-        public int AddCurveParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Curve(), n, k, d, a);
-        public int AddSurfaceParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Surface(), n, k, d, a);
-        public int AddBrepParameter(string n, string k, string d) => Add(new Param_Brep(), n, k, d, GH_ParamAccess.item);
-        public int AddBrepParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Brep(), n, k, d, a);
-        public int AddMeshParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Mesh(), n, k, d, a);
-        public int AddSubDParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_SubD(), n, k, d, a);
-        public int AddGeometryParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Geometry(), n, k, d, a);
-        public int AddBoxParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Box(), n, k, d, a);
-        public int AddRectangleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Rectangle(), n, k, d, a);
-        public int AddCircleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Circle(), n, k, d, a);
-        public int AddLineParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Line(), n, k, d, a);
+        public IGH_Param AddPointParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Point(), n, k, d, a);
+        public IGH_Param AddVectorParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Vector(), n, k, d, a);
+        public IGH_Param AddVectorParameter(string n, string k, string d, GH_ParamAccess a, Vector3d v) => AddWithDefault<Param_Vector, GH_Vector>(new Param_Vector(), n, k, d, a, new[] { v });
+        public IGH_Param AddPlaneParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Plane(), n, k, d, a);
+        public IGH_Param AddPlaneParameter(string n, string k, string d, GH_ParamAccess a, Plane v) => AddWithDefault<Param_Plane, GH_Plane>(new Param_Plane(), n, k, d, a, new[] { v });
+        public IGH_Param AddCurveParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Curve(), n, k, d, a);
+        public IGH_Param AddSurfaceParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Surface(), n, k, d, a);
+        public IGH_Param AddBrepParameter(string n, string k, string d) => Add(new Param_Brep(), n, k, d, GH_ParamAccess.item);
+        public IGH_Param AddBrepParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Brep(), n, k, d, a);
+        public IGH_Param AddMeshParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Mesh(), n, k, d, a);
+        public IGH_Param AddSubDParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_SubD(), n, k, d, a);
+        public IGH_Param AddGeometryParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Geometry(), n, k, d, a);
+        public IGH_Param AddBoxParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Box(), n, k, d, a);
+        public IGH_Param AddRectangleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Rectangle(), n, k, d, a);
+        public IGH_Param AddCircleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Circle(), n, k, d, a);
+        public IGH_Param AddLineParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Line(), n, k, d, a);
     }
 }
