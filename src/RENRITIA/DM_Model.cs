@@ -44,7 +44,6 @@ namespace RENRITIA
                 mesh.Faces.AddFace(wrist, j, i);
                 mesh.Faces.AddFace(shoulder, segments + i, segments + j);
             }
-            mesh.Normals.ComputeNormals();
             return mesh;
         }
     }
