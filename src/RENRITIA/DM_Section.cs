@@ -726,6 +726,80 @@ namespace RENRITIA
             return true;
         }
 
+        /// <summary> create Section from several curves, one on each plane </summary>
+        public bool CreateCrvsSection(List<Plane> planes, List<Curve> curves, int majorIndex, int segmentDiv, int degree, out DM_Section section)
+        {
+            section = new DM_Section();
+            // Plane i carries curve i; any surplus of either list is left out.
+            int count = Math.Min(planes.Count, curves.Count);
+            if (count == 0 || majorIndex < 0 || majorIndex >= count) return false;
+            // One curve alone makes a flat section, as CreateCurveSection builds it.
+            if (count == 1) return CreateCurveSection(planes[0], curves[0], segmentDiv, degree, out section);
+
+            #region Rebuild the major curve, whose division drives the others
+            Curve majorNurbs = curves[majorIndex].ToNurbsCurve();
+            List<Curve> segments = new List<Curve>();
+            DM_Curve dMCurve = new DM_Curve();
+            dMCurve.CurveExplosion(segments, majorNurbs, true);
+            if (segments.Count == 0) return false;
+            for (int i = 0; i < segments.Count; i++)
+                segments[i] = segments[i].Rebuild(segmentDiv, degree, true);
+            Curve[] joined = Curve.JoinCurves(segments.ToArray(), 1e-6, true);
+            if (joined.Length == 0) return false;
+            majorNurbs = joined[0];
+            #endregion
+            #region Create First Section Data
+            Plane majorPlane = planes[majorIndex];
+            section.BasePlane = planes[0];
+            section.Radius = new Box(curves[majorIndex].GetBoundingBox(majorPlane)).X.Length * 0.5;
+            section.Degree = degree;
+            #endregion
+            #region uCurves: each curve recreated on the major curve's structure, in its own plane
+            List<Point3d> majorPts = dMCurve.GrevillePoints(majorNurbs);
+            List<List<Point3d>> uPts = new List<List<Point3d>>();
+            for (int k = 0; k < count; k++)
+            {
+                if (k == majorIndex)
+                {
+                    section.UCurves.Add(majorNurbs);
+                    uPts.Add(majorPts);
+                    continue;
+                }
+                // The curve is mapped into the major plane so that closest points pair up by index
+                // with the major curve's Greville points, then the result is mapped back.
+                Curve other = curves[k].ToNurbsCurve();
+                other.Transform(Transform.PlaneToPlane(planes[k], majorPlane));
+                List<Point3d> pts = new List<Point3d>();
+                foreach (Point3d p in majorPts)
+                {
+                    other.ClosestPoint(p, out double param);
+                    pts.Add(other.PointAt(param));
+                }
+                Curve recreated = majorNurbs.DuplicateCurve();
+                if (!dMCurve.RecreateByGrevillePoints(ref recreated, pts)) return false;
+                Transform back = Transform.PlaneToPlane(majorPlane, planes[k]);
+                recreated.Transform(back);
+                for (int i = 0; i < pts.Count; i++) pts[i] = back * pts[i];
+                section.UCurves.Add(recreated);
+                uPts.Add(pts);
+            }
+            #endregion
+            #region vCurves through the matching points of every uCurve
+            List<Curve> vCurves = new List<Curve>();
+            for (int i = 0; i < majorPts.Count; i++)
+            {
+                List<Point3d> vPts = new List<Point3d>();
+                foreach (List<Point3d> pts in uPts) vPts.Add(pts[i]);
+                Curve curve = count > 2
+                    ? Curve.CreateInterpolatedCurve(vPts, Math.Min(degree, count - 1))
+                    : NurbsCurve.Create(false, 1, vPts);
+                vCurves.Add(curve);
+            }
+            section.VCurves = vCurves;
+            #endregion
+            return true;
+        }
+
         /// <summary> get the intersection plane between Section and Transaction Plane</summary>
         public bool GetIntersectionCurve(DM_Section section, double t, out Plane intersectionPlane, out Curve intersectCurve)
         {
