@@ -84,8 +84,10 @@ namespace Rhino.Geometry
                     tris.Add(m_rev ? new[] { b + t[0], b + t[2], b + t[1] } : new[] { b + t[0], b + t[1], b + t[2] });
                 return;
             }
-            var us = m_srf.Samples(0, Math.Max(2, density / Math.Max(1, m_srf.BreaksOf(0).Length - 1))).ToArray();
-            var vs = m_srf.Samples(1, Math.Max(2, density / Math.Max(1, m_srf.BreaksOf(1).Length - 1))).ToArray();
+            // flat directions (degree 1) need no subdivision inside a span
+            int PerSpan(int dir) => m_srf.Degree(dir) <= 1 ? 1 : Math.Max(2, density / Math.Max(1, m_srf.BreaksOf(dir).Length - 1));
+            var us = m_srf.Samples(0, PerSpan(0)).ToArray();
+            var vs = m_srf.Samples(1, PerSpan(1)).ToArray();
             int b0 = verts.Count;
             foreach (var u in us) foreach (var v in vs) verts.Add(PointAt(u, v));
             for (int i = 0; i + 1 < us.Length; i++)
