@@ -110,7 +110,7 @@ namespace RENRITIA.DMComponent
                 DM_Section section = MyCup.Section;
                 Curve  RailCurve = MyCup.RailCurve;
 
-                int outerBtmCrvsCount = MyCup.InnerBtmCrvsCount;
+                int outerBtmCrvsCount = MyCup.OuterBtmCrvsCount;
                 double outerBtmOffsetFactor = MyCup.OuterBtmOffsetFactor;
                 double outerBtmSink = MyCup.OuterBtmSink;
                 double outerBtmCntLift = MyCup.OuterBtmCntLift;

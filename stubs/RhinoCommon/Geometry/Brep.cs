@@ -182,7 +182,13 @@ namespace Rhino.Geometry
             var f = new BrepFace(this, srf, reversed, loops); m_faces.Add(f); m_edges = null; return f;
         }
         internal void Changed() => m_edges = null;
-        private double DefaultTol() => Math.Max(1e-7, 1e-7 * GetBoundingBox(false).Diagonal.Length);
+        private double DefaultTol() => Math.Max(1e-7, 1e-7 * new BoundingBox(m_faces.SelectMany(HullPoints)).Diagonal.Length);
+        /// <summary>Control points of NURBS faces (their hull holds the face; enough for a size), samples of the others.</summary>
+        private static IEnumerable<Point3d> HullPoints(BrepFace f)
+        {
+            if (f.m_loops == null && f.m_srf is NurbsSurface ns) return ns.m_p.Cast<Point3d>();
+            var pts = new List<Point3d>(); f.CollectPoints(pts); return pts;
+        }
         internal List<BrepEdge> EdgeList(double tol = -1)
         {
             if (tol < 0) tol = DefaultTol();
@@ -245,7 +251,7 @@ namespace Rhino.Geometry
                 if (tri != null) { var c = (v[tri.x[0]] + v[tri.x[1]] + v[tri.x[2]]) / 3; f.ClosestPoint(c, out u, out w); }
             }
             var p = f.PointAt(u, w); var n = f.NormalAt(u, w);
-            var dir = n; var o = p + n * 1e-7 * Math.Max(1, GetBoundingBox(false).Diagonal.Length);
+            var dir = n; var o = p + n * DefaultTol();
             int hits = 0;
             for (int i = 0; i < t.Count; i++) if (RayHit(o, dir, v[t[i][0]], v[t[i][1]], v[t[i][2]])) hits++;
             return hits % 2 == 0;
@@ -467,11 +473,11 @@ namespace Rhino.Geometry
             => CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
         /// <summary>Plain stand-in of the boolean: the first brep, unchanged (no solid boolean is computed).</summary>
         public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) => firstBrep == null ? new Brep[0] : new[] { firstBrep.DuplicateBrep() };
-        /// <summary>Plain stand-in of splitting: no pieces (as when the cutter misses), so callers keep the whole brep.</summary>
-        public Brep[] Split(Brep cutter, double intersectionTolerance) => new Brep[0];
-        public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => new Brep[0];
-        public Brep[] Split(IEnumerable<Curve> cutters, double intersectionTolerance) => new Brep[0];
-        public Brep[] Split(IEnumerable<Curve> cutters, Vector3d direction, bool useDirection, double intersectionTolerance) => new Brep[0];
+        /// <summary>Splitting (BrepSplit.cs): no pieces when the cutters miss, so callers keep the whole brep.</summary>
+        public Brep[] Split(Brep cutter, double intersectionTolerance) => SplitByBreps(new[] { cutter });
+        public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => SplitByBreps(cutters);
+        public Brep[] Split(IEnumerable<Curve> cutters, double intersectionTolerance) => SplitByCurves(cutters);
+        public Brep[] Split(IEnumerable<Curve> cutters, Vector3d direction, bool useDirection, double intersectionTolerance) => SplitByCurves(cutters);
 
         public Point3d ClosestPoint(Point3d testPoint)
         {
@@ -489,7 +495,7 @@ namespace Rhino.Geometry
         public static Curve[] CreateContourCurves(Brep brepToContour, Plane sectionPlane)
         {
             var v = new List<Point3d>(); var t = new List<int[]>(); brepToContour.Tessellate(v, t, 24);
-            return SectionMesh(v, t, sectionPlane, 1e-6 * Math.Max(1, brepToContour.GetBoundingBox(false).Diagonal.Length));
+            return SectionMesh(v, t, sectionPlane, brepToContour.DefaultTol() * 10);
         }
         public static Curve[] CreateContourCurves(Brep brepToContour, Point3d contourStart, Point3d contourEnd, double interval)
         {
@@ -665,8 +671,8 @@ namespace Rhino.Geometry
                 return new Collections.BrepLoopList(joined.Select(c => new BrepLoop(c)).ToList());
             }
         }
-        /// <summary>Plain stand-in of splitting a face by curves: a brep holding the unsplit face.</summary>
-        public Brep Split(IEnumerable<Curve> curves, double tolerance) => m_brep.DuplicateBrep();
+        /// <summary>Splitting a face by curves on it (BrepSplit.cs).</summary>
+        public Brep Split(IEnumerable<Curve> curves, double tolerance) => SplitFace(curves);
         /// <summary>Reverses the face's surface in one direction; the face keeps its side (its orientation flag turns).</summary>
         public Surface Reverse(int direction, bool inPlace)
         {

@@ -32,6 +32,8 @@ namespace Rhino.Geometry
             foreach (var t in SampleParams(8)) pts.Add(Eval(t));
         }
 
+        /// <summary>Samples per span: as wanted, but about 256 in all on curves of many spans (at least 2 a span).</summary>
+        internal int PerSpan(int want) => Math.Max(2, Math.Min(want, 256 / Math.Max(1, Breaks().Length - 1)));
         internal IEnumerable<double> SampleParams(int perSpan)
         {
             var b = Breaks();
@@ -72,7 +74,7 @@ namespace Rhino.Geometry
         /// <summary>Parameters and cumulative lengths, fine enough to invert the length.</summary>
         internal void LengthTable(out double[] ts, out double[] ls)
         {
-            ts = SampleParams(16).ToArray(); ls = new double[ts.Length];
+            ts = SampleParams(PerSpan(16)).ToArray(); ls = new double[ts.Length];
             for (int i = 1; i < ts.Length; i++) ls[i] = ls[i - 1] + SegmentLength(ts[i - 1], ts[i]);
         }
         public double GetLength() { LengthTable(out _, out double[] ls); return ls[ls.Length - 1]; }
@@ -157,7 +159,7 @@ namespace Rhino.Geometry
         // ---- closest point ----
         public bool ClosestPoint(Point3d testPoint, out double t)
         {
-            var ps = SampleParams(Math.Max(8, 4 * Degree)).ToArray();
+            var ps = SampleParams(PerSpan(Math.Max(8, 4 * Degree))).ToArray();
             int best = 0; double bd = double.MaxValue;
             for (int i = 0; i < ps.Length; i++) { double d = Eval(ps[i]).DistanceToSquared(testPoint); if (d < bd) { bd = d; best = i; } }
             double a = ps[Math.Max(0, best - 1)], b = ps[Math.Min(ps.Length - 1, best + 1)];

@@ -48,7 +48,7 @@ namespace Rhino.Geometry.Intersect
         /// <summary>Sign changes of a function along the curve, refined by bisection.</summary>
         private static List<double> Roots(Curve c, Func<double, double> f, double tol)
         {
-            var ts = Dense(c); var res = new List<double>(); double prev = f(ts[0]);
+            var ts = c.SampleParams(c.PerSpan(32)).ToArray(); var res = new List<double>(); double prev = f(ts[0]);
             if (Math.Abs(prev) <= tol) res.Add(ts[0]);
             for (int i = 1; i < ts.Length; i++)
             {
