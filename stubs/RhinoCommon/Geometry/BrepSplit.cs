@@ -61,9 +61,12 @@ namespace Rhino.Geometry
             {
                 double a = pl.DistanceTo(pts[i0, j0]), b = pl.DistanceTo(pts[i1, j1]);
                 if ((a < 0) == (b < 0) || a == b) return;
-                double t = a / (a - b); var p = pts[i0, j0] + (pts[i1, j1] - pts[i0, j0]) * t;
+                // bisection along the grid line for the exact crossing
+                double lo = 0, hi = 1; Point2d At(double x) => new Point2d(us[i0] + (us[i1] - us[i0]) * x, vs[j0] + (vs[j1] - vs[j0]) * x);
+                for (int k = 0; k < 40; k++) { double m = (lo + hi) / 2, d = pl.DistanceTo(s.PointAt(At(m).X, At(m).Y)); if ((d < 0) == (a < 0)) lo = m; else hi = m; }
+                var uv = At((lo + hi) / 2); var p = s.PointAt(uv.X, uv.Y);
                 cutter.ClosestPoint(p, out double cu, out double cv);
-                if (cutter.IsPointOnFace(cu, cv) == PointFaceRelation.Interior) res.Add(new Point2d(us[i0] + (us[i1] - us[i0]) * t, vs[j0] + (vs[j1] - vs[j0]) * t));
+                if (cutter.IsPointOnFace(cu, cv) == PointFaceRelation.Interior) res.Add(uv);
             }
             for (int i = 0; i < us.Length; i++) for (int j = 0; j < vs.Length; j++)
                 {
