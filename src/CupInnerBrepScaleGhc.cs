@@ -169,9 +169,9 @@ namespace RENRITIA.DMComponent
                     outerBBoxBox.Y.Length * 2, tolerance);
                 Brep[] btmCutBrep = outerB.Split(planeCutter, tolerance);
                 innerBrep = outerB.DuplicateBrep();
-                // When the split yields pieces, only the first is kept as the inner wall.
-                // Otherwise the unsplit scaled body is used.
-                if (btmCutBrep.Length > 1) innerBrep = btmCutBrep[0];
+                // When the split yields pieces, only the last (the part above the cut) is kept as
+                // the inner wall. Otherwise the unsplit scaled body is used.
+                if (btmCutBrep.Length > 1) innerBrep = btmCutBrep[btmCutBrep.Length - 1];
                 // Takes the first loop of the inner wall on the cut plane; an empty result throws
                 // here.
                 Curve planeBtmLoop = new DM_Brep().BrepBtmLoop(planeBtm, innerBrep)[0];

@@ -598,7 +598,7 @@ namespace Rhino.Geometry.Collections
                     var cuts = new List<double>(); var D = piece.Dom(dir); var O = piece.Dom(1 - dir);
                     foreach (var b in piece.BreaksOf(dir).Skip(1).Reverse().Skip(1).Reverse())
                     {
-                        double h = 1e-6 * D.Length; var o = O.Mid;
+                        double h = 1e-9 * D.Length; var o = O.Mid; // one-sided normals at the knot line
                         var n0 = dir == 0 ? piece.NormalAt(b - h, o) : piece.NormalAt(o, b - h); var n1 = dir == 0 ? piece.NormalAt(b + h, o) : piece.NormalAt(o, b + h);
                         if (Vector3d.VectorAngle(n0, n1) > Math.Max(angle, 1e-6)) cuts.Add(b);
                     }
