@@ -255,7 +255,8 @@ namespace Grasshopper.Kernel
 
         private void Solve(IGH_DocumentObject obj, HashSet<IGH_DocumentObject> done, HashSet<IGH_DocumentObject> path)
         {
-            if (obj == null || done.Contains(obj) || path.Contains(obj)) return;
+            // a solved object expired again during this solution (e.g. by an internalising component) solves again
+            if (obj == null || path.Contains(obj) || (done.Contains(obj) && (!(obj is IGH_ActiveObject d) || d.Phase == GH_SolutionPhase.Computed))) return;
             path.Add(obj);
             IEnumerable<IGH_Param> inputs = obj is GH_Component c ? c.Params.Input : obj is IGH_Param p ? new[] { p } : Enumerable.Empty<IGH_Param>();
             foreach (var input in inputs)
