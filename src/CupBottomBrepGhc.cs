@@ -409,6 +409,7 @@ namespace RENRITIA.DMComponent
             DA.SetData(2, myOuterBotSurface);
             DA.SetData(3, myOuterCupSurface);
             DA.SetData(4, myDMCup);
+            DA.SetData(5, isCompute);
             #endregion
 
             #region hidden outparam preview

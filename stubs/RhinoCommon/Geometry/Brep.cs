@@ -182,7 +182,7 @@ namespace Rhino.Geometry
             var f = new BrepFace(this, srf, reversed, loops); m_faces.Add(f); m_edges = null; return f;
         }
         internal void Changed() => m_edges = null;
-        private double DefaultTol() => Math.Max(1e-7, 1e-7 * new BoundingBox(m_faces.SelectMany(HullPoints)).Diagonal.Length);
+        internal double DefaultTol() => Math.Max(1e-7, 1e-7 * new BoundingBox(m_faces.SelectMany(HullPoints)).Diagonal.Length);
         /// <summary>Control points of NURBS faces (their hull holds the face; enough for a size), samples of the others.</summary>
         private static IEnumerable<Point3d> HullPoints(BrepFace f)
         {
@@ -244,13 +244,12 @@ namespace Rhino.Geometry
         {
             var f = m_faces[fi]; var U = f.Dom(0); var V = f.Dom(1);
             double u = U.ParameterAt(0.4321), w = V.ParameterAt(0.5678);
-            if (f.m_loops != null)
-            {
-                // a point inside the trim: the centroid of one of the face's triangles
-                var tri = t.Select((x, i) => new { x, i }).FirstOrDefault(x => owner[x.i] == fi);
-                if (tri != null) { var c = (v[tri.x[0]] + v[tri.x[1]] + v[tri.x[2]]) / 3; f.ClosestPoint(c, out u, out w); }
-            }
-            var p = f.PointAt(u, w); var n = f.NormalAt(u, w);
+            // start on the face's own triangles (inside a trim; off a curved face's surface, where its mesh lies):
+            // the centroid of the face's triangle nearest the sample point
+            var target = f.PointAt(u, w); var p = target;
+            var cs = t.Where((x, i) => owner[i] == fi).Select(x => (v[x[0]] + v[x[1]] + v[x[2]]) / 3).ToList();
+            if (cs.Count > 0) { p = cs.OrderBy(c => c.DistanceToSquared(target)).First(); f.ClosestPoint(p, out u, out w); }
+            var n = f.NormalAt(u, w);
             var dir = n; var o = p + n * DefaultTol();
             int hits = 0;
             for (int i = 0; i < t.Count; i++) if (RayHit(o, dir, v[t[i][0]], v[t[i][1]], v[t[i][2]])) hits++;
@@ -471,8 +470,9 @@ namespace Rhino.Geometry
         }
         public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, double tolerance, out Brep[] outBlends, out Brep[] outWalls)
             => CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
-        /// <summary>Plain stand-in of the boolean: the first brep, unchanged (no solid boolean is computed).</summary>
-        public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) => firstBrep == null ? new Brep[0] : new[] { firstBrep.DuplicateBrep() };
+        /// <summary>The difference with a convex cutter of planar faces (BrepSplit.cs); plain stand-in for other cutters: the first brep, unchanged.</summary>
+        public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) =>
+            firstBrep == null ? new Brep[0] : (secondBrep == null ? null : firstBrep.DifferenceConvex(secondBrep, tolerance)) ?? new[] { firstBrep.DuplicateBrep() };
         /// <summary>Splitting (BrepSplit.cs): no pieces when the cutters miss, so callers keep the whole brep.</summary>
         public Brep[] Split(Brep cutter, double intersectionTolerance) => SplitByBreps(new[] { cutter });
         public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => SplitByBreps(cutters);

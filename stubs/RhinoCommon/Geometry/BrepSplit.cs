@@ -12,27 +12,60 @@ namespace Rhino.Geometry
         /// <summary>Pieces of the brep between planar cutters, ordered along the first cutter's normal; none when no face is cut.</summary>
         internal Brep[] SplitByBreps(IEnumerable<Brep> cutters)
         {
+            var parts = CutFaces(cutters, out var planes, out bool any);
+            if (!any) return new Brep[0];
+            var groups = parts.GroupBy(x => string.Concat(planes.Select(pl => pl.DistanceTo(PieceMid(x)) < 0 ? '-' : '+')))
+                .OrderBy(g => g.Average(x => planes[0].DistanceTo(PieceMid(x))));
+            return groups.Select(g => Assemble(g)).ToArray();
+        }
+        /// <summary>The faces cut by the planar faces of the cutters (each face paired with its pieces' surfaces).</summary>
+        private List<KeyValuePair<BrepFace, Surface>> CutFaces(IEnumerable<Brep> cutters, out List<Plane> planes, out bool any)
+        {
             var cuts = cutters.Where(c => c != null).SelectMany(c => c.m_faces).Where(f => f.TryGetPlane(out _, 1e-6)).ToList();
-            var planes = cuts.Select(f => { f.TryGetPlane(out Plane p, 1e-6); return p; }).ToList();
-            if (planes.Count == 0) return new Brep[0];
-            var finders = cuts.Select((f, i) => (Func<Surface, List<Point2d>>)(s => PlaneCut(s, planes[i], f))).ToList();
-            var parts = new List<KeyValuePair<BrepFace, Surface>>(); bool any = false;
+            var pls = cuts.Select(f => { f.TryGetPlane(out Plane p, 1e-6); return p; }).ToList(); planes = pls;
+            var finders = cuts.Select((f, i) => (Func<Surface, List<Point2d>>)(s => PlaneCut(s, pls[i], f))).ToList();
+            var parts = new List<KeyValuePair<BrepFace, Surface>>(); any = false;
             foreach (var f in m_faces)
             {
-                var pieces = f.m_loops == null ? CutSurface(f.m_srf, finders) : new List<Surface> { f.m_srf };
+                var pieces = f.m_loops == null && finders.Count > 0 ? CutSurface(f.m_srf, finders) : new List<Surface> { f.m_srf };
                 any |= pieces.Count > 1;
                 parts.AddRange(pieces.Select(s => new KeyValuePair<BrepFace, Surface>(f, s)));
             }
-            if (!any) return new Brep[0];
-            Point3d Mid(Surface s) => s.PointAt(s.Dom(0).Mid, s.Dom(1).Mid);
-            var groups = parts.GroupBy(x => string.Concat(planes.Select(pl => pl.DistanceTo(Mid(x.Value)) < 0 ? '-' : '+')))
-                .OrderBy(g => g.Average(x => planes[0].DistanceTo(Mid(x.Value))));
-            return groups.Select(g =>
+            return parts;
+        }
+        /// <summary>A point of the piece: the middle of its surface, or the middle of a trimmed face's outer loop.</summary>
+        private static Point3d PieceMid(KeyValuePair<BrepFace, Surface> x)
+        {
+            if (x.Key.m_loops != null) { var pts = x.Key.m_loops[0].Samples(4); return new Point3d(pts.Average(p => p.X), pts.Average(p => p.Y), pts.Average(p => p.Z)); }
+            return x.Value.PointAt(x.Value.Dom(0).Mid, x.Value.Dom(1).Mid);
+        }
+        private static Brep Assemble(IEnumerable<KeyValuePair<BrepFace, Surface>> parts)
+        {
+            var b = new Brep();
+            foreach (var x in parts) b.AddFace(x.Value.DuplicateSurfaceCore(), x.Key.m_rev, x.Key.m_loops?.Select(c => c.DuplicateCurve()).ToList());
+            return b;
+        }
+        /// <summary>
+        /// The brep less a convex cutter of planar faces (a box): its faces cut by the cutter's planes, the pieces
+        /// inside the cutter dropped, the openings capped. Null for other cutters (the caller keeps a plain result).
+        /// </summary>
+        internal Brep[] DifferenceConvex(Brep cutter, double tol)
+        {
+            if (!cutter.IsSolid) return null;
+            var pts = new List<Point3d>(); cutter.CollectPoints(pts); var centre = new BoundingBox(pts).Center;
+            var planes = new List<Plane>();
+            foreach (var f in cutter.m_faces)
             {
-                var b = new Brep();
-                foreach (var x in g) b.AddFace(x.Value.DuplicateSurfaceCore(), x.Key.m_rev, x.Key.m_loops?.Select(c => c.DuplicateCurve()).ToList());
-                return b;
-            }).ToArray();
+                if (!f.TryGetPlane(out Plane pl, 1e-6)) return null;
+                if (pl.DistanceTo(centre) > 0) pl.Flip();
+                if (pts.Any(p => pl.DistanceTo(p) > Math.Max(tol, cutter.DefaultTol() * 10))) return null;
+                planes.Add(pl);
+            }
+            var parts = CutFaces(new[] { cutter }, out _, out bool any);
+            var keep = parts.Where(x => planes.Any(pl => pl.DistanceTo(PieceMid(x)) > 0)).ToList();
+            if (keep.Count == 0) return new Brep[0];
+            var res = Assemble(keep);
+            return new[] { keep.Count < parts.Count ? res.CapPlanarHoles(tol) : res };
         }
         /// <summary>Each piece of the faces cut along the curves, as its own brep; none when no face is cut.</summary>
         internal Brep[] SplitByCurves(IEnumerable<Curve> cutters)
@@ -66,7 +99,7 @@ namespace Rhino.Geometry
                 for (int k = 0; k < 40; k++) { double m = (lo + hi) / 2, d = pl.DistanceTo(s.PointAt(At(m).X, At(m).Y)); if ((d < 0) == (a < 0)) lo = m; else hi = m; }
                 var uv = At((lo + hi) / 2); var p = s.PointAt(uv.X, uv.Y);
                 cutter.ClosestPoint(p, out double cu, out double cv);
-                if (cutter.IsPointOnFace(cu, cv) == PointFaceRelation.Interior) res.Add(uv);
+                if (cutter.PointAt(cu, cv).DistanceTo(p) <= 1e-6 * Math.Max(1, s.GetBoundingBox(false).Diagonal.Length) && cutter.IsPointOnFace(cu, cv) == PointFaceRelation.Interior) res.Add(uv);
             }
             for (int i = 0; i < us.Length; i++) for (int j = 0; j < vs.Length; j++)
                 {
