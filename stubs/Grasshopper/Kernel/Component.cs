@@ -132,6 +132,8 @@ namespace Grasshopper.Kernel
             protected override bool IsInput => false;
         }
 
+        static GH_Component() => Components.NodeInCodeComponents.Register();
+
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory)
         {
