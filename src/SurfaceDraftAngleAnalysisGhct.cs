@@ -199,8 +199,8 @@ namespace RENRITIA.DMComponent
             if (draftIsOk == null) draftIsOk = "OK";
 
             DA.SetData(0, draftIsOk);
-            // Output 2 is registered but never filled with the draft angles.
             DA.SetDataList(1, flocations);
+            DA.SetDataList(2, draftAngles);
         }
 
         public override void DrawViewportMeshes(IGH_PreviewArgs args)

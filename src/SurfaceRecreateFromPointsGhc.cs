@@ -74,7 +74,7 @@ namespace RENRITIA.DMComponent
                 if (_Brep.Gp)
                 {
                     // This path returns the brep and fills the curves through the out argument.
-                    brep = new DM_Brep().SurfaceRecreateByGrevillePoints(newSrf, _Pts, out _Curves);
+                    brep = new DM_Brep().SurfaceRecreateByGrevillePoints(_SrfOld, _Pts, out _Curves);
                 }
             }
             DA.SetDataList(0, _Curves);

@@ -434,6 +434,7 @@ namespace RENRITIA
                     bool set = ctrlPts.SetPoint(u, v, cpList[v + (ctrlPts.CountU - 1) * v + u]);
                 }
             }
+            surface = nSrf;
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Rhino
         public double ModelAbsoluteTolerance { get; set; } = 0.001;
         public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180.0;
         public double ModelAngleToleranceDegrees { get => RhinoMath.ToDegrees(ModelAngleToleranceRadians); set => ModelAngleToleranceRadians = RhinoMath.ToRadians(value); }
-        public double ModelRelativeTolerance { get; set; } = 0.0;
+        public double ModelRelativeTolerance { get; set; } = 0.01;
         public string Path { get; set; }
         public string Name => Path == null ? null : System.IO.Path.GetFileName(Path);
 

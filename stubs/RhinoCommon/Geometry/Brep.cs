@@ -470,7 +470,28 @@ namespace Rhino.Geometry
         /// <summary>Plain stand-in of splitting: no pieces (as when the cutter misses), so callers keep the whole brep.</summary>
         public Brep[] Split(Brep cutter, double intersectionTolerance) => new Brep[0];
         public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => new Brep[0];
-        public Brep[] Split(IEnumerable<Curve> cutters, double intersectionTolerance) => new Brep[0];
+        /// <summary>Splitting by curves: a closed curve that runs along an iso-parameter rectangle of an untrimmed face cuts
+        /// out that rectangle (the exact sub-surface); the brep itself follows as the outer piece first (plain stand-in: its
+        /// hole is not trimmed). Other cutters give no pieces (as when they miss).</summary>
+        public Brep[] Split(IEnumerable<Curve> cutters, double intersectionTolerance)
+        {
+            var pieces = new List<Brep>(); double tol = Math.Max(intersectionTolerance, 1e-6) * 10;
+            foreach (var f in m_faces.Where(x => x.m_loops == null))
+            {
+                var ns = f.m_srf.ToNurbsSurface(); var U = ns.Dom(0); var V = ns.Dom(1); double eu = 1e-5 * U.Length, ev = 1e-5 * V.Length;
+                foreach (var c in cutters.Where(x => x != null && x.IsClosed))
+                {
+                    var uv = c.Samples(8).Select(p => { ns.ClosestPoint(p, out double u, out double v); return (p, u, v); }).ToList();
+                    if (uv.Any(x => ns.PointAt(x.u, x.v).DistanceTo(x.p) > tol)) continue;
+                    double u0 = uv.Min(x => x.u), u1 = uv.Max(x => x.u), v0 = uv.Min(x => x.v), v1 = uv.Max(x => x.v);
+                    if (u1 - u0 < 10 * eu || v1 - v0 < 10 * ev || (u1 - u0 > U.Length - eu && v1 - v0 > V.Length - ev)) continue;
+                    if (!uv.All(x => Math.Min(Math.Abs(x.u - u0), Math.Abs(x.u - u1)) <= eu || Math.Min(Math.Abs(x.v - v0), Math.Abs(x.v - v1)) <= ev)) continue;
+                    var piece = new Brep(); piece.AddFace(Kinks.SubSurface(Kinks.SubSurface(ns, 0, u0, u1), 1, v0, v1), f.m_rev); pieces.Add(piece);
+                }
+            }
+            if (pieces.Count > 0) pieces.Insert(0, DuplicateBrep());
+            return pieces.ToArray();
+        }
         public Brep[] Split(IEnumerable<Curve> cutters, Vector3d direction, bool useDirection, double intersectionTolerance) => new Brep[0];
 
         public Point3d ClosestPoint(Point3d testPoint)
