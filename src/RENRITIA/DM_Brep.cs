@@ -1850,6 +1850,7 @@ namespace RENRITIA
             // same goes with double edged pipe
             if (Double.IsNaN(pipeSeam))
             {
+                pipeSeam = 0;
                 for (double k = 0; k < 2; k++)
                 {
                     List<Point2d> crvPts = new List<Point2d>();
@@ -1866,6 +1867,7 @@ namespace RENRITIA
                 {
                     trims.Clear();
                     profiles.Clear();
+                    pipeSeam = 0.25;
 
                     for (double k = 0; k < 2; k++)
                     {

@@ -120,10 +120,13 @@ namespace Rhino.Geometry
         public Surface Transpose() => Transposed();
         public Surface Transpose(bool inPlace) => Transposed();
         public virtual Brep ToBrep() => Brep.CreateFromSurface(this);
-        /// <summary>A curve on the surface through the surface points of the (u, v) pairs.</summary>
+        /// <summary>A curve on the surface: the (u, v) pairs are interpolated in parameter space, and the surface points
+        /// along that parameter curve are interpolated in space.</summary>
         public NurbsCurve InterpolatedCurveOnSurfaceUV(IEnumerable<Point2d> points, double tolerance)
         {
-            var pts = points.Select(p => PointAt(p.X, p.Y)).ToList();
+            var uv = points.Select(p => new Point3d(p.X, p.Y, 0)).ToList(); if (uv.Count < 2) return null;
+            var c = NurbsCurve.Interpolate(uv, Math.Min(3, uv.Count - 1)); var d = c.GetDomain(); int n = 16 * (uv.Count - 1);
+            var pts = Enumerable.Range(0, n + 1).Select(i => { var q = c.Eval(d.ParameterAt((double)i / n)); return PointAt(q.X, q.Y); }).ToList();
             return NurbsCurve.Interpolate(pts, 3);
         }
         /// <summary>Offset along the normals: exact for planes, control points moved along the normal at their Greville parameters otherwise.</summary>
