@@ -262,7 +262,7 @@ namespace DM.Tests
         {
             string img = "b = BmpRead P=\"" + Dome() + "\"";
             var d = With(img, "r = BFRelief 0=f.S B=b.B R=true WH=1 De=3 AI=false", "r3 = BFReliefOBBB 0=f.S B=b.B R=true WH=1 De=3",
-                "none = BFRelief", "off = BFRelief 0=f.S B=b.B");
+                "none = BFRelief", "off = BFRelief 0=f.S B=b.B", "pn = PNCreate R=5 S=6", "flat = BrepProtrude P={0,0,0} C=pn.Crv H=0", "trim = BFRelief 0=flat.BJ B=b.B R=true De=2");
             var n = N(d, "r.S"); var u = n.Domain(0); var v = n.Domain(1);
             Assert.InRange(n.PointAt(u.Mid, v.Mid).Z, 0.8, 1);
             Assert.Equal(0, n.PointAt(u.T0, v.T0).Z, 2);
@@ -271,6 +271,9 @@ namespace DM.Tests
             Assert.Contains(Warnings(d, "r3"), w => w.Contains("DEMO"));
             Assert.Equal(new[] { "No surface input.", "No bitmap input", "Relief is OFF." }, Warnings(d, "none").Skip(1).Select(w => w.Substring(w.IndexOf('。') + 1)));
             Assert.Equal(0, MaxZ(N(d, "off.S")), 9);
+            Assert.Single(d.Out("trim.E"));
+            Assert.Empty(d.Out("trim.H"));
+            Assert.True(MaxZ(N(d, "trim.S")) > 0.1);
         }
 
         [Fact]

@@ -55,14 +55,16 @@ namespace Rhino.Geometry
         }
         internal Plane LoopPlane() { FrameAt(Dom(0).Mid, Dom(1).Mid, out Plane pl); return pl; }
         /// <summary>Boundary curves: the trim loops split at kinks, or the four non-degenerate sides.</summary>
-        internal List<Curve> Boundaries()
+        internal List<Curve> Boundaries() => Boundaries(out _);
+        /// <summary>The same, with the count of outer pieces (those of the first loop, or all sides).</summary>
+        internal List<Curve> Boundaries(out int outer)
         {
-            var res = new List<Curve>();
-            if (m_loops != null) { foreach (var l in m_loops) res.AddRange(Curve.SplitAtKinks(l)); return res; }
+            var res = new List<Curve>(); outer = -1;
+            if (m_loops != null) { foreach (var l in m_loops) { res.AddRange(Curve.SplitAtKinks(l)); if (outer < 0) outer = res.Count; } return res; }
             var U = Dom(0); var V = Dom(1);
             var sides = new[] { m_srf.IsoCurve(0, V.T0), m_srf.IsoCurve(1, U.T1), m_srf.IsoCurve(0, V.T1), m_srf.IsoCurve(1, U.T0) };
             foreach (var s in sides) if (s != null && s.GetLength() > 1e-9) res.Add(s);
-            return res;
+            outer = res.Count; return res;
         }
         /// <summary>Triangles of the face (oriented with the face normal).</summary>
         internal void Tessellate(List<Point3d> verts, List<int[]> tris, int density)
@@ -147,7 +149,7 @@ namespace Rhino.Geometry
 
     public partial class BrepEdge
     {
-        internal Curve m_crv; internal List<int> m_faces = new List<int>(); internal Brep m_brep;
+        internal Curve m_crv; internal List<int> m_faces = new List<int>(); internal Brep m_brep; internal bool m_inner;
         internal BrepEdge(Brep brep, Curve crv) { m_brep = brep; m_crv = crv; }
         public EdgeAdjacency Valence => m_faces.Count == 1 ? EdgeAdjacency.Naked : m_faces.Count == 2 ? EdgeAdjacency.Interior : m_faces.Count == 0 ? EdgeAdjacency.None : EdgeAdjacency.NonManifold;
         public int[] AdjacentFaces() => m_faces.ToArray();
@@ -189,12 +191,15 @@ namespace Rhino.Geometry
             if (m_edges != null && m_edgeTol == tol) return m_edges;
             var edges = new List<BrepEdge>();
             for (int fi = 0; fi < m_faces.Count; fi++)
-                foreach (var c in m_faces[fi].Boundaries())
+            {
+                var bounds = m_faces[fi].Boundaries(out int outer);
+                for (int k = 0; k < bounds.Count; k++)
                 {
-                    var match = edges.FirstOrDefault(e => SameCurve(e.m_crv, c, tol));
+                    var c = bounds[k]; var match = edges.FirstOrDefault(e => SameCurve(e.m_crv, c, tol));
                     if (match != null) { match.m_faces.Add(fi); continue; }
-                    var e2 = new BrepEdge(this, c); e2.m_faces.Add(fi); edges.Add(e2);
+                    var e2 = new BrepEdge(this, c) { m_inner = k >= outer }; e2.m_faces.Add(fi); edges.Add(e2);
                 }
+            }
             m_edges = edges; m_edgeTol = tol; return edges;
         }
         internal static bool SameCurve(Curve a, Curve b, double tol)
@@ -308,8 +313,7 @@ namespace Rhino.Geometry
         public Curve[] DuplicateEdgeCurves(bool nakedOnly) => EdgeList().Where(e => !nakedOnly || e.m_faces.Count == 1).Select(e => e.m_crv.DuplicateCurve()).ToArray();
         public Curve[] DuplicateNakedEdgeCurves(bool nakedOuter, bool nakedInner)
         {
-            if (!nakedOuter && !nakedInner) return new Curve[0];
-            return EdgeList().Where(e => e.m_faces.Count == 1).Select(e => e.m_crv.DuplicateCurve()).ToArray();
+            return EdgeList().Where(e => e.m_faces.Count == 1 && (e.m_inner ? nakedInner : nakedOuter)).Select(e => e.m_crv.DuplicateCurve()).ToArray();
         }
         /// <summary>Adds the other brep's faces; true when some naked edges of the two meet.</summary>
         public bool Join(Brep otherBrep, double tolerance, bool compact)
@@ -481,7 +485,9 @@ namespace Rhino.Geometry
                 var ns = f.m_srf.ToNurbsSurface(); var U = ns.Dom(0); var V = ns.Dom(1); double eu = 1e-5 * U.Length, ev = 1e-5 * V.Length;
                 foreach (var c in cutters.Where(x => x != null && x.IsClosed))
                 {
-                    var uv = c.Samples(8).Select(p => { ns.ClosestPoint(p, out double u, out double v); return (p, u, v); }).ToList();
+                    var sides = Curve.SplitAtKinks(c); if (sides.Count != 4) continue;
+                    var uv = sides.SelectMany(x => Enumerable.Range(0, 5).Select(i => x.Eval(x.Domain.ParameterAt(i / 4.0))))
+                        .Select(p => { ns.ClosestPoint(p, out double u, out double v); return (p, u, v); }).ToList();
                     if (uv.Any(x => ns.PointAt(x.u, x.v).DistanceTo(x.p) > tol)) continue;
                     double u0 = uv.Min(x => x.u), u1 = uv.Max(x => x.u), v0 = uv.Min(x => x.v), v1 = uv.Max(x => x.v);
                     if (u1 - u0 < 10 * eu || v1 - v0 < 10 * ev || (u1 - u0 > U.Length - eu && v1 - v0 > V.Length - ev)) continue;

@@ -76,10 +76,11 @@ namespace Rhino.Geometry
             var pl = plane; var bb = new BoundingBox(pts); double tol = Math.Max(tolerance, 1e-9 * bb.Diagonal.Length);
             return pts.All(p => Math.Abs(pl.DistanceTo(p)) <= tol);
         }
-        /// <summary>Closest point: a grid search, then Gauss-Newton steps inside the domain.</summary>
+        /// <summary>Closest point: a grid search (about 64 samples a direction at most, one a span at least), then Gauss-Newton steps inside the domain.</summary>
         public bool ClosestPoint(Point3d testPoint, out double u, out double v)
         {
-            var us = Samples(0, Math.Max(6, 2 * Degree(0))).ToArray(); var vs = Samples(1, Math.Max(6, 2 * Degree(1))).ToArray();
+            int Per(int dir) { int spans = BreaksOf(dir).Length - 1, per = Math.Max(6, 2 * Degree(dir)); return spans * per <= 64 ? per : Math.Max(1, 64 / spans); }
+            var us = Samples(0, Per(0)).ToArray(); var vs = Samples(1, Per(1)).ToArray();
             double best = double.MaxValue; u = us[0]; v = vs[0];
             foreach (var a in us) foreach (var b in vs) { double d = PointAt(a, b).DistanceToSquared(testPoint); if (d < best) { best = d; u = a; v = b; } }
             var U = Dom(0); var V = Dom(1);
