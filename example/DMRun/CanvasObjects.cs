@@ -22,6 +22,9 @@ namespace DMRun
             { "GenePool", () => new GalapagosGeneListObject() },
         };
 
+        public static bool IsCanvasObject(IGH_DocumentObject obj) => obj is GH_NumberSlider || obj is GH_BooleanToggle || obj is GH_Panel
+            || obj is GH_ColourSwatch || obj is GH_ButtonObject || obj is GalapagosGeneListObject;
+
         public static bool TryCreate(string name, out IGH_DocumentObject obj)
         {
             obj = s_create.TryGetValue(name, out var make) ? make() : null;

@@ -77,7 +77,8 @@ namespace Rhino.DocObjects.Tables
                 using (var w = new StreamWriter(path))
                 {
                     w.WriteLine(string.Format(CultureInfo.InvariantCulture, "# plain {0} file of the document stand-in ({1}): {2} objects", what, Path.GetExtension(path), objects.Count));
-                    foreach (var o in objects) w.WriteLine(o.Describe(m_doc, false));
+                    foreach (var o in objects)
+                        w.WriteLine(o.Describe(m_doc, false) + (o.Shape is Rhino.Geometry.GeometryBase g ? " | box " + g.GetBoundingBox(true) : ""));
                 }
                 return true;
             }
