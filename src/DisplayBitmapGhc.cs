@@ -249,7 +249,7 @@ namespace RENRITIA.DMComponent
                                 DisplayBitmap dsP = new DisplayBitmap(aux);
                                 previewOverrideBitmap.Add(dsP);
 
-                                aux.Dispose();
+                                if (aux != im[i].Bmp) aux.Dispose();
                             }
                         }
 

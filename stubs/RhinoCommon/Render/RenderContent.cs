@@ -279,6 +279,7 @@ namespace Rhino.Render
         internal override IEnumerable<KeyValuePair<string, string>> OwnParameters() =>
             base.OwnParameters().Prepend(new KeyValuePair<string, string>("bitmap", Image == null ? "none" : Image.Width + "x" + Image.Height));
         internal override string DescribeShort() => Image != null ? "bitmap " + Image.Width + "x" + Image.Height : "file " + FileName;
+        public override string ToString() => base.ToString() + " " + DescribeShort();
 
         private sealed class BitmapEvaluator : TextureEvaluator
         {
