@@ -117,8 +117,8 @@ namespace RENRITIA.DMComponent
 
         public override bool Read(GH_IReader reader)
         {
-            // Only the raw bitmap is restored; bmpGoo stays null until the next embed.
-            if (reader.ItemExists("bmp")) { bmp = reader.GetDrawingBitmap("bmp"); }
+            // The internalised bitmap is restored and output again.
+            if (reader.ItemExists("bmp")) { bmp = reader.GetDrawingBitmap("bmp"); bmpGoo = new DM_Bitmap(bmp); }
             return base.Read(reader);
         }
 
