@@ -504,9 +504,9 @@ namespace RENRITIA
             if (cloned.PixelFormat != System.Drawing.Imaging.PixelFormat.Format24bppRgb)
                 cloned = cloned.Clone(new System.Drawing.Rectangle(0, 0, cloned.Width, cloned.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
-            BitmapData bitmapData = cloned.LockBits(new System.Drawing.Rectangle(0, 0, cloned.Width, cloned.Height), ImageLockMode.ReadWrite, cloned.PixelFormat);
+            BitmapData bitmapData = cloned.LockBits(new System.Drawing.Rectangle(0, 0, cloned.Width, cloned.Height), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
-            int bytesPerPixel = Image.GetPixelFormatSize(cloned.PixelFormat) / 8;
+            int bytesPerPixel = Image.GetPixelFormatSize(bitmapData.PixelFormat) / 8;
             int byteCount = Math.Abs(bitmapData.Stride) * cloned.Height;
             byte[] pixels = new byte[byteCount];
             IntPtr ptrFirstPixel = bitmapData.Scan0;

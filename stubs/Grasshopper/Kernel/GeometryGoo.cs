@@ -367,6 +367,7 @@ namespace Grasshopper.Kernel
             switch (Unwrap(data))
             {
                 case Point3d p: point = p; return true;
+                case Point2d p2: point = new Point3d(p2.X, p2.Y, 0); return true;
                 case Vector3d v: point = new Point3d(v); return true;
                 case Plane pl: point = pl.Origin; return true;
                 case Circle c when type != GH_Conversion.Primary: point = c.Center; return true;
