@@ -38,9 +38,11 @@ namespace DM.Tests
         [Fact]
         public void DataGate_PassesOnlyWhileOpen()
         {
-            var d = new Def("o = DG D=[1;2] P=true", "c = DG D=[1;2]");
+            var d = new Def("o = DG D=[1;2] P=true", "c = DG D=[1;2]", "m = DG D=[1;2;3] P=[true;false;true]");
             Assert.Equal(new object[] { 1, 2 }, d.Out("o.D"));
             Assert.Empty(d.Out("c.D"));
+            // An iteration that sets nothing leaves a null, so later items stay in line with their inputs.
+            Assert.Equal(new object[] { 1, null, 3 }, d.Out("m.D"));
         }
 
         [Fact]

@@ -317,7 +317,7 @@ namespace Grasshopper.Kernel
         {
             var p = Out(index); if (p == null) return false;
             var path = m_basePath;
-            p.AddVolatileData(path, p.VolatileData.get_Branch(path)?.Count ?? 0, data);
+            p.AddVolatileData(path, m_iterInBranch, data);
             return true;
         }
         public bool SetData(string name, object data) => SetData(IndexOf(name, false), data);

@@ -83,7 +83,6 @@ namespace Grasshopper.Kernel.Data
         public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
         public void AppendRange(IEnumerable<T> data) => AppendRange(data, new GH_Path(0));
         public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
-        public void Insert(T data, GH_Path path, int index) { var b = EnsurePath(path); while (b.Count < index) b.Add(default(T)); b.Insert(index, data); }
         public void MergeStructure(GH_Structure<T> other) { foreach (var kv in other.m_data) EnsurePath(kv.Key).AddRange(kv.Value); }
         public bool RemovePath(GH_Path path) => m_data.Remove(path);
         public bool ReplacePath(GH_Path find, GH_Path replace)

@@ -78,6 +78,9 @@ namespace Grasshopper.Kernel.Types
             var raw = source is IGH_Goo g ? g.ScriptVariable() : source;
             if (raw is Plane p) { m_value = p; return true; }
             if (raw is Point3d pt) { m_value = new Plane(pt, Vector3d.ZAxis); return true; }
+            if (raw is Circle c) { m_value = c.Plane; return true; }
+            if (raw is Arc a) { m_value = a.Plane; return true; }
+            if (raw is Rectangle3d r) { m_value = r.Plane; return true; }
             return false;
         }
         public override bool CastTo<Q>(ref Q target) => GH_Convert.CastValue(m_value, ref target);

@@ -132,7 +132,13 @@ namespace Grasshopper.Kernel
             m_data = new GH_Structure<T>();
             foreach (var path in tree.Paths) { var b = m_data.EnsurePath(path); foreach (var item in tree.get_Branch(path)) b.Add(Convert((IGH_Goo)item)); }
         }
-        public void AddVolatileData(GH_Path path, int index, object data) => m_data.Insert(Convert(GH_Convert.ToGoo(data)), path, index);
+        /// <summary>Puts the item at its index, as Grasshopper does: iterations that set nothing leave nulls, so items stay in line.</summary>
+        public void AddVolatileData(GH_Path path, int index, object data)
+        {
+            var branch = m_data.EnsurePath(path);
+            while (branch.Count < index) branch.Add(null);
+            if (index < branch.Count) branch[index] = Convert(GH_Convert.ToGoo(data)); else branch.Add(Convert(GH_Convert.ToGoo(data)));
+        }
         public void AddVolatileDataList(GH_Path path, System.Collections.IEnumerable list) { var b = m_data.EnsurePath(path); foreach (var x in list) b.Add(Convert(GH_Convert.ToGoo(x))); }
 
         /// <summary>Converts one item to this parameter's goo type, as Grasshopper does when data crosses a wire.</summary>

@@ -46,7 +46,7 @@ namespace Grasshopper.Kernel.Special
     public class GH_PanelProperties
     {
         public bool DrawPaths { get; set; } = true;
-        public bool Multiline { get; set; }
+        public bool Multiline { get; set; } = true;
         public bool DrawIndices { get; set; } = true;
         public bool Wrap { get; set; } = true;
         public Color Colour { get; set; } = Color.FromArgb(255, 250, 90);
@@ -110,7 +110,7 @@ namespace Grasshopper.Kernel.Special
         protected override IEnumerable<GH_Colour> Values() { yield return new GH_Colour(m_colour); }
     }
 
-    /// <summary>A panel shows what is wired into it, or supplies its own text (one item per line unless Multiline).</summary>
+    /// <summary>A panel shows what is wired into it, or supplies its own text (one item, or one per line when Multiline is off).</summary>
     public class GH_Panel : GH_ValueObject<IGH_Goo>
     {
         public GH_Panel() : base("Panel", "Panel", "A panel for custom notes and text values") { }
