@@ -263,7 +263,12 @@ namespace Grasshopper.Kernel
         {
             if (goo == null) return false;
             if (goo is T same) { destination = same; return true; }
-            if (GH_Convert.CastValue(goo, ref destination)) return true;
+            if (GH_Convert.CastValue(goo, ref destination))
+            {
+                // as Grasshopper does, geometry taken out of a goo is a copy: the component may change it freely
+                if (destination is GeometryBase g && ReferenceEquals(g, goo.ScriptVariable())) destination = (T)(object)g.Duplicate();
+                return true;
+            }
             if (goo.CastTo(out T cast)) { destination = cast; return true; }
             m_c.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, string.Format("Data conversion failed from {0} to {1}", goo.TypeName, typeof(T).Name));
             return false;

@@ -265,11 +265,16 @@ namespace Rhino.Geometry
             for (int i = 0; i < N; i++) { double s = 0; for (int j = 1; j <= m_deg; j++) s += m_k[i + j]; g[i] = s / m_deg; }
             return g;
         }
+        /// <summary>Greville parameters inside the domain: clamped, or wrapped round a periodic curve's period.</summary>
+        private double[] GrevilleInDomain()
+        {
+            var d = GetDomain();
+            return GrevilleParams().Select(t => m_periodic ? d.T0 + ((t - d.T0) % d.Length + d.Length) % d.Length : RhinoMath.Clamp(t, d.T0, d.T1)).ToArray();
+        }
         public Point3dList GrevillePoints() => GrevillePoints(true);
         public Point3dList GrevillePoints(bool all)
         {
-            var g = GrevilleParams(); var d = GetDomain();
-            var res = new Point3dList(g.Select(t => Eval(RhinoMath.Clamp(t, d.T0, d.T1))));
+            var res = new Point3dList(GrevilleInDomain().Select(Eval));
             if (!all && m_periodic) res.RemoveRange(res.Count - m_deg, m_deg);
             return res;
         }
@@ -277,7 +282,7 @@ namespace Rhino.Geometry
         public bool SetGrevillePoints(IEnumerable<Point3d> points)
         {
             var q = points.ToList(); if (q.Count != N && !(m_periodic && q.Count == N - m_deg)) return false;
-            var d = GetDomain(); var g = GrevilleParams().Select(t => RhinoMath.Clamp(t, d.T0, d.T1)).ToArray();
+            var g = GrevilleInDomain();
             int n = N; var a = new double[n, n]; var rhs = new List<Point3d>();
             var Nb = new double[m_deg + 1];
             for (int r = 0; r < n; r++)
