@@ -294,6 +294,7 @@ namespace Grasshopper.Kernel
             switch (data)
             {
                 case Point3d p: return new GH_Point(p);
+                case Point pt: return new GH_Point(pt.Location);
                 case Vector3d v: return new GH_Vector(v);
                 case Plane pl: return new GH_Plane(pl);
                 case Line l: return new GH_Line(l);
@@ -351,6 +352,7 @@ namespace Grasshopper.Kernel
             {
                 switch (raw)
                 {
+                    case Point3d p: result = new Point(p); return true;
                     case Line l: result = new LineCurve(l); return true;
                     case Circle c: result = new ArcCurve(c); return true;
                     case Arc a: result = new ArcCurve(a); return true;
@@ -367,6 +369,7 @@ namespace Grasshopper.Kernel
             switch (Unwrap(data))
             {
                 case Point3d p: point = p; return true;
+                case Point pt: point = pt.Location; return true;
                 case Vector3d v: point = new Point3d(v); return true;
                 case Plane pl: point = pl.Origin; return true;
                 case Circle c when type != GH_Conversion.Primary: point = c.Center; return true;

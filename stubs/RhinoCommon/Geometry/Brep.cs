@@ -467,9 +467,7 @@ namespace Rhino.Geometry
             => CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
         /// <summary>Plain stand-in of the boolean: the first brep, unchanged (no solid boolean is computed).</summary>
         public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) => firstBrep == null ? new Brep[0] : new[] { firstBrep.DuplicateBrep() };
-        /// <summary>Plain stand-in of splitting: no pieces (as when the cutter misses), so callers keep the whole brep.</summary>
-        public Brep[] Split(Brep cutter, double intersectionTolerance) => new Brep[0];
-        public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => new Brep[0];
+        /// <summary>Plain stand-in of splitting by curves: no pieces (as when the cutter misses), so callers keep the whole brep.</summary>
         public Brep[] Split(IEnumerable<Curve> cutters, double intersectionTolerance) => new Brep[0];
         public Brep[] Split(IEnumerable<Curve> cutters, Vector3d direction, bool useDirection, double intersectionTolerance) => new Brep[0];
 

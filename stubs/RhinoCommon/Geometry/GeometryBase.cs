@@ -47,6 +47,7 @@ namespace Rhino.Runtime
                 case nameof(PlaneSurface): return PlaneSurface.Read(r);
                 case nameof(Brep): return Brep.Read(r);
                 case nameof(SubD): return SubD.Read(r);
+                case nameof(Point): return Point.Read(r);
             }
             return null;
         }
