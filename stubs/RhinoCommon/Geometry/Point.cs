@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Rhino.Geometry
 {
-    public partial class Point : GeometryBase
+    public partial class Point
     {
         public Point(Point3d location) { Location = location; }
         public Point3d Location { get; set; }

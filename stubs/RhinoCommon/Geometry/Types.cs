@@ -27,6 +27,7 @@ namespace Rhino.Geometry
     public partial class Brep : GeometryBase { }
     public partial class Mesh : GeometryBase { }
     public partial class SubD : GeometryBase { }
+    public partial class Point : GeometryBase { }
     public partial class Hatch : GeometryBase { }
     public partial class TextDot : GeometryBase { }
     public partial class Light : GeometryBase { }
