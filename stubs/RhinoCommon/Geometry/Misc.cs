@@ -26,7 +26,9 @@ namespace Rhino.Geometry
             Location = xf * Location; Direction = xf * Direction; Length = xf * Length; Width = xf * Width;
         }
         internal override GeometryBase DuplicateGeometry() => (Light)MemberwiseClone();
-        public override string ToString() => string.Format("Light ({0} \"{1}\" at {2}, intensity {3})", LightStyle, Name, Location, Intensity);
+        public override string ToString() => string.Format("Light ({0} \"{1}\" at {2}{3}, colour {4},{5},{6}, intensity {7})", LightStyle, Name, Location,
+            LightStyle == LightStyle.WorldDirectional ? " direction " + Direction : (Length.IsZero ? "" : " length " + Length) + (Width.IsZero ? "" : " width " + Width),
+            Diffuse.R, Diffuse.G, Diffuse.B, Intensity);
     }
 
     public partial class Hatch

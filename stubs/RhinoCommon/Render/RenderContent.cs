@@ -119,7 +119,7 @@ namespace Rhino.Render
             string name = Path.GetFileNameWithoutExtension(filename), root = "";
             try
             {
-                var x = XDocument.Load(filename);
+                var x = XDocument.Parse(File.ReadAllText(filename)); // the file itself: a name may hold '\\'
                 root = x.Root.Name.LocalName.ToLowerInvariant();
                 var named = x.Root.DescendantsAndSelf().Select(el => el.Attribute("name")).FirstOrDefault(a => a != null && a.Value.Length > 0);
                 if (named != null) name = named.Value;
@@ -312,7 +312,9 @@ namespace Rhino.Render
         {
             if (typeId != ContentUuids.PhysicallyBasedMaterialType) return null;
             var m = new Material { Name = "Physically Based" };
-            m.PhysicallyBased.Opacity = 1.0;
+            var pbr = m.PhysicallyBased;
+            pbr.BaseColor = pbr.BaseColor; // the simulated diffuse colour is the base colour
+            pbr.Opacity = 1.0;
             return new RenderMaterial("Physically Based", m);
         }
     }
