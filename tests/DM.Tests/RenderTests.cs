@@ -34,7 +34,7 @@ namespace DM.Tests
         private static Size SizeOf(string file) { using (var b = new Bitmap(file)) return b.Size; }
 
         /// <summary>The document's line for a view (camera, projection, display mode).</summary>
-        private static string ViewLine(string name) => Doc.Describe().Split('\n').Select(l => l.Trim()).First(l => l.StartsWith(name + " "));
+        private static string ViewLine(string name) => Doc.Describe().Split('\n').Select(l => l.Trim()).First(l => l.StartsWith(name + " ")).Replace(" (active)", "");
 
         /// <summary>
         /// Runs with the user's application-data folder moved into dir, so the Rhino content paths the code builds
@@ -286,6 +286,143 @@ namespace DM.Tests
             var d = new Def("s = RS", "o = RS R=true P=true");
             Assert.Empty(d["s"].RuntimeMessages(GH_RuntimeMessageLevel.Error));
             Assert.Empty(d["o"].RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+        // ---- views, cameras and captures ----
+
+        [Fact]
+        public void ViewCamera_AimsAtTheBoxFromTheFront_OrFromTheGivenPoints()
+        {
+            var d = new Def("b = BoxOnPln X=100 Y=40 Z=30", "c = ViewCamera B=b.1 L=120 T=0.3", "p = ViewCamera P={0,-50,10} A={5,0,10}");
+            var c = (RENRITIA.DM_Camera)d.Out("c.C")[0];
+            Assert.Equal(new Point3d(0, 0, 15), c.Target);
+            Assert.Equal(new Point3d(0, -1000, 15), c.Location);
+            Assert.Equal(120.0, c.LensLength);
+            Assert.Equal(0.3, c.TiltAngle);
+            Assert.Equal(new Line(new Point3d(0, -50, 10), new Point3d(5, 0, 10)), d.Out("p.A")[0]);
+        }
+
+        [Fact]
+        public void ViewCameraOrbit_CirclesTheScaledBox()
+        {
+            var d = new Def("b = BoxOnPln X=100 Y=40 Z=30", "o = ViewCameraOrbit B=b.1 Z=2 L=80 H=5 U=[0;0.25] V=0.5", "n = ViewCameraOrbit");
+            var cams = d.Out("o.C").Cast<RENRITIA.DM_Camera>().ToArray();
+            Assert.All(cams, c => Assert.Equal(new Point3d(0, 0, 20), c.Target));
+            Assert.All(cams, c => Assert.Equal(400.0, c.Location.DistanceTo(c.Target), 6)); // twice the longer side of the box scaled by 2
+            Assert.Equal(400.0, cams[0].Location.DistanceTo(cams[1].Location) / Math.Sqrt(2), 6); // a quarter turn apart
+            Assert.Single(d.Messages("n", GH_RuntimeMessageLevel.Warning));
+        }
+
+        [Fact]
+        public void ViewAdd_CreatesANamedFloatingViewAndSetsItsCamera()
+        {
+            var d = new Def("b = BoxOnPln X=100 Y=40 Z=30", "c = ViewCamera B=b.1 L=120 T=0.3",
+                "v = ViewAdd C=c.C N=\"T-Add\" W=[400;5] H=300 M=9 P=false A=true", "m = ViewAdd C=c.C N=\"T-Bad\" M=12 A=true", "n = ViewAdd N=\"T-None\" W=300");
+            var view = Doc.Views.Find("T-Add", true);
+            Assert.All(d.Out("v.V"), v => Assert.Same(view, v));
+            Assert.Equal(new object[] { 400, 10 }, d.Out("v.W"));
+            Assert.Equal("Raytraced", view.ActiveViewport.DisplayMode.EnglishName);
+            Assert.Equal(120.0, view.ActiveViewport.Camera35mmLensLength);
+            Assert.Equal(Math.Sin(0.3), view.ActiveViewport.CameraUp.X, 9);
+            Assert.StartsWith("T-Add 400x300 floating: Raytraced, perspective", ViewLine("T-Add"));
+            Assert.Equal("The DisplayMode is not found.", Errors(d, "m"));
+            Assert.Null(Doc.Views.Find("T-Bad", true));
+            Assert.Equal(new object[] { 300 }, d.Out("n.W"));
+            Assert.Null(Doc.Views.Find("T-None", true));
+        }
+
+        [Fact]
+        public void ViewAddOB_TakesTheDisplayModeByName()
+        {
+            var d = new Def("c = ViewCamera", "v = ViewAddOB C=c.C N=[\"T-OB1\";\"T-OB2\"] W=300 H=200 M=\"Ghosted\" A=true");
+            Assert.Equal(2, d.Out("v.V").Distinct().Count());
+            Assert.StartsWith("T-OB2 300x200 floating: Ghosted, parallel", ViewLine("T-OB2"));
+        }
+
+        [Fact]
+        public void ViewAddOBB_TakesTheDisplayModeByName_AndRejectsAnUnknownOne()
+        {
+            var d = new Def("c = ViewCamera", "v = ViewAddOBB C=c.C N=\"T-OBB\" W=310 H=210 M=[\"Arctic\";\"Foo\"] P=false A=true");
+            Assert.StartsWith("T-OBB 310x210 floating: Arctic, perspective", ViewLine("T-OBB"));
+            Assert.Equal(new object[] { 310, 310 }, d.Out("v.W"));
+            Assert.Equal("The DisplayMode is not found.", Errors(d, "v"));
+        }
+
+        [Fact]
+        public void ViewDisplayMode_SetsEveryView_AndRejectsAnUnknownName()
+        {
+            var d = new Def("v = VD M=\"Pen\" S=true", "x = VD M=\"nothing\" S=true");
+            Assert.All(Doc.Views, v => Assert.Equal("Pen", v.ActiveViewport.DisplayMode.EnglishName));
+            Assert.Equal("The DisplayMode is not found.", Errors(d, "x"));
+            new Def("v = VD M=\"Wireframe\" S=true");
+        }
+
+        [Fact]
+        public void ViewCapture_SavesJpgsOfTheSizeNextToTheDefinition_NumberedInSequence()
+        {
+            string dir = TempDir();
+            string[] lines = { "c = ViewCamera", "v = ViewAdd C=c.C N=\"T-Cap\" A=true", "k = ViewCapture V=v.V W=64 H=48 C=true" };
+            Def.At(Path.Combine(dir, "run.def"), lines);
+            var d = Def.At(Path.Combine(dir, "run.def"), lines.Concat(new[] { "m = ViewCapture V=v.V F*=\"/no/such/folder\" C=true", "n = ViewCapture C=true" }).ToArray());
+            string snap = Path.Combine(dir, "Snapshot");
+            Assert.Equal(new object[] { Path.Combine(snap, "run_Snapshot_0.jpg"), Path.Combine(snap, "run_Snapshot_1.jpg") }, d.Out("k.N"));
+            Assert.Equal(new Size(64, 48), SizeOf(Path.Combine(snap, "run_Snapshot_1.jpg")));
+            Assert.Equal("The input Path does NOT exist.", Errors(d, "m"));
+            Assert.Single(d.Messages("n", GH_RuntimeMessageLevel.Warning));
+            Assert.Empty(d.Out("n.N"));
+        }
+
+        [Fact]
+        public void ViewCaptureOB_DrawsTheBackgroundAndTheOutlinesOfTheDocument()
+        {
+            string dir = TempDir();
+            string[] view = { "t = Swatch V=\"250,250,255\"", "b = Swatch V=\"60,60,90\"", "e = EnvironmentBackDrop TC=t BC=b 10=true", "c = ViewCamera P={150,-200,1120} A={0,0,1015}",
+                "v = ViewAdd C=c.C N=\"T-OB\" W=400 H=300 M=2 P=false A=true" };
+            var d = new Def(view.Concat(new[] { $"k = ViewCaptureOB V=v.V F*=\"{dir}\" N*=\"a\" W=160 H=120 C=true" }).ToArray());
+            Assert.Equal(new object[] { Path.Combine(dir, "a_Capture.png") }, d.Out("k.P"));
+            using (var bmp = new Bitmap(Path.Combine(dir, "a_Capture.png")))
+            {
+                Assert.Equal(new Size(160, 120), bmp.Size);
+                Assert.Equal(Color.FromArgb(250, 250, 255).ToArgb(), bmp.GetPixel(80, 0).ToArgb(), new ColourClose());
+                Assert.Equal(Color.FromArgb(60, 60, 90).ToArgb(), bmp.GetPixel(80, 119).ToArgb(), new ColourClose());
+            }
+            new Def(view.Concat(new[] { "x = BoxOnPln X=100 Y=40 Z=30 P={0,0,1000}", "bake = BakeGeo G=x.0 B=true", $"k = ViewCaptureOB V=v.V F*=\"{dir}\" N*=\"t\" W=160 H=120 B=true C=true" }).ToArray());
+            using (var bmp = new Bitmap(Path.Combine(dir, "t_Capture.png")))
+            {
+                Assert.Equal(0, bmp.GetPixel(0, 0).A); // transparent background
+                Assert.Contains(Enumerable.Range(0, 160), x => bmp.GetPixel(x, 60).A > 0); // the baked box's outline
+            }
+        }
+
+        private sealed class ColourClose : System.Collections.Generic.IEqualityComparer<int>
+        {
+            public bool Equals(int a, int b) { var x = Color.FromArgb(a); var y = Color.FromArgb(b); return Math.Abs(x.R - y.R) + Math.Abs(x.G - y.G) + Math.Abs(x.B - y.B) <= 16; }
+            public int GetHashCode(int a) => 0;
+        }
+
+        [Fact]
+        public void ViewCaptureOBB_SavesNumberedPngsBesideTheDefinition()
+        {
+            string dir = TempDir();
+            var d = Def.At(Path.Combine(dir, "m.def"), "c = ViewCamera", "v = ViewAdd C=c.C N=\"T-OBB-Cap\" A=true", "k = ViewCaptureOBB V=v.V W=30 H=20 C=true");
+            Assert.Equal(new object[] { Path.Combine(dir, "m_0.png") }, d.Out("k.N"));
+            Assert.Equal(new Size(30, 20), SizeOf(Path.Combine(dir, "m_0.png")));
+            Assert.Equal(new object[] { dir }, d.Out("k.F"));
+        }
+
+        [Fact]
+        public void ViewCapturePatent_SavesTheEightProjections_ThenClosesItsView()
+        {
+            string dir = TempDir();
+            var d = Def.At(Path.Combine(dir, "pat.def"), "b = BoxOnPln", "p = ViewCapturePatent B=b.1 W=60 H=40 M=\"Shaded\" C=true",
+                "m = ViewCapturePatent B=b.1 M=\"Nope\" C=true", "e = ViewCapturePatent B=b.1 M=\" \"");
+            var files = d.Out("p.P").Cast<string>().ToArray();
+            Assert.Equal(8, files.Length);
+            Assert.Equal(Path.Combine(dir, "Patent", "pat_Patent_Top.png"), files[0]);
+            Assert.EndsWith("pat_Patent_TwoPointPerspective.png", files[7]);
+            Assert.All(files, f => Assert.Equal(new Size(60, 40), SizeOf(f)));
+            Assert.Null(Doc.Views.Find("Patent_TwoPointPerspective", true));
+            Assert.Equal("The DisplayMode is not found.", Errors(d, "m"));
+            Assert.Equal("The input DisplayMode should not empty.", Errors(d, "e"));
         }
     }
 }
