@@ -157,7 +157,7 @@ namespace Rhino.Render
                 var tex = Usage(slot, rm.IsPbr) is TextureType tt ? material.GetTexture(tt) : null;
                 if (tex == null) continue;
                 string slotName = rm.TextureChildSlotName(slot);
-                rm.SetChild(new BitmapTexture(tex.Bitmap) { FileName = tex.FileName, Name = Path.GetFileNameWithoutExtension(tex.FileName ?? "") }, slotName);
+                rm.SetChild(new BitmapTexture(tex.Bitmap) { FileName = tex.FileName, Name = Path.GetFileNameWithoutExtension((tex.FileName ?? "").Split('\\', '/').Last()) }, slotName);
                 rm.SetChildSlotOn(slotName, tex.Enabled, ChangeContexts.Ignore);
             }
             return rm;
