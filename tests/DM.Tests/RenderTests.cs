@@ -119,6 +119,7 @@ namespace DM.Tests
             Assert.Single(d["s"].RuntimeMessages(GH_RuntimeMessageLevel.Remark));
             Assert.Single(d.Messages("m", GH_RuntimeMessageLevel.Warning));
         }
+
         [Fact]
         public void EnvironmentSet_MakesTheEnvironmentCurrent_OffRestoresStudioWhereItsFileIs()
         {
