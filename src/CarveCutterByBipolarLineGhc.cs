@@ -346,7 +346,7 @@ namespace RENRITIA.DMComponent
             if (!DA.GetData(6, ref bladeTipped)) return;
 
             // 领取输入
-            if (!DA.GetData(7, ref farTol)) return;
+            DA.GetData(7, ref farTol);
             // 检查
             if (double.IsNaN(farTol))
             {

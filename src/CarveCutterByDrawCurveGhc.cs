@@ -197,9 +197,8 @@ namespace RENRITIA.DMComponent
                 return;
             }
             if (!DA.GetData(5, ref tapered)) return;
-            // A missing tolerance makes GetData return false, so the NaN fallback below runs only
-            // when NaN itself arrives as the value.
-            if (!DA.GetData(6, ref t)) return;
+            // The tolerance is optional: when it is missing, t stays NaN and the fallback below runs.
+            DA.GetData(6, ref t);
             if (double.IsNaN(t))
             {
                 RhinoDoc currDoc = RhinoDoc.ActiveDoc;

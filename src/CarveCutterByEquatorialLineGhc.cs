@@ -221,8 +221,7 @@ namespace RENRITIA.DMComponent
             if (!DA.GetData(5, ref taper))
                 return;
 
-            if (!DA.GetData(6, ref tol))
-                return;
+            DA.GetData(6, ref tol);
             // NaN means "use the active Rhino document's absolute tolerance".
             if (double.IsNaN(tol))
             {

@@ -125,8 +125,7 @@ namespace RENRITIA.DMComponent
                     return;
                 }
             }
-            if (!DA.GetData(2, ref tol))
-                return;
+            DA.GetData(2, ref tol);
             // NaN means "use the active Rhino document's absolute tolerance".
             if (double.IsNaN(tol))
             {

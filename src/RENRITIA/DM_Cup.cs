@@ -1469,7 +1469,7 @@ namespace RENRITIA
             TShe = reader.GetDoubleArray("TShe");
             V = reader.GetInt32("V");
             DegreeV = reader.GetInt32("DegreeV");
-            if (Section != null)
+            if (reader.FindChunk("Section")?.ItemExists("BasePlane") == true)
             {
                 var goo = new DM_Section();
                 GH_IO.Serialization.GH_IReader chunk = reader.FindChunk("Section");
@@ -1477,7 +1477,7 @@ namespace RENRITIA
                 Section = goo;
             }
             else Section = null;
-            if (RailCurve != null)
+            if (reader.FindChunk("RailCurve") != null)
             {
                 Grasshopper.Kernel.Types.GH_Curve goo = new Grasshopper.Kernel.Types.GH_Curve();
                 GH_IO.Serialization.GH_IReader chunk = reader.FindChunk("RailCurve");

@@ -51,6 +51,7 @@ namespace GH_IO.Serialization
         GH_Interval1D GetInterval1D(string name);
         GH_Plane GetPlane(string name);
         Bitmap GetDrawingBitmap(string name);
+        byte[] GetByteArray(string name);
         GH_IReader FindChunk(string name);
         GH_IReader FindChunk(string name, int index);
     }
@@ -65,6 +66,7 @@ namespace GH_IO.Serialization
         void SetInterval1D(string name, GH_Interval1D value);
         void SetPlane(string name, GH_Plane value);
         void SetDrawingBitmap(string name, Bitmap value);
+        void SetByteArray(string name, byte[] value);
         GH_IWriter CreateChunk(string name);
         GH_IWriter CreateChunk(string name, int index);
     }
@@ -92,6 +94,7 @@ namespace GH_IO.Serialization
         public GH_Interval1D GetInterval1D(string name) => Get<GH_Interval1D>(name);
         public GH_Plane GetPlane(string name) => Get<GH_Plane>(name);
         public Bitmap GetDrawingBitmap(string name) { var b = Get<Bitmap>(name); return b == null ? null : new Bitmap(b); }
+        public byte[] GetByteArray(string name) => (byte[])Get<byte[]>(name)?.Clone();
         public GH_IReader FindChunk(string name) => m_chunks.TryGetValue(name, out var c) ? c : null;
         public GH_IReader FindChunk(string name, int index) => FindChunk(name + "[" + index + "]");
 
@@ -103,6 +106,7 @@ namespace GH_IO.Serialization
         public void SetInterval1D(string name, GH_Interval1D value) => m_items[name] = value;
         public void SetPlane(string name, GH_Plane value) => m_items[name] = value;
         public void SetDrawingBitmap(string name, Bitmap value) => m_items[name] = value == null ? null : new Bitmap(value);
+        public void SetByteArray(string name, byte[] value) => m_items[name] = value?.Clone();
         public GH_IWriter CreateChunk(string name) { var c = new GH_Chunk(name); m_chunks[name] = c; return c; }
         public GH_IWriter CreateChunk(string name, int index) => CreateChunk(name + "[" + index + "]");
 

@@ -255,7 +255,8 @@ namespace Grasshopper.Kernel
 
         private void Solve(IGH_DocumentObject obj, HashSet<IGH_DocumentObject> done, HashSet<IGH_DocumentObject> path)
         {
-            if (obj == null || done.Contains(obj) || path.Contains(obj)) return;
+            // An object expired during this solution (e.g. by a component writing its persistent data) is solved again.
+            if (obj == null || path.Contains(obj) || (done.Contains(obj) && (obj as IGH_ActiveObject)?.Phase != GH_SolutionPhase.Blank)) return;
             path.Add(obj);
             IEnumerable<IGH_Param> inputs = obj is GH_Component c ? c.Params.Input : obj is IGH_Param p ? new[] { p } : Enumerable.Empty<IGH_Param>();
             foreach (var input in inputs)

@@ -100,6 +100,9 @@ namespace Grasshopper.Kernel.Types
         }
         public override bool CastTo<Q>(ref Q target) => GH_Convert.CastValue(m_value, ref target);
         public override string ToString() => m_value == null ? "Null " + TypeName : m_value.ToString();
+        // The geometry is kept in the chunk in its binary form, as Grasshopper keeps it when a document is saved.
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer) { if (m_value != null) writer.SetByteArray("ON_Data", GH_Convert.CommonObjectToByteArray(m_value)); return true; }
+        public override bool Read(GH_IO.Serialization.GH_IReader reader) { m_value = reader.ItemExists("ON_Data") ? GH_Convert.ByteArrayToCommonObject<T>(reader.GetByteArray("ON_Data")) : null; return true; }
     }
 
     public class GH_Curve : GH_RefGeometryGoo<Curve>
@@ -368,6 +371,7 @@ namespace Grasshopper.Kernel
             {
                 case Point3d p: point = p; return true;
                 case Vector3d v: point = new Point3d(v); return true;
+                case Point2d p2: point = new Point3d(p2.X, p2.Y, 0); return true;
                 case Plane pl: point = pl.Origin; return true;
                 case Circle c when type != GH_Conversion.Primary: point = c.Center; return true;
                 case string s:

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 
@@ -175,6 +176,37 @@ namespace Grasshopper.Kernel
         }
         public void SetPersistentData(GH_Structure<T> data) { m_persistent = data.Duplicate(); }
         protected override GH_Structure<T> CollectLocalData() => m_persistent.ShallowDuplicate();
+        /// <summary>The standard "Internalise data" item comes before the parameter's own items.</summary>
+        public override bool AppendMenuItems(ToolStripDropDown menu)
+        {
+            var item = new ToolStripMenuItem("Internalise data") { Enabled = SourceCount > 0 };
+            item.Click += (s, e) => InternaliseData();
+            menu.Items.Add(item);
+            return base.AppendMenuItems(menu);
+        }
+        /// <summary>
+        /// Keeps the incoming data as persistent data and drops the wires. Each item is stored as a saved document
+        /// holds it: written into a GH_IO chunk and read back into a new item (a duplicate when it cannot be read).
+        /// </summary>
+        private void InternaliseData()
+        {
+            var kept = new GH_Structure<T>();
+            foreach (var path in m_data.Paths)
+                foreach (var goo in m_data[path])
+                {
+                    T copy = null;
+                    if (goo != null && typeof(T).GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var chunk = new GH_IO.Serialization.GH_Chunk("Data");
+                        copy = (T)Activator.CreateInstance(typeof(T));
+                        if (!goo.Write(chunk) || !copy.Read(chunk)) copy = null;
+                    }
+                    kept.Append(copy ?? (T)goo?.Duplicate(), path);
+                }
+            m_persistent = kept;
+            RemoveAllSources();
+            ExpireSolution(true);
+        }
         protected abstract GH_GetterResult Prompt_Singular(ref T value);
         protected abstract GH_GetterResult Prompt_Plural(ref List<T> values);
     }

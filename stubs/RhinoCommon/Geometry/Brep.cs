@@ -572,7 +572,8 @@ namespace Rhino.Geometry.Collections
         public bool ShrinkFaces() => m_b.IsValid;
         public void Flip(bool onlyReversedFaces)
         {
-            foreach (var f in m_b.m_faces) if (!onlyReversedFaces || f.m_rev) f.m_rev = !f.m_rev;
+            // onlyReversedFaces: the flag is cleared by transposing the surface, so the face keeps its direction
+            foreach (var f in m_b.m_faces) if (!onlyReversedFaces) f.m_rev = !f.m_rev; else if (f.m_rev && f.m_loops == null) { f.m_srf = f.m_srf.Transposed(); f.m_rev = false; }
         }
         public IEnumerator<BrepFace> GetEnumerator() => m_b.m_faces.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
