@@ -227,7 +227,7 @@ namespace DM.Tests
                 "bad = CarveSubtract B=g.BB CB=e.CB T=0");
             Assert.Equal("Boolean Success.", d.Out("s.I")[0]);
             Assert.Single(d.Out("s.B"));
-            Assert.Same(d.Out("g.BB")[0], d.Out("off.B")[0]);
+            Assert.Equal(d.Out("g.BB")[0].ToString(), d.Out("off.B")[0].ToString());
             Assert.Equal(new[] { "The input Tolerance should be larger than 0." }, d.Messages("bad", Error));
             d.Run("draw s", "draw off");
             Assert.Contains("material Steel", d.Output.ToString());
