@@ -78,6 +78,9 @@ namespace Grasshopper.Kernel.Types
             var raw = source is IGH_Goo g ? g.ScriptVariable() : source;
             if (raw is Plane p) { m_value = p; return true; }
             if (raw is Point3d pt) { m_value = new Plane(pt, Vector3d.ZAxis); return true; }
+            if (raw is Circle c) { m_value = c.Plane; return true; }
+            if (raw is Arc a) { m_value = a.Plane; return true; }
+            if (raw is Rectangle3d r) { m_value = r.Plane; return true; }
             return false;
         }
         public override bool CastTo<Q>(ref Q target) => GH_Convert.CastValue(m_value, ref target);
@@ -100,6 +103,9 @@ namespace Grasshopper.Kernel.Types
         }
         public override bool CastTo<Q>(ref Q target) => GH_Convert.CastValue(m_value, ref target);
         public override string ToString() => m_value == null ? "Null " + TypeName : m_value.ToString();
+        // The geometry is kept in the chunk in its binary form, as Grasshopper keeps it when a document is saved.
+        public override bool Write(GH_IO.Serialization.GH_IWriter writer) { if (m_value != null) writer.SetByteArray("ON_Data", GH_Convert.CommonObjectToByteArray(m_value)); return true; }
+        public override bool Read(GH_IO.Serialization.GH_IReader reader) { m_value = reader.ItemExists("ON_Data") ? GH_Convert.ByteArrayToCommonObject<T>(reader.GetByteArray("ON_Data")) : null; return true; }
     }
 
     public class GH_Curve : GH_RefGeometryGoo<Curve>
@@ -294,6 +300,7 @@ namespace Grasshopper.Kernel
             switch (data)
             {
                 case Point3d p: return new GH_Point(p);
+                case Point pt: return new GH_Point(pt.Location);
                 case Vector3d v: return new GH_Vector(v);
                 case Plane pl: return new GH_Plane(pl);
                 case Line l: return new GH_Line(l);
@@ -351,6 +358,7 @@ namespace Grasshopper.Kernel
             {
                 switch (raw)
                 {
+                    case Point3d p: result = new Point(p); return true;
                     case Line l: result = new LineCurve(l); return true;
                     case Circle c: result = new ArcCurve(c); return true;
                     case Arc a: result = new ArcCurve(a); return true;
@@ -367,6 +375,8 @@ namespace Grasshopper.Kernel
             switch (Unwrap(data))
             {
                 case Point3d p: point = p; return true;
+                case Point2d p2: point = new Point3d(p2.X, p2.Y, 0); return true;
+                case Point pt: point = pt.Location; return true;
                 case Vector3d v: point = new Point3d(v); return true;
                 case Plane pl: point = pl.Origin; return true;
                 case Circle c when type != GH_Conversion.Primary: point = c.Center; return true;

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 
@@ -132,7 +133,13 @@ namespace Grasshopper.Kernel
             m_data = new GH_Structure<T>();
             foreach (var path in tree.Paths) { var b = m_data.EnsurePath(path); foreach (var item in tree.get_Branch(path)) b.Add(Convert((IGH_Goo)item)); }
         }
-        public void AddVolatileData(GH_Path path, int index, object data) => m_data.Insert(Convert(GH_Convert.ToGoo(data)), path, index);
+        /// <summary>Puts the item at its index, as Grasshopper does: iterations that set nothing leave nulls, so items stay in line.</summary>
+        public void AddVolatileData(GH_Path path, int index, object data)
+        {
+            var branch = m_data.EnsurePath(path);
+            while (branch.Count < index) branch.Add(null);
+            if (index < branch.Count) branch[index] = Convert(GH_Convert.ToGoo(data)); else branch.Add(Convert(GH_Convert.ToGoo(data)));
+        }
         public void AddVolatileDataList(GH_Path path, System.Collections.IEnumerable list) { var b = m_data.EnsurePath(path); foreach (var x in list) b.Add(Convert(GH_Convert.ToGoo(x))); }
 
         /// <summary>Converts one item to this parameter's goo type, as Grasshopper does when data crosses a wire.</summary>
@@ -175,6 +182,37 @@ namespace Grasshopper.Kernel
         }
         public void SetPersistentData(GH_Structure<T> data) { m_persistent = data.Duplicate(); }
         protected override GH_Structure<T> CollectLocalData() => m_persistent.ShallowDuplicate();
+        /// <summary>The standard "Internalise data" item comes before the parameter's own items.</summary>
+        public override bool AppendMenuItems(ToolStripDropDown menu)
+        {
+            var item = new ToolStripMenuItem("Internalise data") { Enabled = SourceCount > 0 };
+            item.Click += (s, e) => InternaliseData();
+            menu.Items.Add(item);
+            return base.AppendMenuItems(menu);
+        }
+        /// <summary>
+        /// Keeps the incoming data as persistent data and drops the wires. Each item is stored as a saved document
+        /// holds it: written into a GH_IO chunk and read back into a new item (a duplicate when it cannot be read).
+        /// </summary>
+        private void InternaliseData()
+        {
+            var kept = new GH_Structure<T>();
+            foreach (var path in m_data.Paths)
+                foreach (var goo in m_data[path])
+                {
+                    T copy = null;
+                    if (goo != null && typeof(T).GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var chunk = new GH_IO.Serialization.GH_Chunk("Data");
+                        copy = (T)Activator.CreateInstance(typeof(T));
+                        if (!goo.Write(chunk) || !copy.Read(chunk)) copy = null;
+                    }
+                    kept.Append(copy ?? (T)goo?.Duplicate(), path);
+                }
+            m_persistent = kept;
+            RemoveAllSources();
+            ExpireSolution(true);
+        }
         protected abstract GH_GetterResult Prompt_Singular(ref T value);
         protected abstract GH_GetterResult Prompt_Plural(ref List<T> values);
     }

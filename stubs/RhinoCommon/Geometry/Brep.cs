@@ -471,9 +471,6 @@ namespace Rhino.Geometry
             => CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
         /// <summary>Plain stand-in of the boolean: the first brep, unchanged (no solid boolean is computed).</summary>
         public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) => firstBrep == null ? new Brep[0] : new[] { firstBrep.DuplicateBrep() };
-        /// <summary>Plain stand-in of splitting: no pieces (as when the cutter misses), so callers keep the whole brep.</summary>
-        public Brep[] Split(Brep cutter, double intersectionTolerance) => new Brep[0];
-        public Brep[] Split(IEnumerable<Brep> cutters, double intersectionTolerance) => new Brep[0];
         /// <summary>Splitting by curves: a closed curve that runs along an iso-parameter rectangle of an untrimmed face cuts
         /// out that rectangle (the exact sub-surface); the brep itself follows as the outer piece first (plain stand-in: its
         /// hole is not trimmed). Other cutters give no pieces (as when they miss).</summary>
@@ -599,7 +596,8 @@ namespace Rhino.Geometry.Collections
         public bool ShrinkFaces() => m_b.IsValid;
         public void Flip(bool onlyReversedFaces)
         {
-            foreach (var f in m_b.m_faces) if (!onlyReversedFaces || f.m_rev) f.m_rev = !f.m_rev;
+            // onlyReversedFaces: the flag is cleared by transposing the surface, so the face keeps its direction
+            foreach (var f in m_b.m_faces) if (!onlyReversedFaces) f.m_rev = !f.m_rev; else if (f.m_rev && f.m_loops == null) { f.m_srf = f.m_srf.Transposed(); f.m_rev = false; }
         }
         public IEnumerator<BrepFace> GetEnumerator() => m_b.m_faces.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

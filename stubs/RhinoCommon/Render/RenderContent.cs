@@ -119,7 +119,7 @@ namespace Rhino.Render
             string name = Path.GetFileNameWithoutExtension(filename), root = "";
             try
             {
-                var x = XDocument.Load(filename);
+                var x = XDocument.Parse(File.ReadAllText(filename)); // the file itself: a name may hold '\\'
                 root = x.Root.Name.LocalName.ToLowerInvariant();
                 var named = x.Root.DescendantsAndSelf().Select(el => el.Attribute("name")).FirstOrDefault(a => a != null && a.Value.Length > 0);
                 if (named != null) name = named.Value;
@@ -157,7 +157,7 @@ namespace Rhino.Render
                 var tex = Usage(slot, rm.IsPbr) is TextureType tt ? material.GetTexture(tt) : null;
                 if (tex == null) continue;
                 string slotName = rm.TextureChildSlotName(slot);
-                rm.SetChild(new BitmapTexture(tex.Bitmap) { FileName = tex.FileName, Name = Path.GetFileNameWithoutExtension(tex.FileName ?? "") }, slotName);
+                rm.SetChild(new BitmapTexture(tex.Bitmap) { FileName = tex.FileName, Name = Path.GetFileNameWithoutExtension((tex.FileName ?? "").Split('\\', '/').Last()) }, slotName);
                 rm.SetChildSlotOn(slotName, tex.Enabled, ChangeContexts.Ignore);
             }
             return rm;
@@ -279,6 +279,7 @@ namespace Rhino.Render
         internal override IEnumerable<KeyValuePair<string, string>> OwnParameters() =>
             base.OwnParameters().Prepend(new KeyValuePair<string, string>("bitmap", Image == null ? "none" : Image.Width + "x" + Image.Height));
         internal override string DescribeShort() => Image != null ? "bitmap " + Image.Width + "x" + Image.Height : "file " + FileName;
+        public override string ToString() => base.ToString() + " " + DescribeShort();
 
         private sealed class BitmapEvaluator : TextureEvaluator
         {
@@ -312,7 +313,9 @@ namespace Rhino.Render
         {
             if (typeId != ContentUuids.PhysicallyBasedMaterialType) return null;
             var m = new Material { Name = "Physically Based" };
-            m.PhysicallyBased.Opacity = 1.0;
+            var pbr = m.PhysicallyBased;
+            pbr.BaseColor = pbr.BaseColor; // the simulated diffuse colour is the base colour
+            pbr.Opacity = 1.0;
             return new RenderMaterial("Physically Based", m);
         }
     }
