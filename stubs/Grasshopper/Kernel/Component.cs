@@ -132,6 +132,8 @@ namespace Grasshopper.Kernel
             protected override bool IsInput => false;
         }
 
+        static GH_Component() => Components.NodeInCodeComponents.Register();
+
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory)
         {
@@ -263,7 +265,12 @@ namespace Grasshopper.Kernel
         {
             if (goo == null) return false;
             if (goo is T same) { destination = same; return true; }
-            if (GH_Convert.CastValue(goo, ref destination)) return true;
+            if (GH_Convert.CastValue(goo, ref destination))
+            {
+                // as Grasshopper does, geometry taken out of a goo is a copy: the component may change it freely
+                if (destination is GeometryBase g && ReferenceEquals(g, goo.ScriptVariable())) destination = (T)(object)g.Duplicate();
+                return true;
+            }
             if (goo.CastTo(out T cast)) { destination = cast; return true; }
             m_c.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, string.Format("Data conversion failed from {0} to {1}", goo.TypeName, typeof(T).Name));
             return false;
@@ -317,7 +324,7 @@ namespace Grasshopper.Kernel
         {
             var p = Out(index); if (p == null) return false;
             var path = m_basePath;
-            p.AddVolatileData(path, p.VolatileData.get_Branch(path)?.Count ?? 0, data);
+            p.AddVolatileData(path, m_iterInBranch, data);
             return true;
         }
         public bool SetData(string name, object data) => SetData(IndexOf(name, false), data);

@@ -76,10 +76,11 @@ namespace Rhino.Geometry
             var pl = plane; var bb = new BoundingBox(pts); double tol = Math.Max(tolerance, 1e-9 * bb.Diagonal.Length);
             return pts.All(p => Math.Abs(pl.DistanceTo(p)) <= tol);
         }
-        /// <summary>Closest point: a grid search, then Gauss-Newton steps inside the domain.</summary>
+        /// <summary>Closest point: a grid search (about 64 samples a direction at most, one a span at least), then Gauss-Newton steps inside the domain.</summary>
         public bool ClosestPoint(Point3d testPoint, out double u, out double v)
         {
-            var us = Samples(0, Math.Max(6, 2 * Degree(0))).ToArray(); var vs = Samples(1, Math.Max(6, 2 * Degree(1))).ToArray();
+            int Per(int dir) { int spans = BreaksOf(dir).Length - 1, per = Math.Max(6, 2 * Degree(dir)); return spans * per <= 64 ? per : Math.Max(1, 64 / spans); }
+            var us = Samples(0, Per(0)).ToArray(); var vs = Samples(1, Per(1)).ToArray();
             double best = double.MaxValue; u = us[0]; v = vs[0];
             foreach (var a in us) foreach (var b in vs) { double d = PointAt(a, b).DistanceToSquared(testPoint); if (d < best) { best = d; u = a; v = b; } }
             var U = Dom(0); var V = Dom(1);
@@ -120,10 +121,13 @@ namespace Rhino.Geometry
         public Surface Transpose() => Transposed();
         public Surface Transpose(bool inPlace) => Transposed();
         public virtual Brep ToBrep() => Brep.CreateFromSurface(this);
-        /// <summary>A curve on the surface through the surface points of the (u, v) pairs.</summary>
+        /// <summary>A curve on the surface: the (u, v) pairs are interpolated in parameter space, and the surface points
+        /// along that parameter curve are interpolated in space.</summary>
         public NurbsCurve InterpolatedCurveOnSurfaceUV(IEnumerable<Point2d> points, double tolerance)
         {
-            var pts = points.Select(p => PointAt(p.X, p.Y)).ToList();
+            var uv = points.Select(p => new Point3d(p.X, p.Y, 0)).ToList(); if (uv.Count < 2) return null;
+            var c = NurbsCurve.Interpolate(uv, Math.Min(3, uv.Count - 1)); var d = c.GetDomain(); int n = 16 * (uv.Count - 1);
+            var pts = Enumerable.Range(0, n + 1).Select(i => { var q = c.Eval(d.ParameterAt((double)i / n)); return PointAt(q.X, q.Y); }).ToList();
             return NurbsCurve.Interpolate(pts, 3);
         }
         /// <summary>Offset along the normals: exact for planes, control points moved along the normal at their Greville parameters otherwise.</summary>
