@@ -362,7 +362,8 @@ namespace Rhino.Geometry
             var loops = Curve.JoinCurves(naked, Math.Max(tolerance, DefaultTol()) * 10, false).Where(c => c.IsClosed && c.IsPlanar(Math.Max(tolerance, 1e-6))).ToList();
             var res = DuplicateBrep();
             if (loops.Count == 0) return res;
-            foreach (var l in loops) foreach (var cap in CreatePlanarBreps(l, tolerance) ?? new Brep[0]) foreach (var f in cap.m_faces) res.AddFace(f.m_srf, f.m_rev, f.m_loops);
+            // all loops at once: coplanar loops inside others become holes (a ring between two walls)
+            foreach (var cap in CreatePlanarBreps(loops, tolerance) ?? new Brep[0]) foreach (var f in cap.m_faces) res.AddFace(f.m_srf, f.m_rev, f.m_loops);
             res.OrientOutward();
             return res;
         }

@@ -107,6 +107,8 @@ namespace Rhino.Geometry
         /// <summary>A trimmed flat face: its loops clipped by the plane on each side (loops that are cut become polylines).</summary>
         private static List<BrepFace> CutLoops(BrepFace f, Plane pl, double tol)
         {
+            // a face lying in the plane is not cut
+            if (f.m_loops.All(l => l.Samples().All(p => Math.Abs(pl.DistanceTo(p)) <= tol))) return new List<BrepFace> { f };
             var res = new List<BrepFace>();
             foreach (int side in new[] { 1, -1 })
             {
