@@ -124,15 +124,16 @@ namespace Rhino.Geometry
         {
             area = 0; volume = 0;
             var bu = m_srf.BreaksOf(0); var bv = m_srf.BreaksOf(1); var X = GeoMath.GaussX; var W = GeoMath.GaussW;
-            const int sub = 3;
+            // three pieces a span, fewer on faces of many spans (about 24 pieces a direction at least)
+            int subU = Math.Max(1, Math.Min(3, 24 / (bu.Length - 1))), subV = Math.Max(1, Math.Min(3, 24 / (bv.Length - 1)));
             for (int i = 0; i + 1 < bu.Length; i++)
-                for (int si = 0; si < sub; si++)
+                for (int si = 0; si < subU; si++)
                 {
-                    double u0 = bu[i] + (bu[i + 1] - bu[i]) * si / sub, u1 = bu[i] + (bu[i + 1] - bu[i]) * (si + 1) / sub, hu = (u1 - u0) / 2;
+                    double u0 = bu[i] + (bu[i + 1] - bu[i]) * si / subU, u1 = bu[i] + (bu[i + 1] - bu[i]) * (si + 1) / subU, hu = (u1 - u0) / 2;
                     for (int j = 0; j + 1 < bv.Length; j++)
-                        for (int sj = 0; sj < sub; sj++)
+                        for (int sj = 0; sj < subV; sj++)
                         {
-                            double v0 = bv[j] + (bv[j + 1] - bv[j]) * sj / sub, v1 = bv[j] + (bv[j + 1] - bv[j]) * (sj + 1) / sub, hv = (v1 - v0) / 2;
+                            double v0 = bv[j] + (bv[j + 1] - bv[j]) * sj / subV, v1 = bv[j] + (bv[j + 1] - bv[j]) * (sj + 1) / subV, hv = (v1 - v0) / 2;
                             for (int a = 0; a < X.Length; a++)
                                 for (int b = 0; b < X.Length; b++)
                                 {
