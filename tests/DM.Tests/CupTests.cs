@@ -185,10 +185,11 @@ namespace DM.Tests
         [Fact]
         public void CupInternalise_WritesTheCupsIntoACupParameter()
         {
-            var d = new Def(Basic, "p = DM_Cup", "i = CupInt C=p DM_C=b.DM_C I=true", "r = CupReader DM_C=p", "bad = CupInt C=b.DM_C DM_C=b.DM_C I=true");
-            var stored = ((DM_CupParam)d.Obj("p")).PersistentData.AllData(true).Cast<DM_Cup>().Single();
-            Assert.Equal(new Interval(0, 80), stored.ElevationRange);
-            Assert.Equal(new Interval(40, 60), d.Out("r.RD").Single());
+            var d = new Def(Basic, "a = CupBasicBrep RE=50", "p = DM_Cup", "i = CupInt C=p DM_C=b.DM_C DM_C=a.DM_C I=true", "r = CupReader DM_C=p",
+                "bad = CupInt C=b.DM_C DM_C=b.DM_C I=true");
+            var stored = ((DM_CupParam)d.Obj("p")).PersistentData.AllData(true).Cast<DM_Cup>().ToList();
+            Assert.Equal(new[] { 80.0, 50 }, stored.Select(c => c.ElevationRange.T1));
+            Assert.Equal(new object[] { new Interval(0, 80), new Interval(0, 50) }, d.Out("r.RE"));
             Assert.Contains("MUST be 'DM_Cup'", Warnings(d, "bad"));
         }
 
@@ -228,7 +229,8 @@ namespace DM.Tests
         [Fact]
         public void CupSplit_CutsEndsAndBridgeSlices()
         {
-            var d = new Def(Basic, "s = CupSplit BB=b.BB DB=2 DT=3 GB=1 GT=1", "g = CupSplit BB=b.BB DB=2 DT=3 GB=0 GT=1", "bad = CupSplit BB=b.BB T=0");
+            var d = new Def(Basic, "s = CupSplit BB=b.BB DB=2 DT=3 GB=1 GT=1", "g = CupSplit BB=b.BB DB=2 DT=3 GB=0 GT=1",
+                "p = CupSplit BB=b.BB Pls*=[{0,0,10};{0,0,70}] DB=1 DT=1 GB=1 GT=1", "bad = CupSplit BB=b.BB T=0");
             var pieces = d.Out("s.Bs").Select(Box).Select(b => (Math.Round(b.Min.Z, 6), Math.Round(b.Max.Z, 6))).ToList();
             Assert.Equal(new[] { (0.0, 2.0), (2.0, 3.0), (3.0, 76.0), (76.0, 77.0), (77.0, 80.0) }, pieces.OrderBy(p => p.Item1));
             Assert.Equal((3.0, 76.0), d.Out("s.BMs").Select(Box).Select(b => (Math.Round(b.Min.Z, 6), Math.Round(b.Max.Z, 6))).Single());
@@ -236,6 +238,8 @@ namespace DM.Tests
             Assert.Equal(new object[] { 2.0, 3.0, 1.0, 1.0 }, d.Out("s.Ds"));
             Assert.Equal(4, d.Out("g.Bs").Length);
             Assert.Equal(76, Box(d.Out("g.BMs").Single()).Max.Z, 6);
+            var middle = Box(d.Out("p.BMs").Single());
+            Assert.Equal((12.0, 68.0), (Math.Round(middle.Min.Z, 6), Math.Round(middle.Max.Z, 6)));
             Assert.Contains("larger than 0", Errors(d, "bad"));
         }
 
@@ -252,7 +256,7 @@ namespace DM.Tests
         [Fact]
         public void CupGetSurface_KeepsTheMiddleFaceOfTheCup()
         {
-            var d = new Def(Cup, "g = CupRh B=c.BJ", "bad = CupRh B=c.BJ T=0");
+            var d = new Def("c = CupCreateComplete", "g = CupRh B=c.BJ", "bad = CupRh B=c.BJ T=0");
             var face = (Brep)d.Out("g.B").Single();
             Assert.Single(face.Faces);
             Assert.Equal(Box(d.Out("c.BB").Single()).Max.X, Box(face).Max.X, 6);
