@@ -46,7 +46,6 @@ namespace GH_IO.Serialization
         double GetDouble(string name);
         int GetInt32(string name);
         string GetString(string name);
-        bool GetBoolean(string name);
         double[] GetDoubleArray(string name);
         GH_Interval1D GetInterval1D(string name);
         GH_Plane GetPlane(string name);
@@ -61,7 +60,6 @@ namespace GH_IO.Serialization
         void SetDouble(string name, double value);
         void SetInt32(string name, int value);
         void SetString(string name, string value);
-        void SetBoolean(string name, bool value);
         void SetDoubleArray(string name, double[] value);
         void SetInterval1D(string name, GH_Interval1D value);
         void SetPlane(string name, GH_Plane value);
@@ -78,7 +76,6 @@ namespace GH_IO.Serialization
         private readonly Dictionary<string, GH_Chunk> m_chunks = new Dictionary<string, GH_Chunk>();
         public GH_Chunk(string name) { Name = name; }
         public string Name { get; }
-        public int ItemCount => m_items.Count;
 
         private T Get<T>(string name)
         {
@@ -89,7 +86,6 @@ namespace GH_IO.Serialization
         public double GetDouble(string name) => Get<double>(name);
         public int GetInt32(string name) => Get<int>(name);
         public string GetString(string name) => Get<string>(name);
-        public bool GetBoolean(string name) => Get<bool>(name);
         public double[] GetDoubleArray(string name) => (double[])Get<double[]>(name).Clone();
         public GH_Interval1D GetInterval1D(string name) => Get<GH_Interval1D>(name);
         public GH_Plane GetPlane(string name) => Get<GH_Plane>(name);
@@ -101,7 +97,6 @@ namespace GH_IO.Serialization
         public void SetDouble(string name, double value) => m_items[name] = value;
         public void SetInt32(string name, int value) => m_items[name] = value;
         public void SetString(string name, string value) => m_items[name] = value;
-        public void SetBoolean(string name, bool value) => m_items[name] = value;
         public void SetDoubleArray(string name, double[] value) => m_items[name] = value == null ? null : (double[])value.Clone();
         public void SetInterval1D(string name, GH_Interval1D value) => m_items[name] = value;
         public void SetPlane(string name, GH_Plane value) => m_items[name] = value;

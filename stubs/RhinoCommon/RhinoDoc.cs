@@ -16,14 +16,12 @@ namespace Rhino
         public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180.0;
         public double ModelAngleToleranceDegrees { get => RhinoMath.ToDegrees(ModelAngleToleranceRadians); set => ModelAngleToleranceRadians = RhinoMath.ToRadians(value); }
         public double ModelRelativeTolerance { get; set; } = 0.01;
-        public string Path { get; set; }
-        public string Name => Path == null ? null : System.IO.Path.GetFileName(Path);
 
         private RhinoDoc()
         {
             Objects = new ObjectTable(this);
             Layers = new LayerTable(this);
-            Views = new ViewTable(this);
+            Views = new ViewTable();
         }
         public ObjectTable Objects { get; }
         public LayerTable Layers { get; }
@@ -86,7 +84,6 @@ namespace Rhino
             {
                 if (System.IO.Path.GetExtension(path) == "") path += ".3dm";
                 if (!doc.Objects.WriteFile(path, doc.Objects.All.ToList(), "document")) return false;
-                doc.Path = path;
                 return true;
             }
             return false;

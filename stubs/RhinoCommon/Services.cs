@@ -43,14 +43,13 @@ namespace Rhino.NodeInCode
 
         /// <summary>The component of this name, or null when no such component is loaded.</summary>
         public static ComponentFunctionInfo FindComponent(string fullName) =>
-            fullName != null && s_functions.TryGetValue(fullName, out var f) ? new ComponentFunctionInfo(fullName, f) : null;
+            fullName != null && s_functions.TryGetValue(fullName, out var f) ? new ComponentFunctionInfo(f) : null;
     }
 
     public class ComponentFunctionInfo
     {
         private readonly Func<object[], bool, List<string>, object[]> m_function;
-        internal ComponentFunctionInfo(string name, Func<object[], bool, List<string>, object[]> function) { Name = name; m_function = function; }
-        internal string Name { get; }
+        internal ComponentFunctionInfo(Func<object[], bool, List<string>, object[]> function) { m_function = function; }
 
         /// <summary>Runs the component on the inputs; returns one item per output (a data tree when keepTree is true).</summary>
         public object[] Evaluate(object[] args, bool keepTree, out string[] warnings)

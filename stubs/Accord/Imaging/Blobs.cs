@@ -13,7 +13,6 @@ namespace Accord.Imaging
     {
         internal int ID;
         internal Rectangle Rectangle;
-        internal int Area;
         public FloatPoint CenterOfGravity { get; internal set; }
     }
 
@@ -24,7 +23,7 @@ namespace Accord.Imaging
         public int MinWidth { get; set; } = 1;
         public int MinHeight { get; set; } = 1;
 
-        int[] labels; int width, height;
+        int[] labels; int width;
         readonly List<Blob> blobs = new List<Blob>();
 
         public void ProcessImage(Bitmap image) => Process(Img.Read(image));
@@ -32,7 +31,7 @@ namespace Accord.Imaging
 
         void Process(Img s)
         {
-            width = s.W; height = s.H;
+            width = s.W;
             labels = Components.Label(Components.NonBlack(s), s.W, s.H, true, out var boxes);
             var sx = new double[boxes.Count + 1]; var sy = new double[boxes.Count + 1]; var n = new int[boxes.Count + 1];
             for (int i = 0; i < labels.Length; i++)
@@ -48,7 +47,7 @@ namespace Accord.Imaging
                 var b = boxes[l - 1];
                 var rect = new Rectangle(b[0], b[1], b[2] - b[0] + 1, b[3] - b[1] + 1);
                 if (FilterBlobs && (rect.Width < MinWidth || rect.Height < MinHeight)) continue;
-                var blob = new Blob { ID = blobs.Count + 1, Rectangle = rect, Area = n[l], CenterOfGravity = new FloatPoint((float)(sx[l] / n[l]), (float)(sy[l] / n[l])) };
+                var blob = new Blob { ID = blobs.Count + 1, Rectangle = rect, CenterOfGravity = new FloatPoint((float)(sx[l] / n[l]), (float)(sy[l] / n[l])) };
                 blobs.Add(blob);
                 keep[l] = blob.ID;
             }

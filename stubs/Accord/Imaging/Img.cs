@@ -179,8 +179,6 @@ namespace Accord.Imaging
 
         // ---- sampling helpers used by the geometric filters
 
-        public int Index(int x, int y) => y * W + x;
-
         /// <summary>Bilinear sample of channel k (k == C means alpha) at (x, y); false outside the image.</summary>
         public bool Bilinear(double x, double y, double[] outv)
         {

@@ -15,27 +15,20 @@ namespace Grasshopper.Kernel
 {
     public interface IGH_Component : IGH_ActiveObject
     {
-        GH_ComponentParamServer Params { get; }
-        string Message { get; set; }
     }
 
     public interface IGH_DataAccess
     {
         int Iteration { get; }
-        int ParameterTargetIndex(int paramIndex);
-        GH_Path ParameterTargetPath(int paramIndex);
         bool GetData<T>(int index, ref T destination);
         bool GetData<T>(string name, ref T destination);
         bool GetDataList<T>(int index, List<T> list);
         bool GetDataList<T>(string name, List<T> list);
         bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int index, object data);
-        bool SetData(string name, object data);
         bool SetDataList(int index, IEnumerable data);
-        bool SetDataList(string name, IEnumerable data);
         bool SetDataTree(int index, IGH_DataTree tree);
         bool SetDataTree(int index, IGH_Structure tree);
-        void AbortComponentSolution();
     }
 
     public interface IGH_VariableParameterComponent
@@ -53,19 +46,15 @@ namespace Grasshopper.Kernel
         internal GH_ComponentParamServer(GH_Component owner) { m_owner = owner; }
         public List<IGH_Param> Input { get; } = new List<IGH_Param>();
         public List<IGH_Param> Output { get; } = new List<IGH_Param>();
-        public IGH_Component Owner => m_owner;
         public bool RegisterInputParam(IGH_Param p) => RegisterInputParam(p, Input.Count);
         public bool RegisterInputParam(IGH_Param p, int index) { Attach(p); Input.Insert(Math.Min(index, Input.Count), p); return true; }
         public bool RegisterOutputParam(IGH_Param p) => RegisterOutputParam(p, Output.Count);
         public bool RegisterOutputParam(IGH_Param p, int index) { Attach(p); Output.Insert(Math.Min(index, Output.Count), p); return true; }
-        public bool UnregisterInputParameter(IGH_Param p) { p.RemoveAllSources(); return Input.Remove(p); }
-        public bool UnregisterOutputParameter(IGH_Param p) { foreach (var r in p.Recipients.ToList()) r.RemoveSource(p); return Output.Remove(p); }
         private void Attach(IGH_Param p) { p.Attributes.Parent = m_owner.Attributes; }
         internal void ReattachAll() { foreach (var p in Input.Concat(Output)) Attach(p); }
         public int IndexOfInputParam(string name) => Input.FindIndex(p => p.Name == name || p.NickName == name);
         public int IndexOfOutputParam(string name) => Output.FindIndex(p => p.Name == name || p.NickName == name);
         public void HideParameter(int index) { if (index >= 0 && index < Output.Count) Output[index].Hidden = true; }
-        public void OnParametersChanged() { }
     }
 
     public abstract partial class GH_ParamManager
@@ -76,7 +65,6 @@ namespace Grasshopper.Kernel
         protected abstract bool IsInput { get; }
         public int ParamCount => List.Count;
         public IGH_Param this[int index] => List[index];
-        public IGH_Param Param(int index) => List[index];
 
         /// <summary>Adds a parameter and hands it back (older Grasshopper returned the parameter, so `.Optional` may follow).</summary>
         protected IGH_Param Add<P>(P p, string name, string nick, string desc, GH_ParamAccess access) where P : IGH_Param
@@ -91,15 +79,12 @@ namespace Grasshopper.Kernel
             if (values != null) { var list = values.Cast<object>().ToArray(); if (list.Length > 0) p.SetPersistentData(list); }
             return p;
         }
-        public IGH_Param AddParameter(IGH_Param p, string name, string nick, string desc, GH_ParamAccess access) => Add(p, name, nick, desc, access);
         public void HideParameter(int index) { if (index >= 0 && index < List.Count) List[index].Hidden = true; }
-        public void AddParameter(IGH_Param p) { if (IsInput) m_owner.Params.RegisterInputParam(p); else m_owner.Params.RegisterOutputParam(p); }
 
         public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number(), n, k, d, a);
         public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, new[] { v });
         public IGH_Param AddNumberParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<double> v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, v);
-        public IGH_Param AddAngleParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Number { AngleParameter = true }, n, k, d, a);
-        public IGH_Param AddAngleParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number { AngleParameter = true }, n, k, d, a, new[] { v });
+        public IGH_Param AddAngleParameter(string n, string k, string d, GH_ParamAccess a, double v) => AddWithDefault<Param_Number, GH_Number>(new Param_Number(), n, k, d, a, new[] { v });
         public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Integer(), n, k, d, a);
         public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, int v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, new[] { v });
         public IGH_Param AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<int> v) => AddWithDefault<Param_Integer, GH_Integer>(new Param_Integer(), n, k, d, a, v);
@@ -108,7 +93,6 @@ namespace Grasshopper.Kernel
         public IGH_Param AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<bool> v) => AddWithDefault<Param_Boolean, GH_Boolean>(new Param_Boolean(), n, k, d, a, v);
         public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_String(), n, k, d, a);
         public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a, string v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, new[] { v });
-        public IGH_Param AddTextParameter(string n, string k, string d, GH_ParamAccess a, IEnumerable<string> v) => AddWithDefault<Param_String, GH_String>(new Param_String(), n, k, d, a, v);
         public IGH_Param AddColourParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Colour(), n, k, d, a);
         public IGH_Param AddColourParameter(string n, string k, string d, GH_ParamAccess a, Color v) => AddWithDefault<Param_Colour, GH_Colour>(new Param_Colour(), n, k, d, a, new[] { v });
         public IGH_Param AddIntervalParameter(string n, string k, string d, GH_ParamAccess a) => Add(new Param_Interval(), n, k, d, a);
@@ -145,12 +129,10 @@ namespace Grasshopper.Kernel
         public GH_ComponentParamServer Params { get; }
         public string Message { get; set; }
         public bool Hidden { get; set; }
-        public virtual bool IsPreviewCapable => true;
         public virtual BoundingBox ClippingBox => BoundingBox.Empty;
         public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
         public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
         public abstract override Guid ComponentGuid { get; }
-        public int RunCount { get; private set; }
 
         protected abstract void RegisterInputParams(GH_InputParamManager pManager);
         protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
@@ -162,7 +144,6 @@ namespace Grasshopper.Kernel
 
         public override void CreateAttributes() { base.CreateAttributes(); Params.ReattachAll(); }
         public static double DocumentTolerance() => Rhino.RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.001;
-        public static double DocumentAngleTolerance() => Rhino.RhinoDoc.ActiveDoc?.ModelAngleToleranceRadians ?? Math.PI / 180;
 
         internal override IEnumerable<GH_ActiveObject> DownstreamObjects() => Params.Output.OfType<GH_ActiveObject>().SelectMany(p => p.DownstreamObjects());
         public override void ClearData()
@@ -195,7 +176,6 @@ namespace Grasshopper.Kernel
                     return;
                 }
             }
-            RunCount++;
             var access = new GH_DataAccess(this);
             BeforeSolveInstance();
             try { access.Run(SolveInstance); }
@@ -222,7 +202,6 @@ namespace Grasshopper.Kernel
         private readonly int[] m_item;
         private GH_Path m_basePath = new GH_Path(0);
         private int m_iterInBranch, m_itersInBranch;
-        private bool m_abort;
         public GH_DataAccess(GH_Component c) { m_c = c; m_branch = new IList[c.Params.Input.Count]; m_item = new int[c.Params.Input.Count]; }
         public int Iteration { get; private set; }
 
@@ -232,7 +211,7 @@ namespace Grasshopper.Kernel
             var driving = inputs.Where(p => p.Access != GH_ParamAccess.tree).ToList();
             int branchCount = driving.Count == 0 ? 1 : Math.Max(1, driving.Max(p => p.VolatileData.PathCount));
             IGH_Param master = driving.OrderByDescending(p => p.VolatileData.PathCount).FirstOrDefault();
-            for (int b = 0; b < branchCount && !m_abort; b++)
+            for (int b = 0; b < branchCount; b++)
             {
                 int items = 1;
                 for (int i = 0; i < inputs.Count; i++)
@@ -245,7 +224,7 @@ namespace Grasshopper.Kernel
                 }
                 m_basePath = master != null && master.VolatileData.PathCount > 0 ? master.VolatileData.Paths[Math.Min(b, master.VolatileData.PathCount - 1)] : new GH_Path(0);
                 m_itersInBranch = items;
-                for (int k = 0; k < items && !m_abort; k++)
+                for (int k = 0; k < items; k++)
                 {
                     m_iterInBranch = k;
                     for (int i = 0; i < inputs.Count; i++)
@@ -256,9 +235,6 @@ namespace Grasshopper.Kernel
             }
         }
 
-        public void AbortComponentSolution() => m_abort = true;
-        public int ParameterTargetIndex(int paramIndex) => m_iterInBranch;
-        public GH_Path ParameterTargetPath(int paramIndex) => m_basePath;
         private int IndexOf(string name, bool input) => input ? m_c.Params.IndexOfInputParam(name) : m_c.Params.IndexOfOutputParam(name);
 
         private bool Cast<T>(IGH_Param p, IGH_Goo goo, ref T destination)
@@ -327,7 +303,6 @@ namespace Grasshopper.Kernel
             p.AddVolatileData(path, m_iterInBranch, data);
             return true;
         }
-        public bool SetData(string name, object data) => SetData(IndexOf(name, false), data);
 
         private GH_Path ListPath => m_itersInBranch > 1 ? m_basePath.AppendElement(m_iterInBranch) : m_basePath;
         public bool SetDataList(int index, IEnumerable data)
@@ -336,7 +311,6 @@ namespace Grasshopper.Kernel
             p.AddVolatileDataList(ListPath, data ?? new object[0]);
             return true;
         }
-        public bool SetDataList(string name, IEnumerable data) => SetDataList(IndexOf(name, false), data);
 
         public bool SetDataTree(int index, IGH_DataTree tree)
         {

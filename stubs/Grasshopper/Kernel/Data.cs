@@ -12,17 +12,12 @@ namespace Grasshopper.Kernel.Data
     public class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
     {
         private int[] m_idx;
-        public GH_Path() { m_idx = new int[0]; }
         public GH_Path(int index) { m_idx = new[] { index }; }
         public GH_Path(params int[] indices) { m_idx = (int[])indices.Clone(); }
         public GH_Path(GH_Path other) { m_idx = (int[])other.m_idx.Clone(); }
-        public int Length => m_idx.Length;
         public int[] Indices => (int[])m_idx.Clone();
-        public int this[int i] => m_idx[i];
         public GH_Path AppendElement(int e) => new GH_Path(m_idx.Concat(new[] { e }).ToArray());
         public GH_Path PrependElement(int e) => new GH_Path(new[] { e }.Concat(m_idx).ToArray());
-        public GH_Path CullElement() => new GH_Path(m_idx.Take(Math.Max(0, m_idx.Length - 1)).ToArray());
-        public GH_Path CullFirstElement() => new GH_Path(m_idx.Skip(1).ToArray());
         public int CompareTo(GH_Path o)
         {
             for (int i = 0; i < Math.Min(m_idx.Length, o.m_idx.Length); i++) if (m_idx[i] != o.m_idx[i]) return m_idx[i].CompareTo(o.m_idx[i]);
@@ -42,7 +37,6 @@ namespace Grasshopper.Kernel.Data
         bool IsEmpty { get; }
         IList get_Branch(GH_Path path);
         IList get_Branch(int index);
-        void Clear();
         IEnumerable<IGH_Goo> AllGoo { get; }
     }
 
@@ -65,26 +59,19 @@ namespace Grasshopper.Kernel.Data
         public IEnumerable<IGH_Goo> AllGoo => AllData(false).Cast<IGH_Goo>();
         public List<T> this[GH_Path path] => get_Branch(path) as List<T>;
         public List<T> this[int index] => m_data.Values.ElementAt(index);
-        public T get_FirstItem(bool skipNulls) => AllData(skipNulls).FirstOrDefault();
         public GH_Path get_Path(int index) => m_data.Keys.ElementAt(index);
         public List<T> get_DataList(int index) => m_data.Values.ElementAt(index);
-        public List<T> get_DataList(GH_Path path) => m_data.TryGetValue(path, out var b) ? b : null;
-        public T get_DataItem(GH_Path path, int index) { var b = get_DataList(path); return b == null || index < 0 || index >= b.Count ? default(T) : b[index]; }
         public IList get_Branch(GH_Path path) => m_data.TryGetValue(path, out var b) ? b : null;
         public IList get_Branch(int index) => m_data.Values.ElementAt(index);
-        public bool PathExists(GH_Path path) => m_data.ContainsKey(path);
         public List<T> EnsurePath(GH_Path path)
         {
             if (!m_data.TryGetValue(path, out var b)) { b = new List<T>(); m_data[new GH_Path(path)] = b; }
             return b;
         }
-        public List<T> EnsurePath(params int[] path) => EnsurePath(new GH_Path(path));
         public void Append(T data) => Append(data, new GH_Path(0));
         public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
-        public void AppendRange(IEnumerable<T> data) => AppendRange(data, new GH_Path(0));
         public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
         public void MergeStructure(GH_Structure<T> other) { foreach (var kv in other.m_data) EnsurePath(kv.Key).AddRange(kv.Value); }
-        public bool RemovePath(GH_Path path) => m_data.Remove(path);
         public bool ReplacePath(GH_Path find, GH_Path replace)
         {
             if (!m_data.TryGetValue(find, out var b)) return false;
@@ -94,7 +81,6 @@ namespace Grasshopper.Kernel.Data
         public void ClearData() => m_data.Clear();
         public void Flatten() => Flatten(new GH_Path(0));
         public void Flatten(GH_Path path) { var all = FlattenData(); m_data.Clear(); m_data[path] = all; }
-        public GH_Structure<T> Duplicate() => new GH_Structure<T>(this, false);
         public GH_Structure<T> ShallowDuplicate() => new GH_Structure<T>(this, true);
         /// <summary>Removes the leading (or all) path elements that every path shares.</summary>
         public void Simplify(GH_SimplificationMode mode)
@@ -144,31 +130,23 @@ namespace Grasshopper
         public int BranchCount => m_data.Count;
         public int DataCount => m_data.Values.Sum(b => b.Count);
         public List<T> Branch(int index) => m_data.Values.ElementAt(index);
-        public List<T> Branch(GH_Path path) => m_data.TryGetValue(path, out var b) ? b : null;
-        public List<T> Branch(params int[] path) => Branch(new GH_Path(path));
         IList IGH_DataTree.get_Branch(int index) => Branch(index);
-        public GH_Path Path(int index) => m_data.Keys.ElementAt(index);
-        public bool PathExists(GH_Path path) => m_data.ContainsKey(path);
         public List<T> EnsurePath(GH_Path path)
         {
             if (!m_data.TryGetValue(path, out var b)) { b = new List<T>(); m_data[new GH_Path(path)] = b; }
             return b;
         }
-        public List<T> EnsurePath(params int[] path) => EnsurePath(new GH_Path(path));
         public T this[GH_Path path, int index]
         {
             get => m_data[path][index];
             set { var b = EnsurePath(path); while (b.Count <= index) b.Add(default(T)); b[index] = value; }
         }
-        public void Add(T data) => Add(data, new GH_Path(0));
         public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
-        public void AddRange(IEnumerable<T> data) => AddRange(data, new GH_Path(0));
         public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
         public List<T> AllData() => m_data.Values.SelectMany(b => b).ToList();
         public void Flatten() => Flatten(new GH_Path(0));
         public void Flatten(GH_Path path) { var all = AllData(); m_data.Clear(); m_data[path] = all; }
         public bool RemovePath(GH_Path path) => m_data.Remove(path);
-        public void Clear() => m_data.Clear();
         public override string ToString() => string.Format("Tree (Branches={0}, Items={1})", BranchCount, DataCount);
     }
 }

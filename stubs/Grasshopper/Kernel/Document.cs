@@ -43,7 +43,6 @@ namespace Grasshopper.Kernel
         string Category { get; set; }
         string SubCategory { get; set; }
         Guid InstanceGuid { get; }
-        Guid ComponentGuid { get; }
     }
 
     public interface IGH_DocumentObject : IGH_InstanceDescription
@@ -52,26 +51,20 @@ namespace Grasshopper.Kernel
         void CreateAttributes();
         GH_Document OnPingDocument();
         void ExpireSolution(bool recompute);
-        GH_Exposure Exposure { get; }
         bool AppendMenuItems(ToolStripDropDown menu);
     }
 
     public interface IGH_ActiveObject : IGH_DocumentObject
     {
-        bool Locked { get; set; }
         GH_SolutionPhase Phase { get; set; }
         void CollectData();
         void ComputeData();
         void ClearData();
-        IList<string> RuntimeMessages(GH_RuntimeMessageLevel level);
-        void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text);
-        GH_RuntimeMessageLevel RuntimeMessageLevel { get; }
     }
 
     public interface IGH_PreviewObject
     {
         bool Hidden { get; set; }
-        bool IsPreviewCapable { get; }
         BoundingBox ClippingBox { get; }
         void DrawViewportWires(IGH_PreviewArgs args);
         void DrawViewportMeshes(IGH_PreviewArgs args);
@@ -80,17 +73,10 @@ namespace Grasshopper.Kernel
     public interface IGH_PreviewArgs
     {
         Rhino.Display.DisplayPipeline Display { get; }
-        Rhino.Display.RhinoViewport Viewport { get; }
-        Color WireColour { get; }
-        Color WireColour_Selected { get; }
-        Rhino.Display.DisplayMaterial ShadeMaterial { get; }
-        Rhino.Display.DisplayMaterial ShadeMaterial_Selected { get; }
-        int DefaultCurveThickness { get; }
     }
 
     public class GH_InstanceDescription : IGH_InstanceDescription
     {
-        public GH_InstanceDescription() { }
         public GH_InstanceDescription(string name, string nickname, string description, string category, string subCategory)
         {
             Name = name; NickName = nickname; Description = description; Category = category; SubCategory = subCategory;
@@ -102,7 +88,6 @@ namespace Grasshopper.Kernel
         public string SubCategory { get; set; }
         public Guid InstanceGuid { get; internal set; } = Guid.NewGuid();
         public virtual Guid ComponentGuid => GetType().GUID;
-        public void NewInstanceGuid() => InstanceGuid = Guid.NewGuid();
     }
 
     public abstract class GH_DocumentObject : GH_InstanceDescription, IGH_DocumentObject
@@ -115,7 +100,6 @@ namespace Grasshopper.Kernel
         public virtual void CreateAttributes() { m_attributes = new GH_Attributes(this); }
         public virtual GH_Exposure Exposure => GH_Exposure.primary;
         protected virtual Bitmap Icon => null;
-        public Bitmap Icon_24x24 => Icon;
         public virtual GH_Document OnPingDocument()
         {
             if (m_document != null) return m_document;
@@ -153,7 +137,6 @@ namespace Grasshopper.Kernel
             if (!m_messages.Any(m => m.Key == level && m.Value == text)) m_messages.Add(new KeyValuePair<GH_RuntimeMessageLevel, string>(level, text));
         }
         public void ClearRuntimeMessages() => m_messages.Clear();
-        public GH_RuntimeMessageLevel RuntimeMessageLevel => m_messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : m_messages.Max(m => m.Key);
         /// <summary>Clears this object and everything downstream; with recompute, the document solves again.</summary>
         public override void ExpireSolution(bool recompute)
         {
@@ -184,10 +167,7 @@ namespace Grasshopper.Kernel
         public bool IsFilePathDefined => !string.IsNullOrEmpty(FilePath);
         public bool Enabled { get; set; } = true;
         public bool SolutionInProgress => m_solving;
-        public int SolutionCount { get; private set; }
         public IList<IGH_DocumentObject> Objects => m_objects.AsReadOnly();
-        public int ObjectCount => m_objects.Count;
-        public event EventHandler SolutionEnd;
 
         public bool AddObject(IGH_DocumentObject obj, bool update) => AddObject(obj, update, -1);
         public bool AddObject(IGH_DocumentObject obj, bool update, int index)
@@ -214,8 +194,6 @@ namespace Grasshopper.Kernel
             return null;
         }
         public T FindObject<T>(Guid id, bool topLevelOnly) where T : class, IGH_DocumentObject => FindObject(id, topLevelOnly) as T;
-        public GH_Component FindComponent(Guid id) => FindObject(id, true) as GH_Component;
-        public IGH_Param FindParameter(Guid id) => FindObject(id, false) as IGH_Param;
 
         private static IEnumerable<IGH_Param> OwnParams(IGH_DocumentObject o)
         {
@@ -226,14 +204,11 @@ namespace Grasshopper.Kernel
         private IEnumerable<IGH_Param> AllParams() => m_objects.SelectMany(OwnParams);
 
         /// <summary>Grasshopper's scheduled solutions: kept until the host runs them (DMRun's "solve").</summary>
-        public void ScheduleSolution(int delay) => ScheduleSolution(delay, null);
         public void ScheduleSolution(int delay, GH_ScheduleDelegate callback) { m_scheduled.Add(callback); }
-        public int ScheduledCount => m_scheduled.Count;
         public void RunScheduledSolutions()
         {
             var todo = m_scheduled.ToList(); m_scheduled.Clear();
             foreach (var cb in todo) cb?.Invoke(this);
-            foreach (var timer in m_objects.OfType<Special.GH_Timer>().ToList()) timer.Tick(this);
             NewSolution(false);
         }
 
@@ -249,8 +224,6 @@ namespace Grasshopper.Kernel
                 foreach (var o in m_objects.ToList()) Solve(o, done, new HashSet<IGH_DocumentObject>());
             }
             finally { m_solving = false; }
-            SolutionCount++;
-            SolutionEnd?.Invoke(this, EventArgs.Empty);
         }
 
         private void Solve(IGH_DocumentObject obj, HashSet<IGH_DocumentObject> done, HashSet<IGH_DocumentObject> path)
@@ -282,7 +255,6 @@ namespace Grasshopper.Kernel
         public virtual Guid Id => Guid.Empty;
         public virtual string AuthorName => null;
         public virtual string AuthorContact => null;
-        public virtual string Version => GetType().Assembly.GetName().Version.ToString();
     }
 }
 
@@ -292,12 +264,6 @@ namespace Grasshopper.Kernel
     public class GH_PreviewArgs : IGH_PreviewArgs
     {
         public Rhino.Display.DisplayPipeline Display { get; } = new Rhino.Display.DisplayPipeline();
-        public Rhino.Display.RhinoViewport Viewport { get; } = new Rhino.Display.RhinoViewport();
-        public Color WireColour => Color.FromArgb(150, 0, 0);
-        public Color WireColour_Selected => Color.FromArgb(0, 150, 0);
-        public Rhino.Display.DisplayMaterial ShadeMaterial { get; } = new Rhino.Display.DisplayMaterial(Color.FromArgb(150, 0, 0), 0.5);
-        public Rhino.Display.DisplayMaterial ShadeMaterial_Selected { get; } = new Rhino.Display.DisplayMaterial(Color.FromArgb(0, 150, 0), 0.5);
-        public int DefaultCurveThickness => 2;
     }
 }
 

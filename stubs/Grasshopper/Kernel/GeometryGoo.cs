@@ -7,12 +7,6 @@ namespace Grasshopper.Kernel.Types
 {
     public interface IGH_GeometricGoo : IGH_Goo
     {
-        BoundingBox Boundingbox { get; }
-        BoundingBox GetBoundingBox(Transform xform);
-        IGH_GeometricGoo DuplicateGeometry();
-        IGH_GeometricGoo Transform(Transform xform);
-        Guid ReferenceID { get; set; }
-        bool IsReferencedGeometry { get; }
     }
 
     public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo
@@ -23,10 +17,7 @@ namespace Grasshopper.Kernel.Types
         public abstract BoundingBox GetBoundingBox(Transform xform);
         public abstract IGH_GeometricGoo DuplicateGeometry();
         public abstract IGH_GeometricGoo Transform(Transform xform);
-        public virtual IGH_GeometricGoo Morph(object morph) => DuplicateGeometry();
         public override IGH_Goo Duplicate() => DuplicateGeometry();
-        public Guid ReferenceID { get; set; }
-        public bool IsReferencedGeometry => ReferenceID != Guid.Empty;
         public virtual BoundingBox ClippingBox => Boundingbox;
     }
 
@@ -124,7 +115,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Surface() { }
         public GH_Surface(Brep brep) : base(brep) { }
         public GH_Surface(Surface surface) : base(surface?.ToBrep()) { }
-        public GH_Surface(GH_Surface other) : base(other?.Value?.DuplicateBrep()) { }
         public override string TypeName => "Surface";
         public override string TypeDescription => "Contains a single surface (a one-face brep)";
         protected override GH_RefGeometryGoo<Brep> Wrap(Brep v) => new GH_Surface(v);
@@ -140,7 +130,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Brep() { }
         public GH_Brep(Brep brep) : base(brep) { }
-        public GH_Brep(GH_Brep other) : base(other?.Value?.DuplicateBrep()) { }
         public override string TypeName => "Brep";
         public override string TypeDescription => "Contains a single boundary representation";
         protected override GH_RefGeometryGoo<Brep> Wrap(Brep v) => new GH_Brep(v);
@@ -256,8 +245,6 @@ namespace Grasshopper.Kernel.Types
 
     public class GH_PointCharge : GH_FieldElement
     {
-        public GH_PointCharge() { }
-        public GH_PointCharge(Point3d location, double charge) { Location = location; Charge = charge; }
         public Point3d Location { get; set; }
         public double Charge { get; set; } = 1;
         public override BoundingBox BoundingBox => new BoundingBox(Location, Location);
@@ -266,8 +253,6 @@ namespace Grasshopper.Kernel.Types
 
     public class GH_LineCharge : GH_FieldElement
     {
-        public GH_LineCharge() { }
-        public GH_LineCharge(Line line, double charge) { Line = line; Charge = charge; }
         public Line Line { get; set; }
         public double Charge { get; set; } = 1;
         public override BoundingBox BoundingBox => Line.BoundingBox;
@@ -278,7 +263,6 @@ namespace Grasshopper.Kernel.Types
     public class GH_Field : GH_Goo<System.Collections.Generic.List<GH_FieldElement>>
     {
         public GH_Field() { m_value = new System.Collections.Generic.List<GH_FieldElement>(); }
-        public System.Collections.Generic.List<GH_FieldElement> Elements => m_value;
         public override string TypeName => "Field";
         public override string TypeDescription => "Contains a collection of field elements";
         public override IGH_Goo Duplicate() { var f = new GH_Field(); f.m_value.AddRange(m_value); return f; }

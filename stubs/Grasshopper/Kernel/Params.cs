@@ -9,7 +9,6 @@ using Grasshopper.Kernel.Types;
 namespace Grasshopper.Kernel
 {
     public enum GH_ParamAccess { item, list, tree }
-    public enum GH_ParamKind { unknown, floating, input, output }
     public enum GH_DataMapping { None, Flatten, Graft }
 
     public interface IGH_Param : IGH_ActiveObject, IGH_PreviewObject
@@ -18,21 +17,11 @@ namespace Grasshopper.Kernel
         int SourceCount { get; }
         IList<IGH_Param> Recipients { get; }
         bool AddSource(IGH_Param source);
-        bool AddSource(IGH_Param source, int index);
         void RemoveSource(IGH_Param source);
-        void RemoveAllSources();
         IGH_Structure VolatileData { get; }
-        int VolatileDataCount { get; }
         GH_ParamAccess Access { get; set; }
         bool Optional { get; set; }
-        GH_ParamKind Kind { get; }
-        Type Type { get; }
-        string TypeName { get; }
         GH_DataMapping DataMapping { get; set; }
-        bool Simplify { get; set; }
-        bool Reverse { get; set; }
-        /// <summary>Replaces the volatile data with the given items converted to this parameter's type.</summary>
-        void AddVolatileDataTree(IGH_Structure tree);
         void AddVolatileData(GH_Path path, int index, object data);
         void AddVolatileDataList(GH_Path path, System.Collections.IEnumerable list);
     }
@@ -46,24 +35,16 @@ namespace Grasshopper.Kernel
         protected GH_Param(string name, string nickname, string description, string category, string subCategory, GH_ParamAccess access)
             : base(name, nickname, description, category, subCategory) { Access = access; }
         protected GH_Param(IGH_InstanceDescription tag) : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, GH_ParamAccess.item) { }
-        protected GH_Param(IGH_InstanceDescription tag, GH_ParamAccess access) : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, access) { }
 
         public IList<IGH_Param> Sources => m_sources.AsReadOnly();
         public int SourceCount => m_sources.Count;
         public IList<IGH_Param> Recipients => m_recipients.AsReadOnly();
         public GH_Structure<T> VolatileData => m_data;
         IGH_Structure IGH_Param.VolatileData => m_data;
-        public int VolatileDataCount => m_data.DataCount;
         public GH_ParamAccess Access { get; set; }
         public bool Optional { get; set; }
-        public GH_ParamKind Kind => Attributes.Parent == null ? GH_ParamKind.floating : (Attributes.GetTopLevel.DocObject is GH_Component c && c.Params.Output.Contains(this) ? GH_ParamKind.output : GH_ParamKind.input);
-        public Type Type => typeof(T);
-        public virtual string TypeName => typeof(T).Name;
         public GH_DataMapping DataMapping { get; set; }
-        public bool Simplify { get; set; }
-        public bool Reverse { get; set; }
         public bool Hidden { get; set; }
-        public virtual bool IsPreviewCapable => false;
         public virtual Rhino.Geometry.BoundingBox ClippingBox => Rhino.Geometry.BoundingBox.Empty;
         public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
         public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
@@ -126,12 +107,6 @@ namespace Grasshopper.Kernel
                 foreach (var path in m_data.Paths) { int i = 0; foreach (var x in m_data[path]) g.Append(x, path.AppendElement(i++)); }
                 m_data = g;
             }
-            if (Simplify) m_data.Simplify(GH_SimplificationMode.CollapseAllOverlaps);
-        }
-        public void AddVolatileDataTree(IGH_Structure tree)
-        {
-            m_data = new GH_Structure<T>();
-            foreach (var path in tree.Paths) { var b = m_data.EnsurePath(path); foreach (var item in tree.get_Branch(path)) b.Add(Convert((IGH_Goo)item)); }
         }
         /// <summary>Puts the item at its index, as Grasshopper does: iterations that set nothing leave nulls, so items stay in line.</summary>
         public void AddVolatileData(GH_Path path, int index, object data)
@@ -166,10 +141,8 @@ namespace Grasshopper.Kernel
         protected GH_PersistentParam(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory, GH_ParamAccess.item) { }
         protected GH_PersistentParam(IGH_InstanceDescription tag) : base(tag) { }
-        protected GH_PersistentParam(IGH_InstanceDescription tag, bool _) : base(tag) { }
         public GH_Structure<T> PersistentData => m_persistent;
         public int PersistentDataCount => m_persistent.DataCount;
-        public void ClearPersistentData() => m_persistent.Clear();
         /// <summary>Sets the persistent data from values or goo; each converts to this parameter's type.</summary>
         public void SetPersistentData(params object[] values)
         {
@@ -180,7 +153,6 @@ namespace Grasshopper.Kernel
                 else m_persistent.Append(Convert(GH_Convert.ToGoo(v)));
             }
         }
-        public void SetPersistentData(GH_Structure<T> data) { m_persistent = data.Duplicate(); }
         protected override GH_Structure<T> CollectLocalData() => m_persistent.ShallowDuplicate();
         /// <summary>The standard "Internalise data" item comes before the parameter's own items.</summary>
         public override bool AppendMenuItems(ToolStripDropDown menu)

@@ -36,7 +36,6 @@ namespace Grasshopper.GUI.Base
                 m_value = v;
             }
         }
-        public IList<SliderSnapRange> SnapRanges => m_snaps.AsReadOnly();
         public void SetSnapRanges(List<SliderSnapRange> ranges) { m_snaps = new List<SliderSnapRange>(ranges ?? new List<SliderSnapRange>()); Value = m_value; }
     }
 }
@@ -47,9 +46,6 @@ namespace Grasshopper.Kernel.Special
     {
         public bool DrawPaths { get; set; } = true;
         public bool Multiline { get; set; } = true;
-        public bool DrawIndices { get; set; } = true;
-        public bool Wrap { get; set; } = true;
-        public Color Colour { get; set; } = Color.FromArgb(255, 250, 90);
     }
 
     /// <summary>A canvas object that supplies its own value; expiring it makes the wired components solve again.</summary>
@@ -126,18 +122,11 @@ namespace Grasshopper.Kernel.Special
         }
     }
 
-    /// <summary>A timer on the canvas: each tick (the host's "solve") expires the objects it targets.</summary>
+    /// <summary>A timer on the canvas: placed and found in the document; nothing gives it targets, so it expires nothing.</summary>
     public class GH_Timer : GH_DocumentObject
     {
         public GH_Timer() : base("Timer", "Timer", "Fire document solutions at regular intervals", "Params", "Util") { }
         public override Guid ComponentGuid => new Guid("f00b1a2e-f6ac-4a02-9aae-4b7b3c1f0f11");
-        public int Interval { get; set; } = 20;
-        public List<Guid> Targets { get; } = new List<Guid>();
-        public void AddTarget(Guid id) { if (!Targets.Contains(id)) Targets.Add(id); }
-        public void Tick(GH_Document doc)
-        {
-            foreach (var id in Targets) doc.FindObject(id, false)?.ExpireSolution(false);
-        }
     }
 }
 

@@ -53,7 +53,6 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Number() { }
         public GH_Number(double v) : base(v) { }
-        public GH_Number(GH_Number o) : base(o.m_value) { }
         public override string TypeName => "Number";
         public override string TypeDescription => "Represents a floating point value";
         public override IGH_Goo Duplicate() => new GH_Number(m_value);

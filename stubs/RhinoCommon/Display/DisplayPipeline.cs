@@ -39,7 +39,6 @@ namespace Rhino.Display
 
     public class RhinoViewport
     {
-        public RhinoViewport() { }
         internal RhinoViewport(string name, DefinedViewportProjection projection) { Name = name; SetProjection(projection, name, false); }
         public string Name { get; set; } = "Perspective";
         public DisplayModeDescription DisplayMode { get; set; } = DisplayModeDescription.FindByName("Wireframe");
@@ -129,9 +128,7 @@ namespace Rhino.Display
 
     public class DisplayMaterial
     {
-        public DisplayMaterial() { }
         public DisplayMaterial(Color diffuse) { Diffuse = diffuse; }
-        public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; Transparency = transparency; }
         /// <summary>Takes the colours, transparency and textures of a material.</summary>
         public DisplayMaterial(Rhino.DocObjects.Material material)
         {

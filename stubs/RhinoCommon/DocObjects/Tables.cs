@@ -123,11 +123,9 @@ namespace Rhino.DocObjects.Tables
 
     public class ViewTable : IEnumerable<RhinoView>
     {
-        private readonly RhinoDoc m_doc;
         private readonly List<RhinoView> m_views = new List<RhinoView>();
-        internal ViewTable(RhinoDoc doc)
+        internal ViewTable()
         {
-            m_doc = doc;
             // the four views of a new document; Perspective is active
             var size = new Rectangle(0, 0, 800, 600);
             foreach (var p in new[] { DefinedViewportProjection.Top, DefinedViewportProjection.Front, DefinedViewportProjection.Right, DefinedViewportProjection.Perspective })

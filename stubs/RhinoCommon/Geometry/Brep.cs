@@ -19,7 +19,6 @@ namespace Rhino.Geometry
         public Brep Brep => m_brep;
         public bool OrientationIsReversed { get => m_rev; set => m_rev = value; }
         public bool IsSurface => m_loops == null;
-        public int FaceIndex => m_brep.m_faces.IndexOf(this);
         public Surface UnderlyingSurface() => m_srf;
         public Surface DuplicateSurface() => m_srf.DuplicateSurfaceCore();
         public Brep DuplicateFace(bool duplicateMeshes)
@@ -150,11 +149,9 @@ namespace Rhino.Geometry
 
     public partial class BrepEdge
     {
-        internal Curve m_crv; internal List<int> m_faces = new List<int>(); internal Brep m_brep; internal bool m_inner;
-        internal BrepEdge(Brep brep, Curve crv) { m_brep = brep; m_crv = crv; }
+        internal Curve m_crv; internal List<int> m_faces = new List<int>(); internal bool m_inner;
+        internal BrepEdge(Curve crv) { m_crv = crv; }
         public EdgeAdjacency Valence => m_faces.Count == 1 ? EdgeAdjacency.Naked : m_faces.Count == 2 ? EdgeAdjacency.Interior : m_faces.Count == 0 ? EdgeAdjacency.None : EdgeAdjacency.NonManifold;
-        public int[] AdjacentFaces() => m_faces.ToArray();
-        public Brep Brep => m_brep;
         public Curve EdgeCurve => m_crv;
         public override int Degree => m_crv.Degree;
         internal override Interval GetDomain() => m_crv.GetDomain();
@@ -204,7 +201,7 @@ namespace Rhino.Geometry
                 {
                     var c = bounds[k]; var match = edges.FirstOrDefault(e => SameCurve(e.m_crv, c, tol));
                     if (match != null) { match.m_faces.Add(fi); continue; }
-                    var e2 = new BrepEdge(this, c) { m_inner = k >= outer }; e2.m_faces.Add(fi); edges.Add(e2);
+                    var e2 = new BrepEdge(c) { m_inner = k >= outer }; e2.m_faces.Add(fi); edges.Add(e2);
                 }
             }
             m_edges = edges; m_edgeTol = tol; return edges;
@@ -224,7 +221,6 @@ namespace Rhino.Geometry
 
         public override bool IsValid => m_faces.Count > 0;
         public bool IsSolid => m_faces.Count > 0 && EdgeList().All(e => e.m_faces.Count >= 2);
-        public bool IsSurface => m_faces.Count == 1;
         public Brep DuplicateBrep()
         {
             var b = new Brep();
@@ -312,10 +308,8 @@ namespace Rhino.Geometry
             }
             return Math.Abs(vol);
         }
-        public double GetVolume(double relativeTolerance, double absoluteTolerance) => GetVolume();
 
         // ---- edges and joins ----
-        public Curve[] DuplicateEdgeCurves() => DuplicateEdgeCurves(false);
         public Curve[] DuplicateEdgeCurves(bool nakedOnly) => EdgeList().Where(e => !nakedOnly || e.m_faces.Count == 1).Select(e => e.m_crv.DuplicateCurve()).ToArray();
         public Curve[] DuplicateNakedEdgeCurves(bool nakedOuter, bool nakedInner)
         {
@@ -386,7 +380,6 @@ namespace Rhino.Geometry
             b.OrientOutward();
             return b;
         }
-        public static Brep CreateFromBox(BoundingBox box) => CreateFromBox(new Box(box));
         internal static NurbsSurface Bilinear(Point3d a, Point3d b, Point3d c, Point3d d)
         {
             var p = new Point3d[2, 2]; p[0, 0] = a; p[1, 0] = b; p[1, 1] = c; p[0, 1] = d;
@@ -452,7 +445,6 @@ namespace Rhino.Geometry
             b.OrientOutward();
             return b;
         }
-        public static Brep CreateFromSphere(Sphere sphere) => CreateFromSurface(NurbsSurface.CreateFromSphere(sphere));
         /// <summary>Plain stand-in: the face's surface offset along its normals (no trims, no side walls).</summary>
         public static Brep CreateFromOffsetFace(BrepFace face, double offsetDistance, double offsetTolerance, bool bothSides, bool createSolid)
         {
@@ -474,8 +466,6 @@ namespace Rhino.Geometry
             if (solid) b.Join(brep.DuplicateBrep(), tolerance, false);
             return new[] { b };
         }
-        public static Brep[] CreateOffsetBrep(Brep brep, double distance, bool solid, bool extend, double tolerance, out Brep[] outBlends, out Brep[] outWalls)
-            => CreateOffsetBrep(brep, distance, solid, extend, false, tolerance, out outBlends, out outWalls);
         /// <summary>The difference with a convex cutter of planar faces (BrepSplit.cs); plain stand-in for other cutters: the first brep, unchanged.</summary>
         public static Brep[] CreateBooleanDifference(Brep firstBrep, Brep secondBrep, double tolerance) =>
             firstBrep == null ? new Brep[0] : (secondBrep == null ? null : firstBrep.DifferenceConvex(secondBrep, tolerance)) ?? new[] { firstBrep.DuplicateBrep() };
@@ -712,7 +702,6 @@ namespace Rhino.Geometry
     public abstract partial class Surface
     {
         internal virtual Surface Reversed(int direction) => ToNurbsSurface().Reversed(direction);
-        public Surface Reverse(int direction) => Reversed(direction);
     }
 
     public partial class NurbsSurface
@@ -741,7 +730,6 @@ namespace Rhino.Geometry.Collections
     {
         private readonly List<BrepLoop> m_l;
         internal BrepLoopList(List<BrepLoop> loops) { m_l = loops; }
-        public int Count => m_l.Count;
         public BrepLoop this[int index] => m_l[index];
         public IEnumerator<BrepLoop> GetEnumerator() => m_l.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
@@ -753,6 +741,5 @@ namespace Rhino.Geometry.Collections
         private readonly double[] m_k;
         internal NurbsSurfaceKnotList(double[] fullKnots) { m_k = fullKnots; }
         public int Count => m_k.Length - 2;
-        public double this[int index] => m_k[index + 1];
     }
 }

@@ -54,13 +54,11 @@ namespace Rhino.Geometry
             if (d.IsTiny(1e-14)) { var dom = Domain; double h = dom.Length * 1e-6; d = Eval(Math.Min(dom.T1, t + h)) - Eval(Math.Max(dom.T0, t - h)); }
             d.Unitize(); return d;
         }
-        public Vector3d TangentAtStart => TangentAt(Domain.T0);
         public Vector3d TangentAtEnd => TangentAt(Domain.T1);
         public virtual bool IsClosed
         {
             get { var a = PointAtStart; var b = PointAtEnd; double tol = 1e-9 * Math.Max(1, Math.Max(Math.Abs(a.X), Math.Max(Math.Abs(a.Y), Math.Abs(a.Z)))); return a.DistanceTo(b) <= tol && Eval(Domain.Mid).DistanceTo(a) > tol; }
         }
-        public virtual bool IsPeriodic => false;
         public override bool IsValid { get { var d = Domain; return d.IsValid && d.Length > 0 && Eval(d.T0).IsValid; } }
         public bool Reverse() { ReverseCore(); return true; }
 
@@ -78,15 +76,6 @@ namespace Rhino.Geometry
             for (int i = 1; i < ts.Length; i++) ls[i] = ls[i - 1] + SegmentLength(ts[i - 1], ts[i]);
         }
         public double GetLength() { LengthTable(out _, out double[] ls); return ls[ls.Length - 1]; }
-        public double GetLength(Interval subdomain)
-        {
-            var d = Domain; double a = Math.Max(d.T0, subdomain.Min), b = Math.Min(d.T1, subdomain.Max);
-            if (b <= a) return 0;
-            double s = 0; var br = Breaks();
-            var cuts = new List<double> { a }; cuts.AddRange(br.Where(x => x > a && x < b)); cuts.Add(b);
-            for (int i = 0; i + 1 < cuts.Count; i++) for (int k = 0; k < 16; k++) s += SegmentLength(cuts[i] + (cuts[i + 1] - cuts[i]) * k / 16, cuts[i] + (cuts[i + 1] - cuts[i]) * (k + 1) / 16);
-            return s;
-        }
         private double ParamAtLength(double[] ts, double[] ls, double s)
         {
             if (s <= 0) return ts[0];
@@ -99,10 +88,6 @@ namespace Rhino.Geometry
                 if (b - a < 1e-13 * Math.Max(1, Math.Abs(b))) break;
             }
             return (a + b) / 2;
-        }
-        public bool LengthParameter(double segmentLength, out double t)
-        {
-            LengthTable(out double[] ts, out double[] ls); t = ParamAtLength(ts, ls, segmentLength); return segmentLength >= 0 && segmentLength <= ls[ls.Length - 1] * (1 + 1e-9);
         }
         public bool NormalizedLengthParameter(double s, out double t)
         {
@@ -128,7 +113,6 @@ namespace Rhino.Geometry
         }
 
         // ---- division ----
-        public double[] DivideByCount(int segmentCount, bool includeEnds) => DivideByCount(segmentCount, includeEnds, out _);
         public double[] DivideByCount(int segmentCount, bool includeEnds, out Point3d[] points)
         {
             points = null; if (segmentCount < 1) return null;
@@ -143,7 +127,6 @@ namespace Rhino.Geometry
             points = res.Select(Eval).ToArray();
             return res.ToArray();
         }
-        public double[] DivideByLength(double segmentLength, bool includeEnds) => DivideByLength(segmentLength, includeEnds, out _);
         public double[] DivideByLength(double segmentLength, bool includeEnds, out Point3d[] points)
         {
             points = null; if (segmentLength <= 0) return null;
@@ -166,11 +149,6 @@ namespace Rhino.Geometry
             t = GeoMath.Minimize(x => Eval(x).DistanceToSquared(testPoint), a, b, 80);
             if (Eval(t).DistanceToSquared(testPoint) > bd) t = ps[best];
             return true;
-        }
-        public bool ClosestPoint(Point3d testPoint, out double t, double maximumDistance)
-        {
-            ClosestPoint(testPoint, out t);
-            return maximumDistance <= 0 || Eval(t).DistanceTo(testPoint) <= maximumDistance;
         }
 
         // ---- frames ----
@@ -246,11 +224,6 @@ namespace Rhino.Geometry
             var l = new Line(a, b); return pts.All(p => l.ClosestPoint(p, false).DistanceTo(p) <= tolerance);
         }
         public virtual bool TryGetPolyline(out Polyline polyline) { polyline = null; return false; }
-        public bool TryGetPolyline(out Polyline polyline, out double[] parameters)
-        {
-            bool ok = TryGetPolyline(out polyline);
-            parameters = ok ? Breaks() : null; return ok;
-        }
         public bool IsPolyline() => TryGetPolyline(out _);
         public bool TryGetArc(out Arc arc) => TryGetArc(out arc, 1e-6);
         public virtual bool TryGetArc(out Arc arc, double tolerance)
@@ -272,14 +245,12 @@ namespace Rhino.Geometry
             circle = c; return true;
         }
         public CurveOrientation ClosedCurveOrientation() => ClosedCurveOrientation(Plane.WorldXY);
-        public CurveOrientation ClosedCurveOrientation(Vector3d upDirection) => ClosedCurveOrientation(new Plane(Point3d.Origin, upDirection));
         public CurveOrientation ClosedCurveOrientation(Plane plane)
         {
             if (!IsClosed) return CurveOrientation.Undefined;
             double a = GeoMath.SignedArea(Samples(), plane);
             return a > 0 ? CurveOrientation.CounterClockwise : a < 0 ? CurveOrientation.Clockwise : CurveOrientation.Undefined;
         }
-        public PointContainment Contains(Point3d testPoint) => Contains(testPoint, Plane.WorldXY, 0);
         public PointContainment Contains(Point3d testPoint, Plane plane, double tolerance)
         {
             if (!IsClosed) return PointContainment.Unset;
@@ -306,7 +277,6 @@ namespace Rhino.Geometry
             if (t1 - t0 <= 1e-12 * Math.Max(1, d.Length)) return null;
             return TrimCore(t0, t1);
         }
-        public Curve[] Split(double t) => Split(new[] { t });
         public Curve[] Split(IEnumerable<double> t)
         {
             var d = Domain; double eps = 1e-9 * Math.Max(1, d.Length);

@@ -36,7 +36,6 @@ namespace Rhino.Geometry
     public partial class PolylineCurve
     {
         internal List<Point3d> m_pts; internal double[] m_t;
-        public PolylineCurve() : this(new Point3d[0]) { }
         public PolylineCurve(IEnumerable<Point3d> points)
         {
             m_pts = points.ToList(); m_t = new double[m_pts.Count];
@@ -45,7 +44,6 @@ namespace Rhino.Geometry
         internal PolylineCurve(List<Point3d> pts, double[] t) { m_pts = pts; m_t = t; }
         public int PointCount => m_pts.Count;
         public Point3d Point(int index) => m_pts[index];
-        public void SetPoint(int index, Point3d point) => m_pts[index] = point;
         public Polyline ToPolyline() => new Polyline(m_pts);
         public override int Degree => 1;
         public override bool IsClosed => m_pts.Count > 2 && m_pts[0].DistanceTo(m_pts[m_pts.Count - 1]) <= 1e-12 * Math.Max(1, m_pts[0].DistanceTo(Rhino.Geometry.Point3d.Origin));
@@ -104,7 +102,6 @@ namespace Rhino.Geometry
         public ArcCurve(Circle circle) { m_plane = circle.Plane; m_r = circle.Radius; m_ang = new Interval(0, 2 * Math.PI); m_dom = m_ang; }
         internal ArcCurve(Plane pl, double r, Interval ang, Interval dom) { m_plane = pl; m_r = r; m_ang = ang; m_dom = dom; }
         public Arc Arc => new Arc(new Circle(m_plane, m_r), m_ang);
-        public double Radius => m_r;
         public bool IsCompleteCircle => Math.Abs(m_ang.Length - 2 * Math.PI) < 1e-12;
         public override int Degree => 2;
         public override bool IsClosed => IsCompleteCircle;
@@ -172,8 +169,6 @@ namespace Rhino.Geometry
     {
         internal List<Curve> m_segs = new List<Curve>();
         public PolyCurve() { }
-        public int SegmentCount => m_segs.Count;
-        public Curve SegmentCurve(int index) => m_segs[index];
         public bool Append(Line line) => Append(new LineCurve(line));
         public bool Append(Arc arc) => Append(new ArcCurve(arc));
         public bool Append(Curve curve)

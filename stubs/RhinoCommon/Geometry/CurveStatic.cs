@@ -64,7 +64,6 @@ namespace Rhino.Geometry
             return NurbsCurve.Interpolate(pts, degree);
         }
         /// <summary>A periodic curve through the control points of a closed curve's NURBS form.</summary>
-        public static Curve CreatePeriodicCurve(Curve curve) => CreatePeriodicCurve(curve, true);
         public static Curve CreatePeriodicCurve(Curve curve, bool smooth)
         {
             if (curve == null || !curve.IsClosed) return null;
@@ -125,7 +124,6 @@ namespace Rhino.Geometry
             }
             return res.ToArray();
         }
-        public static Curve[] ProjectToBrep(Curve curve, IEnumerable<Brep> breps, Vector3d direction, double tolerance) => breps.SelectMany(b => ProjectToBrep(curve, b, direction, tolerance)).ToArray();
         internal static bool RaySurface(Surface s, Point3d p, Vector3d d, out Point3d hit)
         {
             // Newton on S(u,v) - (p + t d) = 0 from the closest point

@@ -70,9 +70,7 @@ namespace Rhino.Geometry
         internal abstract GeometryBase DuplicateGeometry();
 
         public bool Transform(Transform xform) { ApplyTransform(xform); return true; }
-        public bool Translate(Vector3d v) => Transform(Geometry.Transform.Translation(v));
         public bool Rotate(double angle, Vector3d axis, Point3d center) => Transform(Geometry.Transform.Rotation(angle, axis, center));
-        public bool Scale(double factor) => Transform(Geometry.Transform.Scale(Point3d.Origin, factor));
         public GeometryBase Duplicate() => DuplicateGeometry();
         public GeometryBase DuplicateShallow() => DuplicateGeometry();
 

@@ -13,9 +13,7 @@ namespace Rhino.Geometry.Intersect
     {
         public IntersectionEventType EventType { get; internal set; } = IntersectionEventType.Point;
         public bool IsPoint => EventType == IntersectionEventType.Point;
-        public bool IsOverlap => EventType == IntersectionEventType.Overlap;
         public Point3d PointA { get; internal set; }
-        public Point3d PointB { get; internal set; }
         public double ParameterA { get; internal set; }
         public double ParameterB { get; internal set; }
         public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture, "Intersection at {0} (t={1})", PointA, ParameterA);
@@ -28,10 +26,10 @@ namespace Rhino.Geometry.Intersect
         public IntersectionEvent this[int index] => m_events[index];
         public IEnumerator<IntersectionEvent> GetEnumerator() => m_events.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
-        internal void AddPoint(Point3d a, double ta, Point3d b, double tb)
+        internal void AddPoint(Point3d a, double ta, double tb)
         {
             if (m_events.Any(e => Math.Abs(e.ParameterA - ta) < 1e-9 && e.PointA.DistanceTo(a) < 1e-9)) return;
-            m_events.Add(new IntersectionEvent { PointA = a, ParameterA = ta, PointB = b, ParameterB = tb });
+            m_events.Add(new IntersectionEvent { PointA = a, ParameterA = ta, ParameterB = tb });
         }
     }
 
@@ -70,7 +68,7 @@ namespace Rhino.Geometry.Intersect
             foreach (var t in Roots(curve, x => plane.DistanceTo(curve.PointAt(x)), tolerance * 1e-3))
             {
                 var p = curve.PointAt(t); plane.ClosestParameter(p, out double u, out double v);
-                ci.AddPoint(p, t, p, u);
+                ci.AddPoint(p, t, u);
             }
             return ci;
         }
@@ -89,7 +87,7 @@ namespace Rhino.Geometry.Intersect
             foreach (var t in Roots(curve, Signed, tol))
             {
                 var p = curve.PointAt(t); surface.ClosestPoint(p, out double u, out double v); var q = surface.PointAt(u, v);
-                if (p.DistanceTo(q) <= Math.Max(tol * 100, 1e-6 * Math.Max(1, new Vector3d(p).Length))) ci.AddPoint(p, t, q, u);
+                if (p.DistanceTo(q) <= Math.Max(tol * 100, 1e-6 * Math.Max(1, new Vector3d(p).Length))) ci.AddPoint(p, t, u);
             }
             return ci;
         }
@@ -127,7 +125,7 @@ namespace Rhino.Geometry.Intersect
                     var p = a.PointAt(x); var q = b.PointAt(y);
                     if (p.DistanceTo(q) > Math.Max(tol, 1e-6) * 10) continue;
                     if (self && Math.Abs(x - y) < 1e-9) continue;
-                    ci.AddPoint(p, Math.Min(x, self ? y : x), q, self ? Math.Max(x, y) : y);
+                    ci.AddPoint(p, Math.Min(x, self ? y : x), self ? Math.Max(x, y) : y);
                 }
         }
         /// <summary>Closest approach of two segments: true when both parameters fall on the segments.</summary>

@@ -12,7 +12,6 @@ namespace Rhino.Collections
     {
         public Point3dList() { }
         public Point3dList(IEnumerable<Point3d> points) : base(points) { }
-        public BoundingBox BoundingBox => Count == 0 ? BoundingBox.Empty : new BoundingBox(this);
     }
 }
 
@@ -50,7 +49,6 @@ namespace Rhino.Geometry
     {
         public Point3d A, B, C;
         public Triangle3d(Point3d a, Point3d b, Point3d c) { A = a; B = b; C = c; }
-        public double Area => Vector3d.CrossProduct(B - A, C - A).Length / 2;
         public Polyline ToPolyline() => new Polyline(new[] { A, B, C, A });
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Triangle ({0}; {1}; {2})", A, B, C);
     }
@@ -59,9 +57,7 @@ namespace Rhino.Geometry
     {
         private Plane m_plane; private double m_radius;
         public Circle(Plane plane, double radius) { m_plane = plane; m_radius = radius; }
-        public Circle(double radius) : this(Plane.WorldXY, radius) { }
         public Circle(Point3d center, double radius) : this(new Plane(center, Vector3d.ZAxis), radius) { }
-        public Circle(Plane plane, Point3d center, double radius) { plane.Origin = center; m_plane = plane; m_radius = radius; }
         /// <summary>The circle through three points.</summary>
         public Circle(Point3d a, Point3d b, Point3d c)
         {
@@ -74,14 +70,12 @@ namespace Rhino.Geometry
         }
         public Plane Plane { get => m_plane; set => m_plane = value; }
         public double Radius { get => m_radius; set => m_radius = value; }
-        public double Diameter { get => 2 * m_radius; set => m_radius = value / 2; }
         public Point3d Center { get => m_plane.Origin; set => m_plane.Origin = value; }
         public Vector3d Normal => m_plane.ZAxis;
         public double Circumference => 2 * Math.PI * Math.Abs(m_radius);
         public bool IsValid => m_radius > 0 && m_plane.IsValid;
         public BoundingBox BoundingBox => ToNurbsCurve().GetBoundingBox(true);
         public Point3d PointAt(double t) => m_plane.Origin + m_radius * (Math.Cos(t) * m_plane.XAxis + Math.Sin(t) * m_plane.YAxis);
-        public Vector3d TangentAt(double t) { var v = -Math.Sin(t) * m_plane.XAxis + Math.Cos(t) * m_plane.YAxis; v.Unitize(); return v; }
         public bool ClosestParameter(Point3d p, out double t)
         {
             m_plane.ClosestParameter(p, out double s, out double r);
@@ -137,16 +131,9 @@ namespace Rhino.Geometry
         }
         public Plane Plane => m_plane;
         public double Radius => m_radius;
-        public Point3d Center => m_plane.Origin;
         public double Angle => m_angle.Length;
         public Interval AngleDomain => m_angle;
-        public double Length => Math.Abs(Angle * m_radius);
         public bool IsValid => m_radius > 0 && m_plane.IsValid && m_angle.Length > 0;
-        public bool IsCircle => Math.Abs(Angle - 2 * Math.PI) < 1e-12;
-        public Point3d StartPoint => PointAt(m_angle.T0);
-        public Point3d EndPoint => PointAt(m_angle.T1);
-        public Point3d MidPoint => PointAt(m_angle.Mid);
-        public Point3d PointAt(double t) => m_plane.Origin + m_radius * (Math.Cos(t) * m_plane.XAxis + Math.Sin(t) * m_plane.YAxis);
         public bool Transform(Transform xf)
         {
             var c = new Circle(m_plane, m_radius); c.Transform(xf); m_plane = c.Plane; m_radius = c.Radius; return true;
@@ -171,9 +158,6 @@ namespace Rhino.Geometry
         public Interval Y { get => m_y; set => m_y = value; }
         public double Width => Math.Abs(m_x.Length);
         public double Height => Math.Abs(m_y.Length);
-        public double Area => Width * Height;
-        public double Circumference => 2 * (Width + Height);
-        public Point3d Center => m_plane.PointAt(m_x.Mid, m_y.Mid);
         public bool IsValid => m_plane.IsValid && m_x.IsValid && m_y.IsValid && m_x.Length != 0 && m_y.Length != 0;
         public Point3d Corner(int index)
         {
@@ -201,12 +185,9 @@ namespace Rhino.Geometry
     {
         public Polyline() { }
         public Polyline(IEnumerable<Point3d> points) : base(points) { }
-        public bool IsValid => Count >= 2;
         public int SegmentCount => Math.Max(0, Count - 1);
         public bool IsClosed => Count > 2 && this[0].DistanceTo(this[Count - 1]) < RhinoMath.ZeroTolerance;
         public double Length { get { double l = 0; for (int i = 1; i < Count; i++) l += this[i - 1].DistanceTo(this[i]); return l; } }
-        public Point3d First => this[0];
-        public Point3d Last => this[Count - 1];
         /// <summary>Point at a parameter: the integer part is the segment, the fraction the place along it.</summary>
         public Point3d PointAt(double t)
         {
@@ -215,8 +196,6 @@ namespace Rhino.Geometry
             if (Count == 1) return this[0];
             return new Line(this[i], this[i + 1]).PointAt(t - i);
         }
-        public Line SegmentAt(int i) => new Line(this[i], this[i + 1]);
-        public Line[] GetSegments() { var s = new Line[SegmentCount]; for (int i = 0; i < s.Length; i++) s[i] = SegmentAt(i); return s; }
         /// <summary>The length-weighted centre of the segments (the vertex average for a single point).</summary>
         public Point3d CenterPoint()
         {
@@ -227,21 +206,7 @@ namespace Rhino.Geometry
             if (total <= 0) { c = new Point3d(); foreach (var p in this) c += p; return c / Count; }
             return c / total;
         }
-        public double ClosestParameter(Point3d p)
-        {
-            double best = double.MaxValue, bt = 0;
-            for (int i = 0; i + 1 < Count; i++)
-            {
-                var l = new Line(this[i], this[i + 1]); double t = RhinoMath.Clamp(l.ClosestParameter(p), 0, 1);
-                double d = l.PointAt(t).DistanceTo(p); if (d < best) { best = d; bt = i + t; }
-            }
-            return bt;
-        }
-        public Point3d ClosestPoint(Point3d p) => PointAt(ClosestParameter(p));
-        public bool Transform(Transform xf) { for (int i = 0; i < Count; i++) this[i] = xf * this[i]; return true; }
-        public Polyline Duplicate() => new Polyline(this);
         public NurbsCurve ToNurbsCurve() => new PolylineCurve(this).ToNurbsCurve();
-        public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Polyline ({0} points, length {1:0.###})", Count, Length);
     }
 
@@ -255,22 +220,6 @@ namespace Rhino.Geometry
             if (!bbox.IsValid) { m_plane = Plane.Unset; m_x = m_y = m_z = Interval.Unset; return; }
             m_x = new Interval(bbox.Min.X, bbox.Max.X); m_y = new Interval(bbox.Min.Y, bbox.Max.Y); m_z = new Interval(bbox.Min.Z, bbox.Max.Z);
         }
-        /// <summary>The box in the plane's coordinates around the points.</summary>
-        public Box(Plane basePlane, IEnumerable<Point3d> points)
-        {
-            m_plane = basePlane; m_x = m_y = m_z = Interval.Unset;
-            foreach (var p in points)
-            {
-                var d = p - basePlane.Origin; double a = d * basePlane.XAxis, b = d * basePlane.YAxis, c = d * basePlane.ZAxis;
-                if (!m_x.IsValid) { m_x = new Interval(a, a); m_y = new Interval(b, b); m_z = new Interval(c, c); }
-                else { m_x.Grow(a); m_y.Grow(b); m_z.Grow(c); }
-            }
-        }
-        public Box(Plane basePlane, BoundingBox bbox)
-        {
-            m_plane = basePlane; m_x = new Interval(bbox.Min.X, bbox.Max.X); m_y = new Interval(bbox.Min.Y, bbox.Max.Y); m_z = new Interval(bbox.Min.Z, bbox.Max.Z);
-        }
-        public Box(Plane basePlane, GeometryBase geometry) : this(basePlane, geometry.GetBoundingBox(basePlane)) { }
         public static Box Empty => new Box(Plane.WorldXY, new Interval(0, 0), new Interval(0, 0), new Interval(0, 0));
         public static Box Unset => new Box(Plane.Unset, Interval.Unset, Interval.Unset, Interval.Unset);
         public Plane Plane { get => m_plane; set => m_plane = value; }
@@ -280,7 +229,6 @@ namespace Rhino.Geometry
         public bool IsValid => m_plane.IsValid && m_x.IsValid && m_y.IsValid && m_z.IsValid && m_x.Length > 0 && m_y.Length > 0 && m_z.Length > 0;
         public Point3d Center => PointAt(0.5, 0.5, 0.5);
         public double Volume => Math.Abs(m_x.Length * m_y.Length * m_z.Length);
-        public double Area => 2 * (Math.Abs(m_x.Length * m_y.Length) + Math.Abs(m_y.Length * m_z.Length) + Math.Abs(m_z.Length * m_x.Length));
         public Point3d PointAt(double x, double y, double z) => m_plane.PointAt(m_x.ParameterAt(x), m_y.ParameterAt(y), m_z.ParameterAt(z));
         public Point3d[] GetCorners()
         {
@@ -294,15 +242,6 @@ namespace Rhino.Geometry
             m_x = Grow(m_x, x); m_y = Grow(m_y, y); m_z = Grow(m_z, z);
         }
         private static Interval Grow(Interval i, double d) => i.T0 <= i.T1 ? new Interval(i.T0 - d, i.T1 + d) : new Interval(i.T0 + d, i.T1 - d);
-        public bool Contains(Point3d p)
-        {
-            var d = p - m_plane.Origin; return m_x.IncludesParameter(d * m_plane.XAxis) && m_y.IncludesParameter(d * m_plane.YAxis) && m_z.IncludesParameter(d * m_plane.ZAxis);
-        }
-        public Point3d ClosestPoint(Point3d p)
-        {
-            var d = p - m_plane.Origin;
-            return m_plane.PointAt(RhinoMath.Clamp(d * m_plane.XAxis, m_x.Min, m_x.Max), RhinoMath.Clamp(d * m_plane.YAxis, m_y.Min, m_y.Max), RhinoMath.Clamp(d * m_plane.ZAxis, m_z.Min, m_z.Max));
-        }
         /// <summary>Moves the box; a transform that shears or scales unevenly gives the box of the moved corners in the moved frame.</summary>
         public bool Transform(Transform xf)
         {
@@ -322,16 +261,10 @@ namespace Rhino.Geometry
     {
         private Circle m_base; private double m_h0, m_h1;
         public Cylinder(Circle baseCircle, double height) { m_base = baseCircle; m_h0 = Math.Min(0, height); m_h1 = Math.Max(0, height); }
-        public Cylinder(Circle baseCircle) : this(baseCircle, 0) { }
-        public Circle BaseCircle => m_base;
         public double Radius => m_base.Radius;
         public double Height1 => m_h0;
         public double Height2 => m_h1;
         public double TotalHeight => m_h1 - m_h0;
-        public Plane BasePlane => m_base.Plane;
-        public Vector3d Axis => m_base.Normal;
-        public Point3d Center => m_base.Center;
-        public bool IsValid => m_base.IsValid && m_h1 > m_h0;
         public Circle CircleAt(double h) { var p = m_base.Plane; p.Origin = p.Origin + p.ZAxis * h; return new Circle(p, m_base.Radius); }
         public Brep ToBrep(bool capBottom, bool capTop) => Brep.CreateFromCylinder(this, capBottom, capTop);
         public NurbsSurface ToNurbsSurface() => NurbsSurface.CreateExtrusion(CircleAt(m_h0).ToNurbsCurve(), m_base.Normal * (m_h1 - m_h0));
@@ -342,17 +275,9 @@ namespace Rhino.Geometry
     {
         private Plane m_plane; private double m_radius;
         public Sphere(Point3d center, double radius) { m_plane = new Plane(center, Vector3d.XAxis, Vector3d.YAxis); m_radius = radius; }
-        public Sphere(Plane equatorialPlane, double radius) { m_plane = equatorialPlane; m_radius = radius; }
         public Point3d Center => m_plane.Origin;
         public double Radius => m_radius;
         public Plane EquatorialPlane => m_plane;
-        public bool IsValid => m_radius > 0 && m_plane.IsValid;
-        public BoundingBox BoundingBox => new BoundingBox(Center - new Vector3d(m_radius, m_radius, m_radius), Center + new Vector3d(m_radius, m_radius, m_radius));
-        public Point3d PointAt(double longitude, double latitude)
-            => Center + m_radius * (Math.Cos(latitude) * (Math.Cos(longitude) * m_plane.XAxis + Math.Sin(longitude) * m_plane.YAxis) + Math.Sin(latitude) * m_plane.ZAxis);
-        public Point3d ClosestPoint(Point3d p) { var d = p - Center; if (!d.Unitize()) d = m_plane.XAxis; return Center + d * m_radius; }
-        public Brep ToBrep() => NurbsSurface.CreateFromSphere(this).ToBrep();
-        public NurbsSurface ToNurbsSurface() => NurbsSurface.CreateFromSphere(this);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Sphere (center {0}, radius {1:0.###})", Center, m_radius);
     }
 }

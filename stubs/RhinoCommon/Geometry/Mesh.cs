@@ -14,7 +14,6 @@ namespace Rhino.Geometry
         public MeshFace(int a, int b, int c) { A = a; B = b; C = c; D = c; }
         public MeshFace(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; }
         public bool IsTriangle => C == D;
-        public bool IsQuad => C != D;
         internal int[] Corners => IsTriangle ? new[] { A, B, C } : new[] { A, B, C, D };
         public override string ToString() => IsTriangle ? string.Format("T({0},{1},{2})", A, B, C) : string.Format("Q({0},{1},{2},{3})", A, B, C, D);
     }
@@ -117,12 +116,6 @@ namespace Rhino.Geometry
                     v += new Vector3d(m_v[c[0]]) * Vector3d.CrossProduct(new Vector3d(m_v[c[k]]), new Vector3d(m_v[c[k + 1]])) / 6;
             }
             return v;
-        }
-        internal double Area()
-        {
-            double a = 0;
-            foreach (var f in m_f) { var c = f.Corners; for (int k = 1; k + 1 < c.Length; k++) a += Vector3d.CrossProduct((Point3d)m_v[c[k]] - (Point3d)m_v[c[0]], (Point3d)m_v[c[k + 1]] - (Point3d)m_v[c[0]]).Length / 2; }
-            return a;
         }
         /// <summary>Merges vertices at the same place (the angle is not used: every coincident pair is merged).</summary>
         public void Weld(double angleToleranceRadians)
@@ -297,8 +290,6 @@ namespace Rhino.Geometry.Collections
         public int Count => m_m.m_v.Count;
         public Point3f this[int index] { get => m_m.m_v[index]; set => m_m.m_v[index] = value; }
         public int Add(double x, double y, double z) { m_m.m_v.Add(new Point3f((float)x, (float)y, (float)z)); return m_m.m_v.Count - 1; }
-        public int Add(Point3d p) => Add(p.X, p.Y, p.Z);
-        public Point3d[] ToPoint3dArray() => m_m.m_v.Select(v => (Point3d)v).ToArray();
     }
 
     public class MeshFaceList
@@ -306,7 +297,6 @@ namespace Rhino.Geometry.Collections
         private readonly Mesh m_m;
         internal MeshFaceList(Mesh m) { m_m = m; }
         public int Count => m_m.m_f.Count;
-        public MeshFace this[int index] => m_m.m_f[index];
         public int AddFace(int a, int b, int c) { m_m.m_f.Add(new MeshFace(a, b, c)); return m_m.m_f.Count - 1; }
         public int AddFace(int a, int b, int c, int d) { m_m.m_f.Add(new MeshFace(a, b, c, d)); return m_m.m_f.Count - 1; }
     }

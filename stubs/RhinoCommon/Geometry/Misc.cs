@@ -54,28 +54,17 @@ namespace Rhino.Geometry
     public class AreaMassProperties
     {
         public double Area { get; private set; }
-        public Point3d Centroid { get; private set; }
         public static AreaMassProperties Compute(Brep brep)
         {
             if (brep == null) return null;
-            var pts = new List<Point3d>(); brep.CollectPoints(pts);
-            return new AreaMassProperties { Area = brep.GetArea(), Centroid = pts.Count == 0 ? Point3d.Origin : new BoundingBox(pts).Center };
+            return new AreaMassProperties { Area = brep.GetArea() };
         }
         /// <summary>The area inside a closed planar curve.</summary>
         public static AreaMassProperties Compute(Curve closedPlanarCurve)
         {
             if (closedPlanarCurve == null || !closedPlanarCurve.IsClosed || !closedPlanarCurve.TryGetPlane(out Plane pl)) return null;
-            var pts = closedPlanarCurve.Samples(32);
-            double a = closedPlanarCurve.PlanarArea(pl); double cx = 0, cy = 0; int n = pts.Count;
-            for (int i = 0; i < n; i++)
-            {
-                pl.ClosestParameter(pts[i], out double x0, out double y0); pl.ClosestParameter(pts[(i + 1) % n], out double x1, out double y1);
-                double cr = x0 * y1 - x1 * y0; cx += (x0 + x1) * cr; cy += (y0 + y1) * cr;
-            }
-            var c = a == 0 ? pl.Origin : pl.PointAt(cx / (6 * a), cy / (6 * a));
-            return new AreaMassProperties { Area = Math.Abs(a), Centroid = c };
+            return new AreaMassProperties { Area = Math.Abs(closedPlanarCurve.PlanarArea(pl)) };
         }
-        public static AreaMassProperties Compute(Surface surface) => Compute(Brep.CreateFromSurface(surface));
     }
 
     public class RTreeEventArgs : EventArgs
@@ -90,9 +79,7 @@ namespace Rhino.Geometry
     {
         private readonly List<KeyValuePair<BoundingBox, int>> m_items = new List<KeyValuePair<BoundingBox, int>>();
         public RTree() { }
-        public int Count => m_items.Count;
         public bool Insert(Point3d point, int elementId) { m_items.Add(new KeyValuePair<BoundingBox, int>(new BoundingBox(point, point), elementId)); return true; }
-        public bool Insert(BoundingBox box, int elementId) { m_items.Add(new KeyValuePair<BoundingBox, int>(box, elementId)); return true; }
         public bool Search(BoundingBox box, EventHandler<RTreeEventArgs> callback)
         {
             bool found = false;
@@ -112,9 +99,7 @@ namespace Rhino.Geometry
     {
         private readonly Brep m_brep;
         public Unroller(Brep brep) { m_brep = brep; }
-        public Unroller(Surface surface) { m_brep = surface?.ToBrep(); }
         public double AbsoluteTolerance { get; set; } = 0.01;
-        public double RelativeTolerance { get; set; }
         public Brep[] PerformUnroll(out Curve[] unrolledCurves, out Point3d[] unrolledPoints, out TextDot[] unrolledDots)
         {
             unrolledCurves = new Curve[0]; unrolledPoints = new Point3d[0]; unrolledDots = new TextDot[0];

@@ -12,7 +12,6 @@ namespace Rhino.Geometry
     public partial class ControlPoint
     {
         public ControlPoint(Point3d location, double weight) { Location = location; Weight = weight; }
-        public ControlPoint(Point3d location) : this(location, 1) { }
         public Point3d Location { get; set; }
         public double Weight { get; set; }
         public override string ToString() => Location + " w=" + Weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -31,7 +30,6 @@ namespace Rhino.Geometry
         {
             m_deg = degree; m_p = points; m_w = weights ?? Enumerable.Repeat(1.0, points.Length).ToArray(); m_k = knots;
         }
-        public NurbsCurve(int degree, int pointCount) : this(degree, new Point3d[pointCount], null, ClampedUniformKnots(pointCount, degree)) { }
 
         internal static double[] ClampedUniformKnots(int n, int p)
         {
@@ -60,9 +58,6 @@ namespace Rhino.Geometry
         }
 
         public override int Degree => m_deg;
-        public int Order => m_deg + 1;
-        public bool IsRational => m_w.Any(w => Math.Abs(w - 1) > 1e-14);
-        public override bool IsPeriodic => m_periodic;
         public NurbsCurvePointList Points => new NurbsCurvePointList(this);
         internal int N => m_p.Length;
 
@@ -271,7 +266,6 @@ namespace Rhino.Geometry
             var d = GetDomain();
             return GrevilleParams().Select(t => m_periodic ? d.T0 + ((t - d.T0) % d.Length + d.Length) % d.Length : RhinoMath.Clamp(t, d.T0, d.T1)).ToArray();
         }
-        public Point3dList GrevillePoints() => GrevillePoints(true);
         public Point3dList GrevillePoints(bool all)
         {
             var res = new Point3dList(GrevilleInDomain().Select(Eval));
@@ -399,8 +393,6 @@ namespace Rhino.Geometry.Collections
             get => new ControlPoint(m_c.m_p[index], m_c.m_w[index]);
             set { m_c.m_p[index] = value.Location; m_c.m_w[index] = value.Weight; }
         }
-        public bool SetPoint(int index, Point3d point) { m_c.m_p[index] = point; return true; }
-        public bool SetPoint(int index, Point3d point, double weight) { m_c.m_p[index] = point; m_c.m_w[index] = weight; return true; }
         public IEnumerator<ControlPoint> GetEnumerator() { for (int i = 0; i < Count; i++) yield return this[i]; }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -22,11 +22,6 @@ namespace Rhino.Geometry
         }
         public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin) { }
         public Plane(Plane other) : this() { this = other; }
-        public Plane(double a, double b, double c, double d) : this()
-        {
-            var n = new Vector3d(a, b, c); double l2 = n.SquareLength;
-            this = new Plane(new Point3d(-d * a / l2, -d * b / l2, -d * c / l2), n);
-        }
         public static Plane WorldXY => new Plane { m_origin = Point3d.Origin, m_x = Vector3d.XAxis, m_y = Vector3d.YAxis, m_z = Vector3d.ZAxis };
         public static Plane WorldYZ => new Plane { m_origin = Point3d.Origin, m_x = Vector3d.YAxis, m_y = Vector3d.ZAxis, m_z = Vector3d.XAxis };
         public static Plane WorldZX => new Plane { m_origin = Point3d.Origin, m_x = Vector3d.ZAxis, m_y = Vector3d.XAxis, m_z = Vector3d.YAxis };
@@ -45,23 +40,13 @@ namespace Rhino.Geometry
         public bool ClosestParameter(Point3d p, out double s, out double t) { var d = p - m_origin; s = d * m_x; t = d * m_y; return true; }
         public Point3d ClosestPoint(Point3d p) { ClosestParameter(p, out double s, out double t); return PointAt(s, t); }
         public double DistanceTo(Point3d p) => (p - m_origin) * m_z;
-        public bool RemapToPlaneSpace(Point3d p, out Point3d mapped) { var d = p - m_origin; mapped = new Point3d(d * m_x, d * m_y, d * m_z); return true; }
-        public double[] GetPlaneEquation() => new[] { m_z.X, m_z.Y, m_z.Z, -(m_z * new Vector3d(m_origin)) };
-        public double ValueAt(Point3d p) => DistanceTo(p);
         public void Flip() { var t = m_x; m_x = m_y; m_y = t; m_z = -m_z; }
-        public bool Translate(Vector3d v) { m_origin += v; return true; }
         public bool Rotate(double angle, Vector3d axis) => Rotate(angle, axis, m_origin);
         public bool Rotate(double angle, Vector3d axis, Point3d center) => Transform(Geometry.Transform.Rotation(angle, axis, center));
         public bool Transform(Transform xf)
         {
             var o = xf * m_origin; var px = xf * (m_origin + m_x); var py = xf * (m_origin + m_y);
             this = new Plane(o, px - o, py - o); return true;
-        }
-        public bool ExtendThroughBox(BoundingBox box, out Interval s, out Interval t)
-        {
-            s = Interval.Unset; t = Interval.Unset;
-            foreach (var c in box.GetCorners()) { ClosestParameter(c, out double a, out double b); if (!s.IsValid) { s = new Interval(a, a); t = new Interval(b, b); } else { s.Grow(a); t.Grow(b); } }
-            return true;
         }
         public static Plane FitPlaneToPoints(System.Collections.Generic.IEnumerable<Point3d> points, out Plane plane)
         {
@@ -91,15 +76,12 @@ namespace Rhino.Geometry
         public double M00, M01, M02, M03, M10, M11, M12, M13, M20, M21, M22, M23, M30, M31, M32, M33;
         public Transform(double diagonal) : this() { M00 = M11 = M22 = M33 = diagonal; }
         public static Transform Identity => new Transform(1);
-        public static Transform ZeroTransformation => new Transform(0);
-        public bool IsValid => true;
         public double this[int r, int c]
         {
             get { switch (r * 4 + c) { case 0: return M00; case 1: return M01; case 2: return M02; case 3: return M03; case 4: return M10; case 5: return M11; case 6: return M12; case 7: return M13; case 8: return M20; case 9: return M21; case 10: return M22; case 11: return M23; case 12: return M30; case 13: return M31; case 14: return M32; default: return M33; } }
             set { switch (r * 4 + c) { case 0: M00 = value; break; case 1: M01 = value; break; case 2: M02 = value; break; case 3: M03 = value; break; case 4: M10 = value; break; case 5: M11 = value; break; case 6: M12 = value; break; case 7: M13 = value; break; case 8: M20 = value; break; case 9: M21 = value; break; case 10: M22 = value; break; case 11: M23 = value; break; case 12: M30 = value; break; case 13: M31 = value; break; case 14: M32 = value; break; default: M33 = value; break; } }
         }
         public static Transform Translation(Vector3d v) { var t = Identity; t.M03 = v.X; t.M13 = v.Y; t.M23 = v.Z; return t; }
-        public static Transform Translation(double x, double y, double z) => Translation(new Vector3d(x, y, z));
         public static Transform Scale(Point3d anchor, double f) => Scale(new Plane(anchor, Vector3d.XAxis, Vector3d.YAxis), f, f, f);
         public static Transform Scale(Plane plane, double x, double y, double z)
         {
@@ -115,13 +97,6 @@ namespace Rhino.Geometry
             r.M10 = t * x * y + s * z; r.M11 = t * y * y + c; r.M12 = t * y * z - s * x;
             r.M20 = t * x * z - s * y; r.M21 = t * y * z + s * x; r.M22 = t * z * z + c;
             return Translation(new Vector3d(center)) * r * Translation(-new Vector3d(center));
-        }
-        public static Transform Rotation(Vector3d start, Vector3d end, Point3d center)
-        {
-            var axis = Vector3d.CrossProduct(start, end);
-            double ang = Vector3d.VectorAngle(start, end);
-            if (axis.IsTiny()) { if (ang < 1e-12) return Identity; axis = new Vector3d(); axis.PerpendicularTo(start); }
-            return Rotation(ang, axis, center);
         }
         public static Transform PlaneToPlane(Plane a, Plane b) => ChangeBasisTo(b) * ChangeBasisFrom(a);
         // coordinates relative to plane a -> coordinates relative to plane b
@@ -145,15 +120,6 @@ namespace Rhino.Geometry
             t.M03 = p.Origin.X; t.M13 = p.Origin.Y; t.M23 = p.Origin.Z;
             return t;
         }
-        public static Transform Mirror(Plane p)
-        {
-            var n = p.ZAxis; n.Unitize(); var t = Identity;
-            t.M00 = 1 - 2 * n.X * n.X; t.M01 = -2 * n.X * n.Y; t.M02 = -2 * n.X * n.Z;
-            t.M10 = -2 * n.Y * n.X; t.M11 = 1 - 2 * n.Y * n.Y; t.M12 = -2 * n.Y * n.Z;
-            t.M20 = -2 * n.Z * n.X; t.M21 = -2 * n.Z * n.Y; t.M22 = 1 - 2 * n.Z * n.Z;
-            return Translation(new Vector3d(p.Origin)) * t * Translation(-new Vector3d(p.Origin));
-        }
-        public static Transform Mirror(Point3d origin, Vector3d normal) => Mirror(new Plane(origin, normal));
         public static Transform PlanarProjection(Plane p)
         {
             var n = p.ZAxis; n.Unitize(); var t = Identity;
@@ -174,23 +140,6 @@ namespace Rhino.Geometry
             return new Point3d((m.M00 * p.X + m.M01 * p.Y + m.M02 * p.Z + m.M03) / w, (m.M10 * p.X + m.M11 * p.Y + m.M12 * p.Z + m.M13) / w, (m.M20 * p.X + m.M21 * p.Y + m.M22 * p.Z + m.M23) / w);
         }
         public static Vector3d operator *(Transform m, Vector3d v) => new Vector3d(m.M00 * v.X + m.M01 * v.Y + m.M02 * v.Z, m.M10 * v.X + m.M11 * v.Y + m.M12 * v.Z, m.M20 * v.X + m.M21 * v.Y + m.M22 * v.Z);
-        public static Transform Multiply(Transform a, Transform b) => a * b;
-        public bool TryGetInverse(out Transform inverse)
-        {
-            // Gauss-Jordan on the 4x4 matrix
-            var a = new double[4, 8];
-            for (int i = 0; i < 4; i++) { for (int j = 0; j < 4; j++) a[i, j] = this[i, j]; a[i, i + 4] = 1; }
-            for (int c = 0; c < 4; c++)
-            {
-                int piv = c; for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[piv, c])) piv = r;
-                if (Math.Abs(a[piv, c]) < 1e-300) { inverse = ZeroTransformation; return false; }
-                for (int j = 0; j < 8; j++) { var t = a[c, j]; a[c, j] = a[piv, j]; a[piv, j] = t; }
-                double d = a[c, c]; for (int j = 0; j < 8; j++) a[c, j] /= d;
-                for (int r = 0; r < 4; r++) if (r != c) { double f = a[r, c]; for (int j = 0; j < 8; j++) a[r, j] -= f * a[c, j]; }
-            }
-            inverse = new Transform(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) inverse[i, j] = a[i, j + 4];
-            return true;
-        }
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "R0=({0},{1},{2},{3}) R1=({4},{5},{6},{7}) R2=({8},{9},{10},{11})", M00, M01, M02, M03, M10, M11, M12, M13, M20, M21, M22, M23);
     }
 }

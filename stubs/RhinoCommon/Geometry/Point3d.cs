@@ -8,7 +8,6 @@ namespace Rhino.Geometry
     {
         public double X, Y, Z;
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Point3d(Point3d p) : this(p.X, p.Y, p.Z) { }
         public Point3d(Vector3d v) : this(v.X, v.Y, v.Z) { }
         public static Point3d Origin => new Point3d(0, 0, 0);
         public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
@@ -21,7 +20,6 @@ namespace Rhino.Geometry
         public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator -(Point3d a, Vector3d b) => new Point3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Point3d operator -(Point3d a) => new Point3d(-a.X, -a.Y, -a.Z);
         public static Point3d operator *(Point3d a, double t) => new Point3d(a.X * t, a.Y * t, a.Z * t);
         public static Point3d operator *(double t, Point3d a) => a * t;
         public static Point3d operator /(Point3d a, double t) => new Point3d(a.X / t, a.Y / t, a.Z / t);
@@ -29,11 +27,6 @@ namespace Rhino.Geometry
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
         public static implicit operator Point3d(Point3f p) => new Point3d(p.X, p.Y, p.Z);
         public static explicit operator Point3d(Vector3d v) => new Point3d(v.X, v.Y, v.Z);
-        public static Point3d Add(Point3d a, Vector3d b) => a + b;
-        public static Point3d Subtract(Point3d a, Vector3d b) => a - b;
-        public static Point3d Divide(Point3d a, double t) => a / t;
-        public static Point3d Multiply(Point3d a, double t) => a * t;
-        public bool EpsilonEquals(Point3d o, double eps) => Math.Abs(X - o.X) <= eps && Math.Abs(Y - o.Y) <= eps && Math.Abs(Z - o.Z) <= eps;
         public bool Equals(Point3d o) => this == o;
         public override bool Equals(object o) => o is Point3d p && this == p;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31) ^ (Z.GetHashCode() * 17);
@@ -52,7 +45,6 @@ namespace Rhino.Geometry
     {
         public double X, Y;
         public Point2d(double x, double y) { X = x; Y = y; }
-        public double DistanceTo(Point2d o) => Math.Sqrt((X - o.X) * (X - o.X) + (Y - o.Y) * (Y - o.Y));
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1}", X, Y);
     }
 
@@ -74,7 +66,6 @@ namespace Rhino.Geometry
         public bool IsZero => X == 0 && Y == 0 && Z == 0;
         public bool IsTiny(double tol = 1e-12) => Math.Abs(X) <= tol && Math.Abs(Y) <= tol && Math.Abs(Z) <= tol;
         public bool Unitize() { double l = Length; if (l <= 0) return false; X /= l; Y /= l; Z /= l; return true; }
-        public void Reverse() { X = -X; Y = -Y; Z = -Z; }
         public void Transform(Transform xf) { this = xf * this; }
         public bool PerpendicularTo(Vector3d v)
         {
@@ -88,19 +79,6 @@ namespace Rhino.Geometry
             return !IsZero;
         }
         public bool Rotate(double angle, Vector3d axis) { this = Geometry.Transform.Rotation(angle, axis, Point3d.Origin) * this; return true; }
-        public int IsParallelTo(Vector3d o, double angleTol = Math.PI / 180)
-        {
-            double l = Length * o.Length; if (l <= 0) return 0;
-            double c = (this * o) / l;
-            if (c >= Math.Cos(angleTol)) return 1;
-            if (c <= -Math.Cos(angleTol)) return -1;
-            return 0;
-        }
-        public bool IsPerpendicularTo(Vector3d o, double angleTol = Math.PI / 180)
-        {
-            double l = Length * o.Length; if (l <= 0) return false;
-            return Math.Abs((this * o) / l) <= Math.Sin(angleTol);
-        }
         public static double VectorAngle(Vector3d a, Vector3d b)
         {
             double l = a.Length * b.Length; if (l <= 0) return RhinoMath.UnsetValue;
@@ -114,10 +92,6 @@ namespace Rhino.Geometry
             return ang;
         }
         public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-        public static Vector3d Add(Vector3d a, Vector3d b) => a + b;
-        public static Vector3d Multiply(Vector3d a, double t) => a * t;
-        public static Vector3d Divide(Vector3d a, double t) => a / t;
-        public static Vector3d Negate(Vector3d a) => -a;
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
@@ -127,19 +101,10 @@ namespace Rhino.Geometry
         public static Vector3d operator /(Vector3d a, double t) => new Vector3d(a.X / t, a.Y / t, a.Z / t);
         public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
-        public static implicit operator Vector3d(Vector3f v) => new Vector3d(v.X, v.Y, v.Z);
         public static explicit operator Vector3d(Point3d p) => new Vector3d(p.X, p.Y, p.Z);
-        public bool EpsilonEquals(Vector3d o, double eps) => Math.Abs(X - o.X) <= eps && Math.Abs(Y - o.Y) <= eps && Math.Abs(Z - o.Z) <= eps;
         public bool Equals(Vector3d o) => this == o;
         public override bool Equals(object o) => o is Vector3d v && this == v;
         public override int GetHashCode() => X.GetHashCode() ^ (Y.GetHashCode() * 31) ^ (Z.GetHashCode() * 17);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
-    }
-
-    public partial struct Vector3f
-    {
-        public float X, Y, Z;
-        public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
     }
 }

@@ -158,7 +158,6 @@ namespace Rhino.Geometry
         internal int CountV => m_p.GetLength(1);
         public NurbsSurfacePointList Points => new NurbsSurfacePointList(this);
         public override int Degree(int direction) => direction == 0 ? m_du : m_dv;
-        public bool IsRational => m_w.Cast<double>().Any(x => Math.Abs(x - 1) > 1e-14);
         internal override Interval Dom(int dir) => dir == 0 ? new Interval(m_ku[m_du], m_ku[CountU]) : new Interval(m_kv[m_dv], m_kv[CountV]);
         internal override void SetDom(int dir, Interval d)
         {
@@ -394,7 +393,6 @@ namespace Rhino.Geometry.Collections
         public int CountU => m_s.CountU;
         public int CountV => m_s.CountV;
         public ControlPoint GetControlPoint(int u, int v) => new ControlPoint(m_s.m_p[u, v], m_s.m_w[u, v]);
-        public bool SetControlPoint(int u, int v, ControlPoint cp) { m_s.m_p[u, v] = cp.Location; m_s.m_w[u, v] = cp.Weight; return true; }
         public bool SetPoint(int u, int v, Point3d point) { m_s.m_p[u, v] = point; return true; }
     }
 }

@@ -80,12 +80,6 @@ namespace Grasshopper.Kernel.Parameters
         public override Guid ComponentGuid => new Guid("8529dbdf-9b6f-42e9-8e1f-c7a2bde56a70");
     }
 
-    public class Param_Arc : GH_StandardParam<GH_Arc>
-    {
-        public Param_Arc() : base("Arc", "Arc", "Contains a collection of circular arcs") { }
-        public override Guid ComponentGuid => new Guid("04d3eace-deaa-475e-9e69-8f804d687998");
-    }
-
     /// <summary>Any geometry: items keep their own goo type (points, curves, breps, meshes...).</summary>
     public class Param_Geometry : GH_PersistentParam<IGH_GeometricGoo>
     {

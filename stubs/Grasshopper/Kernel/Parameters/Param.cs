@@ -16,8 +16,6 @@ namespace Grasshopper.Kernel.Parameters
     public class Param_Number : GH_StandardParam<GH_Number>
     {
         public Param_Number() : base("Number", "Num", "Contains a collection of floating point numbers") { }
-        public bool AngleParameter { get; set; }
-        public bool UseDegrees { get; set; }
         public override Guid ComponentGuid => new Guid("3e8ca6be-fda8-4aaf-b5c0-3c54c8bb7312");
     }
 
@@ -28,9 +26,6 @@ namespace Grasshopper.Kernel.Parameters
         public override Guid ComponentGuid => new Guid("2e3ab970-8545-46bb-836c-1c11e5610bce");
         /// <summary>Named values offered in the input's menu; a pick sets the persistent value.</summary>
         public void AddNamedValue(string name, int value) => m_named.Add(new KeyValuePair<string, int>(name, value));
-        public void ClearNamedValues() => m_named.Clear();
-        public bool HasNamedValues => m_named.Count > 0;
-        public IList<KeyValuePair<string, int>> NamedValues => m_named.AsReadOnly();
     }
 
     public class Param_Boolean : GH_StandardParam<GH_Boolean>
@@ -48,7 +43,6 @@ namespace Grasshopper.Kernel.Parameters
     public class Param_FilePath : GH_StandardParam<GH_String>
     {
         public Param_FilePath() : base("File Path", "File", "Contains a collection of file paths") { }
-        public string FileFilter { get; set; }
         public override Guid ComponentGuid => new Guid("06953bda-1d37-4d58-9b38-4b3c74e54c8f");
     }
 
