@@ -25,7 +25,22 @@ namespace Rhino.Geometry
         {
             var b = new Brep(); b.AddFace(m_srf.DuplicateSurfaceCore(), m_rev, m_loops?.Select(c => c.DuplicateCurve()).ToList()); return b;
         }
-        public bool ShrinkSurfaceToEdge() => true;
+        /// <summary>Shrinks the surface of a trimmed face to the (u,v) box of its trim loops' samples.</summary>
+        public bool ShrinkSurfaceToEdge()
+        {
+            if (m_loops == null) return true;
+            var uv = m_loops.SelectMany(l => l.Samples()).Select(p => { m_srf.ClosestPoint(p, out double u, out double v); return (u, v); }).ToList();
+            if (uv.Count == 0) return false;
+            var U = Dom(0); var V = Dom(1);
+            double u0 = Math.Max(U.T0, uv.Min(x => x.u)), u1 = Math.Min(U.T1, uv.Max(x => x.u)), v0 = Math.Max(V.T0, uv.Min(x => x.v)), v1 = Math.Min(V.T1, uv.Max(x => x.v));
+            if (u1 - u0 <= 1e-12 * U.Length || v1 - v0 <= 1e-12 * V.Length) return false;
+            if (u1 - u0 >= U.Length * (1 - 1e-9) && v1 - v0 >= V.Length * (1 - 1e-9)) return true;
+            if (m_srf is PlaneSurface ps)
+                m_srf = new PlaneSurface(ps.m_plane, new Interval(ps.m_x.ParameterAt(ps.m_du.NormalizedParameterAt(u0)), ps.m_x.ParameterAt(ps.m_du.NormalizedParameterAt(u1))),
+                    new Interval(ps.m_y.ParameterAt(ps.m_dv.NormalizedParameterAt(v0)), ps.m_y.ParameterAt(ps.m_dv.NormalizedParameterAt(v1))), new Interval(u0, u1), new Interval(v0, v1));
+            else m_srf = Collections.Kinks.SubSurface(Collections.Kinks.SubSurface(m_srf.ToNurbsSurface(), 0, u0, u1), 1, v0, v1);
+            m_brep?.Changed(); return true;
+        }
         public override int Degree(int direction) => m_srf.Degree(direction);
         internal override Interval Dom(int dir) => m_srf.Dom(dir);
         internal override void SetDom(int dir, Interval d) => m_srf.SetDom(dir, d);
@@ -144,6 +159,8 @@ namespace Rhino.Geometry
                 }
             if (m_rev) volume = -volume;
         }
+        /// <summary>Binary form: the duplicated face (read back as a one-face brep).</summary>
+        internal override void Write(BinaryWriter w) => DuplicateFace(false).Write(w);
         public override string ToString() => "BrepFace (" + m_srf + (m_loops != null ? ", trimmed" : "") + ")";
     }
 
@@ -166,6 +183,8 @@ namespace Rhino.Geometry
         internal override void CopyFrom(Curve other) => m_crv.CopyFrom(other);
         public override bool TryGetPolyline(out Polyline polyline) => m_crv.TryGetPolyline(out polyline);
         public override NurbsCurve ToNurbsCurve() => m_crv.ToNurbsCurve();
+        /// <summary>Binary form: its curve (read back as that curve).</summary>
+        internal override void Write(BinaryWriter w) => WriteTagged(w, m_crv);
         public override string ToString() => "BrepEdge (" + Valence + ", " + m_crv + ")";
     }
 
@@ -591,7 +610,7 @@ namespace Rhino.Geometry.Collections
             return m_b.IsValid;
         }
         public bool SplitFacesAtTangents() => m_b.IsValid;
-        public bool ShrinkFaces() => m_b.IsValid;
+        public bool ShrinkFaces() { bool ok = true; foreach (var f in m_b.m_faces) ok &= f.ShrinkSurfaceToEdge(); return ok && m_b.IsValid; }
         public void Flip(bool onlyReversedFaces)
         {
             // onlyReversedFaces: the flag is cleared by transposing the surface, so the face keeps its direction
@@ -688,8 +707,77 @@ namespace Rhino.Geometry
                 return new Collections.BrepLoopList(joined.Select(c => new BrepLoop(c)).ToList());
             }
         }
-        /// <summary>Plain stand-in of splitting a face by curves: a brep holding the unsplit face.</summary>
-        public Brep Split(IEnumerable<Curve> curves, double tolerance) => m_brep.DuplicateBrep();
+        /// <summary>Splitting the face by closed curves lying on it; the brep comes back with the face replaced by its pieces.
+        /// A flat face: each curve inside it trims out a piece, and the rest keeps the curves as holes. A curved untrimmed
+        /// face: a curve along one iso-line cuts it there; any other curve cuts out the iso-rectangle around its (u,v)
+        /// samples (plain stand-in of a trimmed piece), the rest following as the strips around it.</summary>
+        public Brep Split(IEnumerable<Curve> curves, double tolerance)
+        {
+            double tol = Math.Max(tolerance, 1e-6) * 10; var res = new Brep(); int at = m_brep?.m_faces.IndexOf(this) ?? -1;
+            var cs = (curves ?? Enumerable.Empty<Curve>()).Where(c => c != null && c.IsClosed).ToList();
+            var pieces = new List<BrepFace>();
+            if (m_srf.TryGetPlane(out Plane pl, tol) && (m_loops == null || m_loops.All(l => l.Samples().All(p => Math.Abs(pl.DistanceTo(p)) <= tol))))
+            {
+                var inner = cs.Where(c => c.Samples().All(p => Math.Abs(pl.DistanceTo(p)) <= tol && OnFace(p, tol))).ToList();
+                if (inner.Count > 0)
+                {
+                    var loops = m_loops?.Select(c => c.DuplicateCurve()).ToList() ?? Curve.JoinCurves(Boundaries(), tol, false).Take(1).ToList();
+                    foreach (var c in inner) { pieces.Add(new BrepFace(null, m_srf.DuplicateSurfaceCore(), m_rev, new List<Curve> { c.DuplicateCurve() })); loops.Add(c.DuplicateCurve()); }
+                    pieces.Add(new BrepFace(null, m_srf.DuplicateSurfaceCore(), m_rev, loops));
+                }
+            }
+            else if (m_loops == null)
+            {
+                var ns = m_srf.ToNurbsSurface(); var U = ns.Dom(0); var V = ns.Dom(1); double eu = 1e-4 * U.Length, ev = 1e-4 * V.Length;
+                var cells = new List<(double u0, double u1, double v0, double v1, bool inside)> { (U.T0, U.T1, V.T0, V.T1, false) };
+                foreach (var c in cs)
+                {
+                    var uv = c.Samples(8).Select(p => { ns.ClosestPoint(p, out double u, out double v); return (p, u, v); }).ToList();
+                    if (uv.Any(x => ns.PointAt(x.u, x.v).DistanceTo(x.p) > tol)) continue;
+                    double u0 = uv.Min(x => x.u), u1 = uv.Max(x => x.u), v0 = uv.Min(x => x.v), v1 = uv.Max(x => x.v);
+                    var next = new List<(double, double, double, double, bool)>();
+                    foreach (var k in cells)
+                    {
+                        // an iso-line across the cell cuts it in two
+                        if (u1 - u0 <= eu && u0 > k.u0 + eu && u0 < k.u1 - eu) { next.Add((k.u0, u0, k.v0, k.v1, k.inside)); next.Add((u0, k.u1, k.v0, k.v1, k.inside)); continue; }
+                        if (v1 - v0 <= ev && v0 > k.v0 + ev && v0 < k.v1 - ev) { next.Add((k.u0, k.u1, k.v0, v0, k.inside)); next.Add((k.u0, k.u1, v0, k.v1, k.inside)); continue; }
+                        // a loop inside the cell: its rectangle and the strips around it
+                        if (u1 - u0 > eu && v1 - v0 > ev && u0 >= k.u0 - eu && u1 <= k.u1 + eu && v0 >= k.v0 - ev && v1 <= k.v1 + ev && (u1 - u0 < k.u1 - k.u0 - 2 * eu || v1 - v0 < k.v1 - k.v0 - 2 * ev))
+                        {
+                            double a0 = Math.Max(u0, k.u0), a1 = Math.Min(u1, k.u1), b0 = Math.Max(v0, k.v0), b1 = Math.Min(v1, k.v1);
+                            next.Add((a0, a1, b0, b1, true));
+                            if (a0 > k.u0 + eu) next.Add((k.u0, a0, k.v0, k.v1, k.inside));
+                            if (a1 < k.u1 - eu) next.Add((a1, k.u1, k.v0, k.v1, k.inside));
+                            if (b0 > k.v0 + ev) next.Add((a0, a1, k.v0, b0, k.inside));
+                            if (b1 < k.v1 - ev) next.Add((a0, a1, b1, k.v1, k.inside));
+                            continue;
+                        }
+                        next.Add(k);
+                    }
+                    cells = next;
+                }
+                if (cells.Count > 1)
+                    foreach (var k in cells.OrderByDescending(k => k.inside))
+                        pieces.Add(new BrepFace(null, Collections.Kinks.SubSurface(Collections.Kinks.SubSurface(ns, 0, k.u0, k.u1), 1, k.v0, k.v1), m_rev, null));
+            }
+            for (int i = 0; i < (m_brep?.m_faces.Count ?? 0); i++)
+            {
+                var f = m_brep.m_faces[i];
+                if (i != at || pieces.Count == 0) res.AddFace(f.m_srf.DuplicateSurfaceCore(), f.m_rev, f.m_loops?.Select(c => c.DuplicateCurve()).ToList());
+                else foreach (var p in pieces) res.AddFace(p.m_srf, p.m_rev, p.m_loops);
+            }
+            if (at < 0) { if (pieces.Count == 0) pieces.Add(this); foreach (var p in pieces) res.AddFace(p.m_srf.DuplicateSurfaceCore(), p.m_rev, p.m_loops); }
+            return res;
+        }
+        /// <summary>Whether a point near the face lies within its trim loops (or its domain when untrimmed).</summary>
+        internal bool OnFace(Point3d p, double tol)
+        {
+            ClosestPoint(p, out double u, out double v);
+            if (m_loops == null) return PointAt(u, v).DistanceTo(p) <= tol;
+            bool Near(Curve l) { l.ClosestPoint(p, out double t); return l.PointAt(t).DistanceTo(p) <= tol; }
+            var pl = LoopPlane(); if (!GeoMath.InsidePolygon(m_loops[0].Samples(), pl, p) && !Near(m_loops[0])) return false;
+            return !m_loops.Skip(1).Any(h => GeoMath.InsidePolygon(h.Samples(), pl, p) && !Near(h));
+        }
         /// <summary>Reverses the face's surface in one direction; the face keeps its side (its orientation flag turns).</summary>
         public Surface Reverse(int direction, bool inPlace)
         {

@@ -108,19 +108,29 @@ namespace Rhino.Geometry
             if (curve.IsClosed) pts[pts.Count - 1] = pts[0];
             return new Curve[] { NurbsCurve.Interpolate(pts, 3) };
         }
-        /// <summary>Projects the curve along the direction onto the brep's faces (ray-surface hits of samples, interpolated).</summary>
+        /// <summary>Projects the curve along the direction onto the brep's faces (ray-surface hits of samples within the
+        /// face): each run of consecutive hits on a face becomes its own interpolated curve.</summary>
         public static Curve[] ProjectToBrep(Curve curve, Brep brep, Vector3d direction, double tolerance)
         {
             if (curve == null || brep == null || direction.IsTiny()) return new Curve[0];
-            var dir = direction; dir.Unitize(); var res = new List<Curve>();
+            var dir = direction; dir.Unitize(); var res = new List<Curve>(); var samples = curve.Samples(16);
+            double tol = Math.Max(tolerance, brep.DefaultTol() * 10);
             foreach (var f in brep.m_faces)
             {
-                var hits = new List<Point3d>(); bool all = true;
-                foreach (var p in curve.Samples(16))
+                var hits = samples.Select(p => RaySurface(f, p, dir, out Point3d q) && f.OnFace(q, tol) ? q : Point3d.Unset).ToList();
+                var runs = new List<List<Point3d>>(); List<Point3d> run = null;
+                foreach (var q in hits)
                 {
-                    if (RaySurface(f, p, dir, out Point3d q)) hits.Add(q); else { all = false; break; }
+                    if (!q.IsValid) { run = null; continue; }
+                    if (run == null) runs.Add(run = new List<Point3d>());
+                    run.Add(q);
                 }
-                if (all && hits.Count > 1) res.Add(NurbsCurve.Interpolate(hits, 3));
+                // a closed curve: a run through its seam is one run
+                if (curve.IsClosed && runs.Count > 1 && hits[0].IsValid && hits[hits.Count - 1].IsValid)
+                {
+                    runs[runs.Count - 1].AddRange(runs[0].Skip(1)); runs.RemoveAt(0);
+                }
+                foreach (var r in runs.Where(r => r.Count > 1)) res.Add(NurbsCurve.Interpolate(r, 3));
             }
             return res.ToArray();
         }

@@ -46,6 +46,8 @@ namespace Rhino.Runtime
                 case nameof(NurbsSurface): return NurbsSurface.Read(r);
                 case nameof(PlaneSurface): return PlaneSurface.Read(r);
                 case nameof(Brep): return Brep.Read(r);
+                case nameof(BrepFace): return Brep.Read(r);
+                case nameof(BrepEdge): return ReadTagged(r.ReadString(), r);
                 case nameof(SubD): return SubD.Read(r);
                 case nameof(Point): return Point.Read(r);
             }

@@ -156,8 +156,54 @@ namespace Rhino.Geometry
         /// <summary>Plain stand-in: no self-intersection search is made; the outputs are empty.</summary>
         public bool GetSelfIntersections(double tolerance, out Polyline[] perforations, bool overlapsPolylines, out Polyline[] overlapsPolylinesResult, bool overlapsMesh, out Mesh overlapsMeshResult, Rhino.FileIO.TextLog textLog, System.Threading.CancellationToken cancel, IProgress<double> progress)
         {
-            perforations = new Polyline[0]; overlapsPolylinesResult = new Polyline[0]; overlapsMeshResult = overlapsMesh ? new Mesh() : null;
-            return false;
+            // triangles (quads split) that share no vertex position are crossed pairwise; the crossing segments are chained
+            var ids = PositionIds(); var tris = new List<int[]>();
+            foreach (var f in m_f) { tris.Add(new[] { f.A, f.B, f.C }); if (!f.IsTriangle) tris.Add(new[] { f.A, f.C, f.D }); }
+            var boxes = tris.Select(t => new BoundingBox(t.Select(i => (Point3d)m_v[i]))).ToList();
+            var order = Enumerable.Range(0, tris.Count).OrderBy(i => boxes[i].Min.X).ToList();
+            double tol = Math.Max(tolerance, 1e-9); var segs = new List<Curve>();
+            for (int a = 0; a < order.Count; a++)
+            {
+                if (cancel.IsCancellationRequested) break;
+                int i = order[a]; var bi = boxes[i];
+                for (int b = a + 1; b < order.Count && boxes[order[b]].Min.X <= bi.Max.X + tol; b++)
+                {
+                    int j = order[b]; var bj = boxes[j];
+                    if (bj.Min.Y > bi.Max.Y + tol || bj.Max.Y < bi.Min.Y - tol || bj.Min.Z > bi.Max.Z + tol || bj.Max.Z < bi.Min.Z - tol) continue;
+                    if (tris[i].Any(x => tris[j].Any(y => ids[x] == ids[y]))) continue;
+                    var s = TriTri(tris[i].Select(k => (Point3d)m_v[k]).ToArray(), tris[j].Select(k => (Point3d)m_v[k]).ToArray(), tol);
+                    if (s.HasValue) segs.Add(new LineCurve(s.Value));
+                }
+            }
+            perforations = Curve.JoinCurves(segs, tol * 10, false).Select(c => c.TryGetPolyline(out Polyline pl) ? pl : new Polyline(new[] { c.PointAtStart, c.PointAtEnd })).ToArray();
+            overlapsPolylinesResult = new Polyline[0]; overlapsMeshResult = overlapsMesh ? new Mesh() : null;
+            return perforations.Length > 0;
+        }
+        /// <summary>The segment where two triangles cross (none when they miss or lie in one plane).</summary>
+        private static Line? TriTri(Point3d[] p, Point3d[] q, double tol)
+        {
+            var np = Vector3d.CrossProduct(p[1] - p[0], p[2] - p[0]); var nq = Vector3d.CrossProduct(q[1] - q[0], q[2] - q[0]);
+            if (!np.Unitize() || !nq.Unitize()) return null;
+            var dir = Vector3d.CrossProduct(np, nq); if (dir.Length < 1e-12) return null;
+            // each triangle's stretch along the planes' common line
+            bool Cut(Point3d[] t, Point3d o, Vector3d n, out Point3d s0, out Point3d s1)
+            {
+                var d = t.Select(x => (x - o) * n).ToArray(); var pts = new List<Point3d>(); s0 = s1 = Point3d.Unset;
+                if (d.All(x => x > tol) || d.All(x => x < -tol)) return false;
+                for (int k = 0; k < 3; k++)
+                {
+                    double da = d[k], db = d[(k + 1) % 3];
+                    if (Math.Abs(da) <= tol) pts.Add(t[k]);
+                    else if (Math.Abs(db) > tol && (da < 0) != (db < 0)) pts.Add(t[k] + (t[(k + 1) % 3] - t[k]) * (da / (da - db)));
+                }
+                if (pts.Count < 2) return false;
+                s0 = pts.OrderBy(x => new Vector3d(x) * dir).First(); s1 = pts.OrderBy(x => new Vector3d(x) * dir).Last(); return true;
+            }
+            if (!Cut(p, q[0], nq, out var a0, out var a1) || !Cut(q, p[0], np, out var b0, out var b1)) return null;
+            double ta0 = new Vector3d(a0) * dir, ta1 = new Vector3d(a1) * dir, tb0 = new Vector3d(b0) * dir, tb1 = new Vector3d(b1) * dir;
+            var s = ta0 > tb0 ? a0 : b0; var e = ta1 < tb1 ? a1 : b1;
+            if ((new Vector3d(e) - new Vector3d(s)) * dir < tol * dir.Length) return null;
+            return new Line(s, e);
         }
         /// <summary>Plain stand-in of edge softening: a copy of the mesh.</summary>
         public Mesh WithEdgeSoftening(double softeningRadius, bool chamfer, bool faceted, bool force, double angleThreshold) => DuplicateMesh();
