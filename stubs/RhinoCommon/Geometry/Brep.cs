@@ -703,7 +703,7 @@ namespace Rhino.Geometry
             get
             {
                 if (m_loops != null) return new Collections.BrepLoopList(m_loops.Select(c => new BrepLoop(c)).ToList());
-                var sides = Boundaries(); var joined = Curve.JoinCurves(sides, 1e-6, true);
+                var sides = Boundaries(); var joined = Curve.JoinCurves(sides, 1e-6, false);
                 return new Collections.BrepLoopList(joined.Select(c => new BrepLoop(c)).ToList());
             }
         }
