@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using GalapagosComponents;
 using Grasshopper.Kernel;
@@ -101,6 +102,11 @@ namespace DM.Tests
             Assert.Equal(new object[] { 0.3, 0.9, 0.1 }, d.Out("t."));
             d.Run("menu t \"线性递增\"");
             Assert.Equal(new object[] { 0.0, 0.5, 1.0 }, d.Out("t."));
+            // Grown to input 2 before its own slider: inputs 0 and 1 get the component's sliders once it is placed.
+            var g = new Def("s = Slider Min=0 Max=1 V=0.3", "t = TList 2=s");
+            Assert.Equal(new object[] { 0.5, 0.5, 0.3 }, g.Out("t."));
+            g.Run("menu t \"线性递增\"");
+            Assert.Equal(new object[] { 0.0, 0.5, 1.0 }, g.Out("t."));
         }
 
         [Fact]
@@ -111,6 +117,8 @@ namespace DM.Tests
             Assert.Equal(new object[] { "run" }, d.Out("f.N"));
             Assert.EndsWith("Localization\\", (string)d.Out("r.P")[0]);
             Assert.Equal(new object[] { "" }, d.Out("s.N"));
+            var opened = new Def("o = Open O=true P*=\"" + Path.GetTempPath() + "\"");
+            Assert.Empty(opened["o"].RuntimeMessages(GH_RuntimeMessageLevel.Error));
             var unsaved = new Def("o = Open O=true");
             Assert.Single(unsaved.Messages("o", GH_RuntimeMessageLevel.Error));
         }

@@ -71,6 +71,10 @@ namespace DM.Tests
             Assert.Equal(3, BitConverter.ToInt32(avi, 48));
             Assert.Equal(8, BitConverter.ToInt32(avi, 64));
             Assert.Single(d.Messages("m", GH_RuntimeMessageLevel.Warning));
+            // The folder dialog chooses a folder that holds ffmpeg.exe.
+            File.WriteAllText(Path.Combine(dir, "ffmpeg.exe"), "");
+            var f = new Def("dialog \"" + dir + "\"", "a = ExportAnimation IF=\"" + frames + "\" W=8 H=6 Fr=2", "menu a \"选择...\\ffmpeg\\bin路径\"");
+            Assert.Equal("mp4解码器已加载", f["a"].Message);
         }
 
         [Fact]

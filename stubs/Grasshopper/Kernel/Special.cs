@@ -21,22 +21,17 @@ namespace Grasshopper.GUI.Base
     {
         private decimal m_min = 0, m_max = 1, m_value = 0;
         private int m_decimals = 3;
-        private List<SliderSnapRange> m_snaps = new List<SliderSnapRange>();
         public decimal Minimum { get => m_min; set { m_min = value; Value = m_value; } }
         public decimal Maximum { get => m_max; set { m_max = value; Value = m_value; } }
         public int DecimalPlaces { get => m_decimals; set { m_decimals = Math.Max(0, value); Value = m_value; } }
-        /// <summary>The value, kept inside the range, rounded to the decimals and moved to the nearest snap value if any.</summary>
+        /// <summary>The value, kept inside the range and rounded to the decimals: a value set from code stays as set.</summary>
         public decimal Value
         {
             get => m_value;
-            set
-            {
-                decimal v = Math.Round(Math.Max(Math.Min(m_min, m_max), Math.Min(Math.Max(m_min, m_max), value)), m_decimals);
-                if (m_snaps.Count > 0) v = m_snaps.Select(s => s.Value).OrderBy(s => Math.Abs(s - v)).First();
-                m_value = v;
-            }
+            set => m_value = Math.Round(Math.Max(Math.Min(m_min, m_max), Math.Min(Math.Max(m_min, m_max), value)), m_decimals);
         }
-        public void SetSnapRanges(List<SliderSnapRange> ranges) { m_snaps = new List<SliderSnapRange>(ranges ?? new List<SliderSnapRange>()); Value = m_value; }
+        /// <summary>Snap ranges catch only a slider being dragged, and nothing drags one here.</summary>
+        public void SetSnapRanges(List<SliderSnapRange> ranges) { }
     }
 }
 
