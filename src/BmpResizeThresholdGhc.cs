@@ -65,7 +65,7 @@ namespace RENRITIA.DMComponent
 
                     // Aspect ratio is width over height, taken from the original size before any
                     // resize.
-                    double ratio = Convert.ToSingle(b.Width) / Convert.ToSingle(b.Height);
+                    double ratio = Convert.ToDouble(b.Width) / Convert.ToDouble(b.Height);
                     // First pass fits the width: for 1600x1200 with T = 800, ratio 1.333 gives
                     // 800x600.
                     if (b.Width > thres)

@@ -61,9 +61,9 @@ namespace RENRITIA.DMComponent {
             }
             string[] s1 = Directory.GetDirectories(p);
             for (int i = 0; i < s1.Length; i++) {
-                // Keeps only the text from the last backslash on, so each entry is a folder name
-                // with a leading backslash.
-                s1[i] = s1[i].Remove(0, s1[i].LastIndexOf('\\'));
+                // Keeps only the text from the last path separator on, so each entry is a folder
+                // name with a leading separator.
+                s1[i] = s1[i].Remove(0, s1[i].LastIndexOfAny(new[] { '\\', '/' }));
             }
 
             // With no keyword every .rmtl file matches. Otherwise the keyword may sit anywhere in

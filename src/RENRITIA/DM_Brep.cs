@@ -299,7 +299,7 @@ namespace RENRITIA
                 // recreate curve with the points
                 Curve recrv = majorCurve.DuplicateCurve();
                 new DM_Curve().RecreateByGrevillePoints(ref recrv, cvPts);
-                recrv.Transform(Transform.ChangeBasis(plns[majorCrvIndex], plns[i]));
+                recrv.Transform(Transform.PlaneToPlane(plns[majorCrvIndex], plns[i]));
                 crvs[i] = recrv;
             }
 

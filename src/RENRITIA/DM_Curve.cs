@@ -403,8 +403,8 @@ namespace RENRITIA
                 }
                 d0 = d2;
             }
-            // No kinks were found, so the whole NURBS curve is added as a single segment. The end
-            // span after the last discontinuity is not added by the loop.
+            // No kinks were found (a closed curve smooth at its seam), so the whole NURBS curve is
+            // added as a single segment.
             if (crvSegments.Count == num)
             {
                 crvSegments.Add(nurbsCrv);

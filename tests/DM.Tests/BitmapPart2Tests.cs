@@ -212,6 +212,10 @@ namespace DM.Tests
                 Assert.True(Rgb(d, "o.B", 44, 20, i)[0] + Rgb(d, "o.B", 45, 20, i)[0] > 100);
             }
             Assert.Equal(White, Rgb(d, "o.B", 20, 20, 5));
+            // Canny takes the gradients relative to the strongest: a grey-100 image with a white square has its outline.
+            var c = D("c = BmpOtl B=sq.B M=3");
+            Assert.Equal(White, Rgb(c, "c.B", 10, 15));
+            Assert.Equal(Black, Rgb(c, "c.B", 15, 15));
         }
 
         [Fact]

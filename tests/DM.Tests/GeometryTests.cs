@@ -57,6 +57,9 @@ namespace DM.Tests
             Assert.Equal(20.0, ((Circle)d.Out("p.Cir")[1]).Radius);
             Assert.Single(d.Messages("bad", GH_RuntimeMessageLevel.Warning));
             Assert.Empty(d.Out("bad.Crv"));
+            // A custom pentagon keeps all its sides, the one after the last kink too: 5 corners and the closing point.
+            var c = new Def("m = CMP P=[{3,0,0};{2,1,0};{1,1,0}]", "p = PCS R=10 S=5 C=m.C", "n = PNCreate C*=p.C N=2 D=1");
+            Assert.Equal(6, ((NurbsCurve)c.Out("n.Crv")[0]).Points.Count);
         }
 
         [Fact]
@@ -261,6 +264,11 @@ namespace DM.Tests
             Assert.Equal(0, d.Out("j.N")[0]);
             Assert.True(One<Brep>(d, "j.B").IsSolid);
             Assert.True(Errors(d, "bad"));
+            // The faces of an offset box, 2.8 apart, joined at 3: the joins stay in the brep handed on (and its copies).
+            var o = new Def(Box, "o = BrepOffset B=bx.B D=2", "j = BJoinN B=o.B T=3", "v = BV B=j.B");
+            Assert.Equal(12, o.Out("j.N")[0]);
+            Assert.True(One<Brep>(o, "j.B").DuplicateBrep().IsSolid);
+            Assert.Single(o.Out("v.V"));
         }
 
         [Fact]

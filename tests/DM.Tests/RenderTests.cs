@@ -243,9 +243,12 @@ namespace DM.Tests
                 Content(lib, "en-US/Gold.rmtl", "<material name=\"Polished Gold\"/>");
                 return new Def($"s = MatFetch P=\"{lib}\" S=[true;false]", "k = MatFetch P=\"/no/such/folder\"");
             });
-            Assert.Equal(new object[] { "\\/en-US", "\\/en-US" }, d.Out("s.S"));
+            Assert.Equal(new object[] { "/en-US", "/en-US" }, d.Out("s.S"));
             Assert.Equal(new[] { "Polished Gold", "Red Clay", "Red Clay" }, d.Out("s.N").Cast<string>().OrderBy(n => n));
             Assert.Equal("The input folder is not found", Errors(d, "k"));
+            // A folder path of this machine, with a real sub-folder.
+            string plain = TempDir(); Directory.CreateDirectory(Path.Combine(plain, "metals"));
+            Assert.Equal(new object[] { "/metals" }, new Def($"p = MatFetch P=\"{plain}\"").Out("p.S"));
         }
 
         [Fact]

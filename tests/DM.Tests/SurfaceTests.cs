@@ -212,6 +212,8 @@ namespace DM.Tests
             Assert.Equal(0, bb.Min.Z, 6);
             Assert.Equal(10, bb.Max.Z, 6);
             Assert.Equal(3, d.Out("l.C").Length);
+            // each section goes back to its own plane
+            Assert.Equal(new[] { 0.0, 5.0, 10.0 }, d.Out("l.C").Cast<Curve>().Select(c => Math.Round(c.PointAtStart.Z, 6)));
             Assert.Equal(2, Errors(d, "bad").Length);
         }
 
@@ -262,7 +264,8 @@ namespace DM.Tests
         {
             string img = "b = BmpRead P=\"" + Dome() + "\"";
             var d = With(img, "r = BFRelief 0=f.S B=b.B R=true WH=1 De=3 AI=false", "r3 = BFReliefOBBB 0=f.S B=b.B R=true WH=1 De=3",
-                "none = BFRelief", "off = BFRelief 0=f.S B=b.B", "pn = PNCreate R=5 S=6", "flat = BrepProtrude P={0,0,0} C=pn.Crv H=0", "trim = BFRelief 0=flat.BJ B=b.B R=true De=2");
+                "none = BFRelief", "off = BFRelief 0=f.S B=b.B", "pn = PNCreate R=5 S=6", "flat = BrepProtrude P={0,0,0} C=pn.Crv H=0", "trim = BFRelief 0=flat.BJ B=b.B R=true De=2",
+                "split = BFRelief 0=flat.BJ B=b.B R=true De=2 26=true");
             var n = N(d, "r.S"); var u = n.Domain(0); var v = n.Domain(1);
             Assert.InRange(n.PointAt(u.Mid, v.Mid).Z, 0.8, 1);
             Assert.Equal(0, n.PointAt(u.T0, v.T0).Z, 2);
@@ -274,6 +277,8 @@ namespace DM.Tests
             Assert.Single(d.Out("trim.E"));
             Assert.Empty(d.Out("trim.H"));
             Assert.True(MaxZ(N(d, "trim.S")) > 0.1);
+            // Split along the trimmed face's edge projected onto the relief: its inside and the rest.
+            Assert.Equal(2, OutAt(d, "split", 27).Length);
         }
 
         [Fact]

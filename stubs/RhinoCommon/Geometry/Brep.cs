@@ -192,6 +192,8 @@ namespace Rhino.Geometry
     {
         internal List<BrepFace> m_faces = new List<BrepFace>();
         private List<BrepEdge> m_edges; private double m_edgeTol = -1;
+        /// <summary>The tolerance that JoinNakedEdges joined its edges at: they stay joined.</summary>
+        private double m_joinTol = -1;
         public Brep() { }
         public BrepFaceList Faces => new BrepFaceList(this);
         public BrepEdgeList Edges => new BrepEdgeList(this);
@@ -210,7 +212,7 @@ namespace Rhino.Geometry
         }
         internal List<BrepEdge> EdgeList(double tol = -1)
         {
-            if (tol < 0) tol = DefaultTol();
+            if (tol < 0) tol = Math.Max(DefaultTol(), m_joinTol);
             if (m_edges != null && m_edgeTol == tol) return m_edges;
             var edges = new List<BrepEdge>();
             for (int fi = 0; fi < m_faces.Count; fi++)
@@ -244,6 +246,7 @@ namespace Rhino.Geometry
         {
             var b = new Brep();
             foreach (var f in m_faces) b.AddFace(f.m_srf.DuplicateSurfaceCore(), f.m_rev, f.m_loops?.Select(c => c.DuplicateCurve()).ToList());
+            b.m_joinTol = m_joinTol;
             return b;
         }
         internal override GeometryBase DuplicateGeometry() => DuplicateBrep();
@@ -352,7 +355,8 @@ namespace Rhino.Geometry
         public int JoinNakedEdges(double tolerance)
         {
             int before = EdgeList().Count(e => e.m_faces.Count == 1);
-            m_edges = null; int after = EdgeList(Math.Max(tolerance, DefaultTol())).Count(e => e.m_faces.Count == 1);
+            m_joinTol = Math.Max(m_joinTol, tolerance);
+            m_edges = null; int after = EdgeList().Count(e => e.m_faces.Count == 1);
             return Math.Max(0, (before - after) / 2);
         }
         public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)
@@ -512,7 +516,33 @@ namespace Rhino.Geometry
             if (pieces.Count > 0) pieces.Insert(0, DuplicateBrep());
             return pieces.ToArray();
         }
-        public Brep[] Split(IEnumerable<Curve> cutters, Vector3d direction, bool useDirection, double intersectionTolerance) => new Brep[0];
+        /// <summary>Splitting by curves projected along the direction onto each face (samples whose ray misses the face are
+        /// left out, so a cutter that reaches past the face closes across the gap): the projected closed curves trim the
+        /// face as the split by curves trims a flat one, and each face of the result is a piece. No pieces when nothing cuts.</summary>
+        public Brep[] Split(IEnumerable<Curve> cutters, Vector3d direction, bool useDirection, double intersectionTolerance)
+        {
+            if (!useDirection || direction.IsTiny()) return Split(cutters, intersectionTolerance);
+            var dir = direction; dir.Unitize(); double tol = Math.Max(intersectionTolerance, DefaultTol() * 10);
+            var res = new Brep(); bool cut = false;
+            foreach (var f in m_faces)
+            {
+                var onFace = new List<Curve>();
+                foreach (var c in cutters.Where(x => x != null && x.IsClosed))
+                {
+                    var pts = new List<Point3d>();
+                    foreach (var p in c.Samples())
+                        if (Curve.RaySurface(f, p, dir, out Point3d q) && f.OnFace(q, tol) && (pts.Count == 0 || q.DistanceTo(pts[pts.Count - 1]) > tol * 1e-3)) pts.Add(q);
+                    if (pts.Count > 1 && pts[pts.Count - 1].DistanceTo(pts[0]) <= tol * 1e-3) pts.RemoveAt(pts.Count - 1);
+                    if (pts.Count < 3) continue;
+                    pts.Add(pts[0]);
+                    onFace.Add((Curve)NurbsCurve.Interpolate(pts, 3) ?? new PolylineCurve(pts));
+                }
+                var pieces = f.TrimPieces(onFace, tol); cut |= pieces.Count > 0;
+                if (pieces.Count == 0) res.AddFace(f.m_srf.DuplicateSurfaceCore(), f.m_rev, f.m_loops?.Select(c => c.DuplicateCurve()).ToList());
+                foreach (var p in pieces) res.AddFace(p.m_srf, p.m_rev, p.m_loops);
+            }
+            return cut ? res.m_faces.Select(f => f.DuplicateFace(false)).ToArray() : new Brep[0];
+        }
 
         public Point3d ClosestPoint(Point3d testPoint)
         {
@@ -717,15 +747,7 @@ namespace Rhino.Geometry
             var cs = (curves ?? Enumerable.Empty<Curve>()).Where(c => c != null && c.IsClosed).ToList();
             var pieces = new List<BrepFace>();
             if (m_srf.TryGetPlane(out Plane pl, tol) && (m_loops == null || m_loops.All(l => l.Samples().All(p => Math.Abs(pl.DistanceTo(p)) <= tol))))
-            {
-                var inner = cs.Where(c => c.Samples().All(p => Math.Abs(pl.DistanceTo(p)) <= tol && OnFace(p, tol))).ToList();
-                if (inner.Count > 0)
-                {
-                    var loops = m_loops?.Select(c => c.DuplicateCurve()).ToList() ?? Curve.JoinCurves(Boundaries(), tol, false).Take(1).ToList();
-                    foreach (var c in inner) { pieces.Add(new BrepFace(null, m_srf.DuplicateSurfaceCore(), m_rev, new List<Curve> { c.DuplicateCurve() })); loops.Add(c.DuplicateCurve()); }
-                    pieces.Add(new BrepFace(null, m_srf.DuplicateSurfaceCore(), m_rev, loops));
-                }
-            }
+                pieces = TrimPieces(cs.Where(c => c.Samples().All(p => Math.Abs(pl.DistanceTo(p)) <= tol && OnFace(p, tol))).ToList(), tol);
             else if (m_loops == null)
             {
                 var ns = m_srf.ToNurbsSurface(); var U = ns.Dom(0); var V = ns.Dom(1); double eu = 1e-4 * U.Length, ev = 1e-4 * V.Length;
@@ -768,6 +790,16 @@ namespace Rhino.Geometry
             }
             if (at < 0) { if (pieces.Count == 0) pieces.Add(this); foreach (var p in pieces) res.AddFace(p.m_srf.DuplicateSurfaceCore(), p.m_rev, p.m_loops); }
             return res;
+        }
+        /// <summary>The pieces that closed curves lying on the face trim out of it: each curve's inside, then the rest with
+        /// the curves as holes; none without curves.</summary>
+        internal List<BrepFace> TrimPieces(List<Curve> inner, double tol)
+        {
+            var pieces = new List<BrepFace>(); if (inner.Count == 0) return pieces;
+            var loops = m_loops?.Select(c => c.DuplicateCurve()).ToList() ?? Curve.JoinCurves(Boundaries(), tol, false).Take(1).ToList();
+            foreach (var c in inner) { pieces.Add(new BrepFace(null, m_srf.DuplicateSurfaceCore(), m_rev, new List<Curve> { c.DuplicateCurve() })); loops.Add(c.DuplicateCurve()); }
+            pieces.Add(new BrepFace(null, m_srf.DuplicateSurfaceCore(), m_rev, loops));
+            return pieces;
         }
         /// <summary>Whether a point near the face lies within its trim loops (or its domain when untrimmed).</summary>
         internal bool OnFace(Point3d p, double tol)

@@ -301,19 +301,23 @@ namespace Rhino.Geometry
         public bool GetNextDiscontinuity(Continuity continuityType, double t0, double t1, out double t)
         {
             t = RhinoMath.UnsetValue;
+            var h = 1e-7 * Math.Max(1, GetDomain().Length);
+            bool Kink(Vector3d ta, Vector3d tb) => Vector3d.VectorAngle(ta, tb) > 1e-3 || Math.Abs(ta.Length - tb.Length) > 1e-3 * Math.Max(ta.Length, tb.Length);
             foreach (var b in Breaks())
             {
                 if (b <= t0 || b >= t1) continue;
                 int mult = Multiplicity(b);
                 if (mult < m_deg) continue;
-                var h = 1e-7 * Math.Max(1, GetDomain().Length);
                 var ta = Deriv(b - h); var tb = Deriv(b + h);
-                bool kink = Vector3d.VectorAngle(ta, tb) > 1e-3 || Math.Abs(ta.Length - tb.Length) > 1e-3 * Math.Max(ta.Length, tb.Length);
-                bool locus = continuityType == Continuity.C1_locus_continuous || continuityType == Continuity.G1_locus_continuous || continuityType == Continuity.C0_locus_continuous;
-                if (kink || (continuityType == Continuity.C1_continuous && ta != tb)) { t = b; return true; }
-                if (locus && continuityType == Continuity.C0_locus_continuous) continue;
+                if (Kink(ta, tb) || (continuityType == Continuity.C1_continuous && ta != tb)) { t = b; return true; }
             }
-            return false;
+            // A locus test at the end of the domain: an open curve ends there; a closed one has a kink at its seam or not.
+            bool locus = continuityType == Continuity.C1_locus_continuous || continuityType == Continuity.G1_locus_continuous || continuityType == Continuity.C0_locus_continuous;
+            var d = GetDomain();
+            if (!locus || t0 >= t1 || Math.Abs(t1 - d.T1) > RhinoMath.ZeroTolerance * Math.Max(1, Math.Abs(d.T1))) return false;
+            if (IsClosed && (continuityType == Continuity.C0_locus_continuous || !Kink(Deriv(d.T1 - h), Deriv(d.T0 + h)))) return false;
+            t = d.T1;
+            return true;
         }
 
         // ---- fitting ----
