@@ -227,7 +227,7 @@ namespace RENRITIA.DMComponent
                 // Sigma is fixed at 1.0. The K input sets the kernel size, so larger values spread
                 // the strokes before they are thinned.
                 GaussianBlur gaussianBlur = new GaussianBlur(1.0, blurIteration);
-                for (int times = 0; times < streangthenIteration; times++)
+                for (int times = 0; times < streangthenIteration; )
                 {
                     gaussianBlur.ApplyInPlace(new_bitmap);
                     times++;
@@ -266,7 +266,7 @@ namespace RENRITIA.DMComponent
 
                 // Skeletonization and blob filtering work on 8-bit grayscale, so the image is
                 // converted after the colour steps are done.
-                new_bitmap = new_bitmap.Clone(new Rectangle(0, 0, new_bitmap.Width, new_bitmap.Height), PixelFormat.Format8bppIndexed);
+                new_bitmap = Grayscale.CommonAlgorithms.BT709.Apply(new_bitmap);
                 // Background 0 and foreground 255. Strokes are thinned to one-pixel lines, so the
                 // input must already have white strokes on black.
                 ZhangSuenSkeletonization zhangSuenSkeletonization = new ZhangSuenSkeletonization((byte)0, (byte)255);
