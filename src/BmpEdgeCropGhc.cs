@@ -169,9 +169,9 @@ namespace RENRITIA.DMComponent
                 int x = Math.Max(0, Math.Min(rw, w));
                 int y = Math.Max(0, Math.Min(lh, h));
                 // Width is kept within [1, w], so fractions that sum past 1 still give a one-pixel
-                // image. For example, w = 100, x = 10 and bw = 20 give 100 − 10 − 20 + 1 = 71.
-                int width = Math.Max(1, Math.Min(w, w - x - bw + 1));
-                int height = Math.Max(1, Math.Min(h, h - y - th + 1));
+                // image. For example, w = 100, x = 10 and bw = 20 give 100 − 10 − 20 = 70.
+                int width = Math.Max(1, Math.Min(w, w - x - bw));
+                int height = Math.Max(1, Math.Min(h, h - y - th));
 
 
 

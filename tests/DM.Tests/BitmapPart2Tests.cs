@@ -117,7 +117,7 @@ namespace DM.Tests
         public void EdgeCrop_CutsFractionsOffTheEdges_ClampedToOne()
         {
             var d = D("c = BmpEdgeCrop B=sq.B E=0.1 S=0.2 W=0.1 N=0 R=true", "all = BmpEdgeCrop B=sq.B E=1.5 R=true");
-            Assert.Equal(new[] { 33, 25 }, Size(d, "c.B"));
+            Assert.Equal(new[] { 32, 24 }, Size(d, "c.B"));
             Assert.Equal(White, Rgb(d, "c.B", 6, 10));
             Assert.Equal(new[] { 1, 30 }, Size(d, "all.B"));
         }
