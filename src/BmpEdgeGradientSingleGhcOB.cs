@@ -315,9 +315,9 @@ namespace RENRITIA.DMComponent
                 westBrush = null;
                 if (dist > 0 && dir == 2)
                 {
-                    // The west brush uses dist as its width with no extra pixel, unlike the other
+                    // The west brush uses the same one-pixel-larger rectangle as the other
                     // three edges. Its gradient starts at the outer edge, which is x 0.
-                    Rectangle rec = new Rectangle(0, 0, dist, srcH);
+                    Rectangle rec = new Rectangle(0, 0, dist + 1, srcH);
                     westBrush = new LinearGradientBrush(rec, col1, Color.FromArgb(0), LinearGradientMode.Horizontal);
                     // West and north run from grey to transparent. The factor and position are
                     // therefore mirrored (1 minus the factor, the position unchanged), so each BF
@@ -349,7 +349,7 @@ namespace RENRITIA.DMComponent
                 {
                     // The source is drawn first. The brush then alpha-blends over it, since the
                     // default compositing mode is SourceOver.
-                    gf.DrawImage(srcBmp, new System.Drawing.Point(0, 0));
+                    gf.DrawImage(srcBmp, 0, 0, srcBmp.Width, srcBmp.Height);
                     // Only one brush can be non-null, because dir picks exactly one edge.
                     if (eastBrush != null) gf.FillRectangle(eastBrush, new Rectangle(srcW - dist, 0, dist, srcH));
                     if (southBrush != null) gf.FillRectangle(southBrush, new Rectangle(0, srcH - dist, srcW, dist));
