@@ -422,15 +422,21 @@ namespace RENRITIA.DMComponent
                 {
                     var mainBmp = src.Bmp;
                     System.Drawing.Bitmap tempBmp = (System.Drawing.Bitmap)mainBmp.Clone();
-                    // The Bayer filter takes an 8bpp indexed source, so anything else is converted
+                    // The Bayer filter takes an 8bpp grayscale source, so anything else is converted
                     // to that format first.
                     if (mainBmp.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
-                        tempBmp = mainBmp.Clone(new System.Drawing.Rectangle(0, 0, mainBmp.Width, mainBmp.Height), System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                        tempBmp = Accord.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(mainBmp);
 
                     var filter = new Accord.Imaging.Filters.BayerFilter();
 
                     for (int i = 0; i < iteration; i++)
+                    {
+                        // Each pass after the first gets a 24bpp result, so it is turned back
+                        // into an 8bpp grayscale image before the filter runs again.
+                        if (tempBmp.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
+                            tempBmp = Accord.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(tempBmp);
                         tempBmp = filter.Apply(tempBmp);
+                    }
 
                     src = new DM_Bitmap(tempBmp);
 
