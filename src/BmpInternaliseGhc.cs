@@ -218,13 +218,17 @@ namespace RENRITIA.DMComponent
                             // it.
                             m.CastTo(out bmp_);
                             var _DM_Bmp = new DM_Bitmap(bmp_);
-                            bmpParam.PersistentData.Append(_DM_Bmp);
+                            bmpParam.PersistentData.Append(_DM_Bmp, _bmpRead.Paths[count]);
                         }
                     }
                     // The target is expired first and its volatile data cleared afterwards, in
                     // that order.
-                    bmpParam.ExpireSolution(true);
-                    bmpParam.VolatileData.ClearData();
+                    var target = bmpParam;
+                    OnPingDocument()?.ScheduleSolution(1, d =>
+                    {
+                        target.ExpireSolution(false);
+                        target.VolatileData.ClearData();
+                    });
                 }
             }
         }
