@@ -74,7 +74,7 @@ namespace RENRITIA.DMComponent
                     mode = "Sobel";
                     // The edge detectors are given an 8bpp indexed image, so the source is
                     // converted to that format before filtering.
-                    Bitmap bmpSobel = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                    Bitmap bmpSobel = ToGrayscale(bmp);
                     Accord.Imaging.Filters.SobelEdgeDetector filter = new Accord.Imaging.Filters.SobelEdgeDetector();
                     // Each pass runs on the previous result; an iteration of 0 or less returns
                     // just the converted image.
@@ -86,7 +86,7 @@ namespace RENRITIA.DMComponent
                 {
                     mode = "Kirsch";
                     // Converted to 8bpp indexed before filtering, as in the Sobel branch.
-                    Bitmap bmpKirsch = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                    Bitmap bmpKirsch = ToGrayscale(bmp);
                     Accord.Imaging.Filters.KirschEdgeDetector filter = new Accord.Imaging.Filters.KirschEdgeDetector();
                     for (int i = 0; i < iteration; i++)
                         bmpKirsch = filter.Apply(bmpKirsch);
@@ -96,7 +96,7 @@ namespace RENRITIA.DMComponent
                 {
                     mode = "Robinson";
                     // Converted to 8bpp indexed before filtering, as in the Sobel branch.
-                    Bitmap bmpRobinson = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                    Bitmap bmpRobinson = ToGrayscale(bmp);
                     Accord.Imaging.Filters.RobinsonEdgeDetector filter = new Accord.Imaging.Filters.RobinsonEdgeDetector();
                     for (int i = 0; i < iteration; i++)
                         bmpRobinson = filter.Apply(bmpRobinson);
@@ -107,7 +107,7 @@ namespace RENRITIA.DMComponent
                     mode = "Canny";
                     // Canny is run with its default thresholds; repeated passes run it on its own
                     // edge output.
-                    Bitmap bmpCanny = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                    Bitmap bmpCanny = ToGrayscale(bmp);
                     Accord.Imaging.Filters.CannyEdgeDetector filter = new Accord.Imaging.Filters.CannyEdgeDetector();
                     for (int i = 0; i < iteration; i++)
                         bmpCanny = filter.Apply(bmpCanny);
@@ -117,7 +117,7 @@ namespace RENRITIA.DMComponent
                 {
                     mode = "Homogenity";
                     // Converted to 8bpp indexed before filtering, as in the Sobel branch.
-                    Bitmap bmpHomogenity = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                    Bitmap bmpHomogenity = ToGrayscale(bmp);
                     Accord.Imaging.Filters.HomogenityEdgeDetector filter = new Accord.Imaging.Filters.HomogenityEdgeDetector();
                     for (int i = 0; i < iteration; i++)
                         bmpHomogenity = filter.Apply(bmpHomogenity);
@@ -133,6 +133,12 @@ namespace RENRITIA.DMComponent
             DA.SetData(0, s);
             DA.SetData(1, mode);
             #endregion
+        }
+
+        private static Bitmap ToGrayscale(Bitmap bmp)
+        {
+            using (Bitmap rgb = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+                return Accord.Imaging.Filters.Grayscale.CommonAlgorithms.BT709.Apply(rgb);
         }
 
         protected override System.Drawing.Bitmap Icon => null;
