@@ -80,6 +80,7 @@ namespace RENRITIA.DMComponent
                 // and is 100 by 80.
                 Crop cropper = new Crop(new Rectangle(bmp.Width, bmp.Height, bmp.Width, bmp.Height));
                 bmp = cropper.Apply(bmpShift);
+                bmpShift.Dispose();
 
                 s = new DM_Bitmap(bmp);
             }
