@@ -56,8 +56,11 @@ namespace RENRITIA.DMComponent
 
                 if (bmpToImage.PixelFormat != PixelFormat.Format8bppIndexed ||
                     bmpToImage.PixelFormat != PixelFormat.Format24bppRgb)
+                {
+                    newBmp.Dispose();
                     newBmp = bmpToImage.Clone(new Rectangle(0, 0, bmpToImage.Width, bmpToImage.Height),
                         PixelFormat.Format24bppRgb);
+                }
 
 
                 var blobCounter = new BlobCounter();
