@@ -160,7 +160,7 @@ namespace RENRITIA.DMComponent
                 bool URxURyVaild = URx.Count == URy.Count;
                 // The loop runs over LLx.Count and indexes all four lists, so each list needs at
                 // least that many items or indexing throws.
-                if (LLxLLyVaild || URxURyVaild || LLx.Count == URx.Count)
+                if (LLxLLyVaild && URxURyVaild && LLx.Count == URx.Count)
                 {
                     for (int i = 0; i < LLx.Count; i++)
                     {
