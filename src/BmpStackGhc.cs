@@ -161,8 +161,8 @@ namespace RENRITIA.DMComponent
                     using (Graphics graph = Graphics.FromImage(b))
                     {
                         // A is drawn first as the base; B drawn second lies on top.
-                        graph.DrawImage(dmgrA.Bmp, new PointF(0, 0));
-                        graph.DrawImage(dmgrB.Bmp, new PointF((float)p, (float)q));
+                        graph.DrawImage(dmgrA.Bmp, 0f, 0f, (float)dmgrA.Bmp.Width, (float)dmgrA.Bmp.Height);
+                        graph.DrawImage(dmgrB.Bmp, (float)p, (float)q, (float)dmgrB.Bmp.Width, (float)dmgrB.Bmp.Height);
                     }
 
                     dmgrA = new DM_Bitmap(b);
