@@ -132,7 +132,7 @@ namespace RENRITIA.DMComponent
             {
                 Bitmap image = bmp.Bmp;
                 Bitmap bmp2 = (Bitmap)image.Clone();
-                if (image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format24bppRgb || image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb || image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
+                if (image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format24bppRgb && image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format32bppArgb && image.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
                 {
                     bmp2 = image.Clone(new Rectangle(0, 0, image.Width, image.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                 }
