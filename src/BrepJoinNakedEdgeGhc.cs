@@ -35,6 +35,7 @@ namespace RENRITIA.DMComponent
             var inputTolerance = double.NaN;
 
             if (!DA.GetData(0, ref inputBrep)) return;
+            inputBrep = inputBrep.DuplicateBrep();
 
             // The result is ignored on purpose: an empty optional input leaves the value NaN,
             // which selects the document tolerance.
