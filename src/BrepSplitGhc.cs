@@ -76,9 +76,9 @@ namespace RENRITIA.DMComponent
             }
 
             // The box is aligned to world axes because it is built from the bounding box, so the
-            // fallback plane is its world-aligned base plane.
+            // fallback plane is world-aligned and placed at the box's minimum corner.
             Box bbox = new Box(bs.GetBoundingBox(true));
-            if (P == Rhino.Geometry.Plane.Unset) { P = bbox.Plane; }
+            if (P == Rhino.Geometry.Plane.Unset) { P = bbox.Plane; P.Origin = bbox.BoundingBox.Min; }
             
             List<Brep> _Ps = new List<Brep>();
             for (int i = 0; i < ds.Count; i++)
