@@ -89,9 +89,9 @@ namespace RENRITIA.DMComponent
         twinDMCup[i].BasicBrep(false, out _, out _, out _,
           out _, out _, out Brep baseBrep, out _, out Brep baseMiddleBrep);
 
-        // ChangeBasis maps the cup from its own base plane onto its grid slot; the label is placed
+        // PlaneToPlane moves the cup from its own base plane onto its grid slot; the label is placed
         // from the moved brep.
-        baseBrep.Transform(Transform.ChangeBasis(planeAlls[i], twinDMCup[i].BasePlane));
+        baseBrep.Transform(Transform.PlaneToPlane(twinDMCup[i].BasePlane, planeAlls[i]));
         if (!(baseBrep is null)) { brepList.Add(baseBrep); }
 
         var planeText = new Plane(new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(0, 0, 1));
