@@ -69,7 +69,7 @@ namespace RENRITIA.DMComponent {
             }
 
             if (crvs.Count > 0) {
-                var splitedBrep = originBrep.Faces[0].Split(crvs, tol);
+                var splitedBrep = originBrep.Faces[0].Split(crvs, tol) ?? originBrep;
                 splitedBrep.Faces.ShrinkFaces();
                 cropBrep = splitedBrep;
                 if (splitedBrep.Faces.Count > 1) {
