@@ -163,6 +163,7 @@ namespace RENRITIA.DMComponent
                 // the defaults 7 and 2, the plane is 9 mm up.
                 double distBtmSurf = innerBtmEle + innerBtmFilletDist;
                 Plane planeBtm = outerBBoxBox.Plane;
+                planeBtm.Origin = outerBBoxBox.PointAt(.5, .5, 0);
                 planeBtm.Transform(Transform.Translation(planeBtm.Normal * distBtmSurf));
                 // The cutter is twice the box size in X and Y, so it spans the whole scaled body.
                 Brep planeCutter = new DM_Brep().FlatCutterBrep(planeBtm, outerBBoxBox.X.Length * 2, 
