@@ -108,14 +108,18 @@ namespace RENRITIA.DMComponent
                     // contents rather than add to them.
                     dmcp.PersistentData.ClearData();
                     for (int i = 0; i < cupTree.Branches.Count; i++) {
-                        // Every branch is flattened into one list. The cast to DM_Cup throws if a
+                        // Every cup keeps the path of its branch. The cast to DM_Cup throws if a
                         // branch holds any other goo type.
                         foreach (DM_Cup dmc in cupTree.Branches[i]) {
-                            dmcp.PersistentData.Append(dmc); } }
-                    dmcp.ExpireSolution(true);
-                    // The param is expired before its volatile data is cleared, so it re-collects
-                    // from the new persistent data.
-                    dmcp.VolatileData.ClearData();
+                            dmcp.PersistentData.Append(dmc, cupTree.Paths[i]); } }
+                    GH_Document doc = OnPingDocument();
+                    if (doc != null) doc.ScheduleSolution(1, d =>
+                    {
+                        dmcp.ExpireSolution(false);
+                        // The param is expired before its volatile data is cleared, so it re-collects
+                        // from the new persistent data in the scheduled solution.
+                        dmcp.VolatileData.ClearData();
+                    });
                 }
             }
             #endregion

@@ -186,7 +186,7 @@ namespace DM.Tests
         public void CupInternalise_WritesTheCupsIntoACupParameter()
         {
             var d = new Def(Basic, "a = CupBasicBrep RE=50", "p = DM_Cup", "i = CupInt C=p DM_C=b.DM_C DM_C=a.DM_C I=true", "r = CupReader DM_C=p",
-                "bad = CupInt C=b.DM_C DM_C=b.DM_C I=true");
+                "bad = CupInt C=b.DM_C DM_C=b.DM_C I=true", "solve", "solve");
             var stored = ((DM_CupParam)d.Obj("p")).PersistentData.AllData(true).Cast<DM_Cup>().ToList();
             Assert.Equal(new[] { 80.0, 50 }, stored.Select(c => c.ElevationRange.T1));
             Assert.Equal(new object[] { new Interval(0, 80), new Interval(0, 50) }, d.Out("r.RE"));
