@@ -112,9 +112,9 @@ namespace RENRITIA.DMComponent
             if (!DA.GetData(3, ref remove)) return;
             if (!DA.GetData(4, ref clear)) return;
             #endregion
-            // Adding beyond Max drops the oldest entry and pins count to Max. For example, with
+            // Adding beyond Max drops the oldest entries and pins count to Max. For example, with
             // Max 20, a 21st record removes item 0 and leaves 20.
-            if (run) { myList.Add(cup); count++; if (count > maxRecord) { myList.RemoveAt(0); count = maxRecord; } }
+            if (run) { myList.Add(cup); count++; if (count > maxRecord) { myList.RemoveRange(0, myList.Count - maxRecord); count = maxRecord; } }
             // Remove runs after record, so pressing both in one solve cancels out. The list guard
             // stops count from going below zero.
             if (myList.Count > 0 & remove) { myList.RemoveAt(myList.Count - 1); count--; }
