@@ -104,6 +104,13 @@ namespace RENRITIA.DMComponent
         }
       }
 
+      if (outerTop.Count < 2 || innerTop.Count < 2)
+      {
+        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning,
+          "Each top edge list needs at least two closed curves.");
+        return;
+      }
+
       if (!DA.GetData(2, ref thickness)) { return; }
       // Zero is rejected as well as negative values.
       if (thickness <= 0)
