@@ -211,6 +211,7 @@ namespace RENRITIA.DMComponent
 
             if (!DA.GetData(0, ref brep)) return;
             if (!DA.GetData(1, ref filp)) return;
+            brep = brep.DuplicateBrep();
 
             // Flip modifies the faces in place; true reverses only faces flagged as reversed,
             // false flips every face.
@@ -247,6 +248,7 @@ namespace RENRITIA.DMComponent
             Brep brep = null;
 
             if (!DA.GetData(0, ref brep)) return;
+            brep = brep.DuplicateBrep();
             // ShrinkFaces modifies brep in place, so the same brep is output; the boolean reports
             // whether the shrink succeeded.
             var b = brep.Faces.ShrinkFaces();
