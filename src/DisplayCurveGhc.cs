@@ -93,7 +93,7 @@ namespace RENRITIA.DMComponent
                     var crv = obj as Grasshopper.Kernel.Types.GH_Curve;
                     if (crv != null)
                     {
-                        crvs.Add(crv.Value);
+                        crvs.Add(crv.Value?.DuplicateCurve());
                     }
                     var cir = obj as Grasshopper.Kernel.Types.GH_Circle;
                     if (cir != null)

@@ -71,6 +71,7 @@ namespace DM.Tests
             var draws = Draw(d, "c");
             Assert.Equal(2, draws.Count(x => x.StartsWith("Curve:") && x.EndsWith("colour 200,96,96 thickness 2")));
             Assert.Equal(new[] { "\"0\"", "\"1\"" }, draws.Where(x => x.StartsWith("2dText")).Select(x => x.Split(' ')[1]));
+            Assert.Equal(((Curve)new Def("s = Spiral N=3").Out("s.C")[0]).Domain, ((Curve)d.Out("s.C")[0]).Domain); // the spiral keeps its domain
         }
 
         [Fact]
