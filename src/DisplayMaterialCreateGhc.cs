@@ -11,7 +11,7 @@ using Rhino.DocObjects;
 namespace RENRITIA.DMComponent
 {
     /// <summary>
-    /// Grasshopper component that builds a display material, or edits a copy-free reference of an
+    /// Grasshopper component that builds a display material, or edits a copy of an
     /// incoming one, from four colours and four numbers.
     /// </summary>
     public class DisplayMaterialCreateGhc : GH_Component
@@ -228,10 +228,16 @@ namespace RENRITIA.DMComponent
             if (!DA.GetData(7, ref transparency)) return;
             if (!DA.GetData(8, ref shine)) return;
 
-            // With no incoming material a fresh one is made; otherwise the incoming object itself
-            // is modified in place.
+            // With no incoming material a fresh one is made; otherwise a copy of the incoming
+            // object is modified.
             if (material == null)
                 material = new Material();
+            else
+            {
+                Material copy = new Material();
+                copy.CopyFrom(material);
+                material = copy;
+            }
 
             // Each colour is applied only when supplied, but the four numbers are always written,
             // overwriting the incoming material's values.

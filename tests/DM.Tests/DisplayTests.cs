@@ -96,8 +96,10 @@ namespace DM.Tests
             var m = (Material)d.Out("m.M")[0];
             Assert.Equal(Color.FromArgb(10, 20, 30).ToArgb(), m.DiffuseColor.ToArgb());
             Assert.Equal(90, m.EmissionColor.B);
-            Assert.Equal(new[] { 0.0, 200, 0.8 }, new[] { m.Transparency, m.Shine, m.Reflectivity }); // e wrote all its numbers into m itself
-            Assert.Same(m, d.Out("e.M")[0]);
+            var e = (Material)d.Out("e.M")[0];
+            Assert.Equal(new[] { 0.0, 200, 0.8 }, new[] { e.Transparency, e.Shine, e.Reflectivity }); // e wrote all its numbers into a copy of m
+            Assert.Equal(m.DiffuseColor.ToArgb(), e.DiffuseColor.ToArgb());
+            Assert.Equal(new[] { 0.3, 50 }, new[] { m.Transparency, m.Shine });
             Assert.Single(d.Messages("x", GH_RuntimeMessageLevel.Error));
             Assert.Equal(Color.White.ToArgb(), ((Material)d.Out("x.M")[0]).DiffuseColor.ToArgb());
         }
