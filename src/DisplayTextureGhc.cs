@@ -282,11 +282,16 @@ namespace RENRITIA.DMComponent
                     // output B, is never modified.
                     Bitmap clone = (Bitmap)bmp.Clone();
                     if (bmp.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed || bmp.PixelFormat != System.Drawing.Imaging.PixelFormat.Format24bppRgb)
+                    {
+                        clone.Dispose();
                         clone = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                    }
                     if (invert)
                     {
                         var invertFilter = new Invert();
-                        clone = invertFilter.Apply(clone);
+                        Bitmap inverted = invertFilter.Apply(clone);
+                        clone.Dispose();
+                        clone = inverted;
                     }
                     if (cullLuminance > 0)
                     {
@@ -303,7 +308,9 @@ namespace RENRITIA.DMComponent
                     // Converts to 32bpp ARGB so an alpha channel exists for Transparent and for
                     // MakeTransparent below. The width and height come from the source, which the
                     // clone shares.
-                    clone = clone.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                    Bitmap argbClone = clone.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                    clone.Dispose();
+                    clone = argbClone;
                     // A value of 1 or more, or a negative value, leaves alpha untouched.
                     if (transparency >= 0 && transparency < 1)
                         new DM_Bitmap().Transparent(clone, transparency);
