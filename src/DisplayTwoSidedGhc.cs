@@ -307,7 +307,7 @@ namespace RENRITIA.DMComponent
                 this.materialOverrideMesh = materialOverrideMesh;
 
                 this.colourWireframe = colourWire;
-                // This value is passed straight to the wire-drawing calls as their density
+                // This value is passed straight to the Brep wire-drawing call as its density
                 // argument. Per the input's description, -1 means no internal wires, 0 means
                 // default internal wires and a value above 0 means a custom higher density.
                 this.wireframe = densityInput;
@@ -341,8 +341,8 @@ namespace RENRITIA.DMComponent
                 foreach (Brep geo in previewOverrideBrep)
                 {
                     args.Display.DrawBrepShaded(geo, materialOverrideMesh);
-                    // Wires are drawn after the shaded pass for each object, using the same
-                    // density value for every geometry type.
+                    // Wires are drawn after the shaded pass for each object. Only Brep wires take
+                    // the density value; mesh and SubD wires use the default curve thickness.
                     args.Display.DrawBrepWires(geo,colourWireframe, wireframe);
                 }
             }
@@ -353,7 +353,7 @@ namespace RENRITIA.DMComponent
                 foreach (Mesh geo in previewOverrideMesh)
                 {
                     args.Display.DrawMeshShaded(geo, materialOverrideMesh);
-                    args.Display.DrawMeshWires(geo,colourWireframe, wireframe);
+                    args.Display.DrawMeshWires(geo,colourWireframe, args.DefaultCurveThickness);
                 }
             }
 
@@ -363,7 +363,7 @@ namespace RENRITIA.DMComponent
                 foreach (SubD geo in previewOverrideSubD)
                 {
                     args.Display.DrawSubDShaded(geo, materialOverrideMesh);
-                    args.Display.DrawSubDWires(geo,colourWireframe, wireframe);
+                    args.Display.DrawSubDWires(geo,colourWireframe, args.DefaultCurveThickness);
                 }
             }
         }

@@ -73,6 +73,7 @@ namespace Grasshopper.Kernel
     public interface IGH_PreviewArgs
     {
         Rhino.Display.DisplayPipeline Display { get; }
+        int DefaultCurveThickness { get; }
     }
 
     public class GH_InstanceDescription : IGH_InstanceDescription
@@ -264,6 +265,8 @@ namespace Grasshopper.Kernel
     public class GH_PreviewArgs : IGH_PreviewArgs
     {
         public Rhino.Display.DisplayPipeline Display { get; } = new Rhino.Display.DisplayPipeline();
+        /// <summary>The curve thickness the host's preview settings give (Grasshopper's default of 2 pixels).</summary>
+        public int DefaultCurveThickness { get; set; } = 2;
     }
 }
 
