@@ -106,7 +106,9 @@ namespace RENRITIA.DMComponent
                               + "\\McNeel\\Rhinoceros\\7.0\\Localization\\";
          // The search pattern is the raw input, so wildcards in it are honoured, and every
          // subfolder under the Rhino localization folder is scanned on each solve.
-         string[] foundFiles = Directory.GetFiles(addressBase, fileName, SearchOption.AllDirectories);
+         string[] foundFiles = Directory.Exists(addressBase)
+                               ? Directory.GetFiles(addressBase, fileName, SearchOption.AllDirectories)
+                               : new string[0];
          if (foundFiles.Length == 0)
          {
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The file is NOT found.");
@@ -120,8 +122,10 @@ namespace RENRITIA.DMComponent
          // than yield null.
          RenderEnvironment renderEnvironment = (RenderEnvironment)RenderContent.LoadFromFile(filePath);
          // The environment is added to the document before the null check, so a failed load never
-         // touches the document, but every solve with the toggle on adds another copy.
-         if (addRhinoDoc && renderEnvironment != null) RhinoDoc.ActiveDoc.RenderEnvironments.Add(renderEnvironment);
+         // touches the document, and it is skipped when one with the same name is already there.
+         if (addRhinoDoc && renderEnvironment != null
+             && !RhinoDoc.ActiveDoc.RenderEnvironments.Any(x => x.Name == renderEnvironment.Name))
+            RhinoDoc.ActiveDoc.RenderEnvironments.Add(renderEnvironment);
          if (renderEnvironment == null)
          {
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The file is NOT found.");
