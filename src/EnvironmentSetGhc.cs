@@ -14,6 +14,8 @@ namespace RENRITIA.DMComponent
     public class EnvironmentSetGhc : GH_Component
     {
 
+        private Rhino.Render.RenderEnvironment m_added;
+
         public EnvironmentSetGhc()
           : base("环境更换", "EnvSet",
             "Add and set a RenderEnvironment", "RENRITIA", "渲染")
@@ -91,13 +93,13 @@ namespace RENRITIA.DMComponent
             if (s && e1 !=null)
             {
                 Rhino.Render.RenderEnvironmentTable table = Rhino.RhinoDoc.ActiveDoc.RenderEnvironments;
-                // Once the table holds more than two environments, the last entry is removed
-                // before adding, so repeated setting replaces one custom entry instead of growing
-                // the table.
-                if (table.Count > 2)
-                    table.Remove(table[table.Count - 1]); //remove the last one custom
+                // The entry this component added last time is removed before adding, so repeated
+                // setting replaces one custom entry instead of growing the table.
+                if (m_added != null)
+                    table.Remove(m_added); //remove the last one custom
 
                 table.Add(e1); //add new custom
+                m_added = e1;
                 // The lighting and reflection overrides are applied only when given; otherwise
                 // their existing assignments are left unchanged.
                 Rhino.RhinoDoc.ActiveDoc.CurrentEnvironment.ForAnyUsage = e1;
