@@ -120,7 +120,8 @@ namespace RENRITIA.DMComponent
                         slider.Name = ghParams.Name;
                         slider.NickName = ghParams.Name;
                         // The slider ranges limit what the defaults can reach: 0 to 5 mm for the
-                        // bottom adjustments, 0 to 3 mm for the wall, and plus or minus 0.01 for
+                        // bottom adjustments (widened to the stored default when it is larger),
+                        // 0 to 3 mm for the wall, and plus or minus 0.01 for
                         // the taper factor. Any value outside these ranges would still arrive
                         // through a direct wire.
                         slider.Slider.Minimum = 0;
@@ -145,6 +146,7 @@ namespace RENRITIA.DMComponent
                         slider.Slider.Maximum = 5;
                         slider.Slider.DecimalPlaces = 2;
                         GH_PersistentParam<GH_Number> picker = ghParams as GH_PersistentParam<GH_Number>;
+                        slider.Slider.Maximum = Math.Max(slider.Slider.Maximum, (decimal)picker.PersistentData.Branches[0][0].Value);
                         slider.SetSliderValue((decimal)picker.PersistentData.Branches[0][0].Value);
                         slider.Attributes.Pivot = new PointF((float)ghParams.Attributes.Pivot.X - 230, (float)ghParams.Attributes.Pivot.Y - 10);
                         doc.AddObject(slider, false);
@@ -501,7 +503,7 @@ namespace RENRITIA.DMComponent
                 bool fx4 = dimDrawerZ0.LinearDimFX(bbF, sizeDim - 10, out double dimfx4, out _, out _, out List<object> dix5s);
                 #region Goblet info
                 List<DM_Text> textList0 = new List<DM_Text>();
-                for (int i = 0; i < kstrs.Count; i++)
+                for (int i = 0; kstrs != null && i < kstrs.Count; i++)
                 {
                     Plane txt_pl = new Plane(new Point3d(0, 0, 0), new Point3d(1, 0, 0), new Point3d(0, 0, 1));
                     // The info lines stack downward from the top corner of the front box, each one
