@@ -95,12 +95,19 @@ namespace RENRITIA.DMComponent
                         // one.
                         foreach (DM_Goblet n in gobl.Branches[i])
                         {
-                            item.PersistentData.Append(n);
+                            item.PersistentData.Append(n, gobl.Paths[i]);
                         }
                     }
                     // Expires the target so it re-solves with its new stored data.
-                    item.ExpireSolution(true);
-                    item.VolatileData.ClearData();
+                    GH_Document doc = OnPingDocument();
+                    if (doc != null)
+                    {
+                        doc.ScheduleSolution(1, d =>
+                        {
+                            item.ExpireSolution(false);
+                            item.VolatileData.ClearData();
+                        });
+                    }
                 }
             }
         }

@@ -147,7 +147,7 @@ namespace DM.Tests
         public void GobletInternalise_KeepsTheGobletInTheParam_AndTheReaderReadsIt()
         {
             var d = new Def("g = GobletCreate RE=\"0 To 200\" D=false H=false", "p = DM_Goblet", "i = GobletInt C=p DM_G=g.DM_G I=true",
-                "r = GobletReader DM_G=p", "bad = GobletInt C=g.DM_G DM_G=g.DM_G I=true");
+                "r = GobletReader DM_G=p", "bad = GobletInt C=g.DM_G DM_G=g.DM_G I=true", "solve", "solve");
             Assert.Equal(1, ((DM_GobletParam)d.Obj("p")).PersistentDataCount);
             Assert.Equal(new Interval(0, 200), One<Interval>(d, "r.RE"));
             Assert.Equal(10, d.Out("r.tD").Length);
