@@ -65,11 +65,11 @@ namespace RENRITIA.DMComponent
                 {
                     myList.Add(DM_G);
                     count = count + 1;
-                    // Past the cap the oldest entry is dropped. With Max 50, the 51st record
+                    // Past the cap the oldest entries are dropped. With Max 50, the 51st record
                     // removes index 0 and N stays at 50.
                     if (count > MaxR)
                     {
-                        myList.RemoveAt(0);
+                        myList.RemoveRange(0, myList.Count - MaxR);
                         count = MaxR;
                     }
                 }
@@ -185,7 +185,7 @@ namespace RENRITIA.DMComponent
                 Brep BrepAssem;
                 DM_Good_Show[i].BasicBrep(out Inner, out ElePara, out PlaneArray, out TendonArray, out BrepAssem);
                 //trans
-                BrepAssem.Transform(Transform.ChangeBasis(Arry_0[i],DM_Good_Show[i].BasePlane));
+                BrepAssem.Transform(Transform.PlaneToPlane(DM_Good_Show[i].BasePlane, Arry_0[i]));
                 if(!(BrepAssem == null)) TotalAssem.Add(BrepAssem);
                 // The plane spans X and world Z, so the number labels stand upright instead of
                 // lying flat.

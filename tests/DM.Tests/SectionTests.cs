@@ -168,6 +168,11 @@ namespace DM.Tests
             Assert.All(at, p => Assert.Equal(135, p.Y, 1));
             Assert.Equal(new[] { "0", "1" }, All<Rhino.Display.Text3d>(d, "e.N").Select(t => t.Text));
             Assert.Equal(new[] { "The input MaxRecord should be larger than 1." }, d.Messages("bad", Error));
+            var r = d["r"];
+            ((Grasshopper.Kernel.Parameters.Param_Integer)r.Params.Input[1]).SetPersistentData(1); // a lower Max keeps only the newest
+            r.ExpireSolution(false); d.Run("solve");
+            Assert.Equal(1.0, d.Out("r.N")[0]);
+            Assert.Single(d.Out("r.DM_G"));
         }
 
         [Fact]
