@@ -234,10 +234,12 @@ namespace RENRITIA.DMComponent
                 }
             }
             // Select returns the count it actually selected; a mismatch stops the export, and the
-            // objects added so far are left in the document.
+            // objects added so far are removed from the document.
+            objTable.UnselectAll();
             int rhGuidsCount = objTable.Select(rhGuids);
             if (rhGuidsCount != rhGuids.Count)
             {
+                objTable.Delete(rhGuids, true);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Some invalid objects are NOT exported.");
                 return;
             }
@@ -258,9 +260,6 @@ namespace RENRITIA.DMComponent
                 // Numbering starts at _0 and uses the first free index, so with _0 and _1 present
                 // the file is written to _2.
                 string writePath = $"{createPath}_0.{fileType}";
-                // Every probed path is added to the output, including the existing ones, not just
-                // the path actually written.
-                writeList.Add(writePath);
                 if (File.Exists(writePath))
                 {
                     // At most int.MaxValue - 1 candidates are tried, so the loop cannot overflow
@@ -268,7 +267,6 @@ namespace RENRITIA.DMComponent
                     for (int i = 1; i < int.MaxValue; i++)
                     {
                         var appendPath = $"{createPath}_{i.ToString()}.{fileType}";
-                        writeList.Add(appendPath);
                         // This check never matches once i is at least 1, because writePath still
                         // holds the _0 name.
                         if (appendPath == writePath) return;
@@ -281,6 +279,7 @@ namespace RENRITIA.DMComponent
                 }
                 string writeScript = $"-_Export \"{writePath}\" _Enter";
                 RhinoApp.RunScript(writeScript, false);
+                writeList.Add(writePath);
             }
 
             // Restore Doc

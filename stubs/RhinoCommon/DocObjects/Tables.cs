@@ -69,6 +69,14 @@ namespace Rhino.DocObjects.Tables
             return n;
         }
 
+        /// <summary>Clears the selection of every object; returns how many were selected.</summary>
+        public int UnselectAll()
+        {
+            int n = 0;
+            foreach (var o in All) { if (o.IsSelected) n++; o.IsSelected = false; }
+            return n;
+        }
+
         /// <summary>Writes a plain text file listing the objects (the stand-in's export and save).</summary>
         internal bool WriteFile(string path, IList<RhinoObject> objects, string what)
         {
