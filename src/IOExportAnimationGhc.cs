@@ -294,8 +294,11 @@ namespace RENRITIA.DMComponent
                     // then flipping on X amounts to a vertical flip, so the video comes out
                     // upright.
                     image.RotateFlip(RotateFlipType.Rotate180FlipX);
+                    Bitmap source = image;
                     image = new DM_Avi().ReduceBitmap(image, w, h);
+                    if (!ReferenceEquals(source, image)) source.Dispose();
                     byte[] framePx = DM_Avi.BitmapToByteArray(image);
+                    image.Dispose();
                     // Every frame is marked as a key frame, as raw frames have no dependency on
                     // each other.
                     stream.WriteFrame(true, framePx, 0, framePx.Length);
@@ -319,7 +322,7 @@ namespace RENRITIA.DMComponent
                     // an existing output file.
                     FFMpegArguments
                         .FromFileInput(FileFullName, true)
-                        .OutputToFile(outputpathmp4, true, options => options.WithVideoCodec("vp9").ForceFormat("webm").WithVariableBitrate(5))
+                        .OutputToFile(outputpathmp4, true, options => options.WithVideoCodec("libx264").ForceFormat("mp4").WithVariableBitrate(5))
                         .ProcessSynchronously();
                 }
 
