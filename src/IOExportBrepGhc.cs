@@ -189,8 +189,12 @@ namespace RENRITIA.DMComponent
                 else file = Path.Combine(path, fileName);
             }
 
-            // Only the extension is checked against invalid path characters; the folder and the
-            // name are used as given.
+            // The extension and the file path are checked against invalid path characters.
+            if (file.IndexOfAny(Path.GetInvalidPathChars()) >= 0 || file.IndexOf('"') >= 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The input file name is NOT valid.");
+                return;
+            }
             if ((type ?? string.Empty).IndexOfAny(Path.GetInvalidPathChars()) >= 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The input file extension is NOT valid.");
@@ -201,13 +205,14 @@ namespace RENRITIA.DMComponent
             var guidCollection = new List<Guid>();
             var doc1 = Rhino.RhinoDoc.ActiveDoc.Objects;
 
-            // A single null or invalid brep stops the export before the selection step, but breps
-            // already added in this loop stay in the document.
+            // A single null or invalid brep stops the export before the selection step, and breps
+            // already added in this loop are deleted again.
             for (int i = 0; i < breps.Count; i++)
             {
                 if (breps[i] is null || !breps[i].IsValid)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The Input Brep is NOT valid.");
+                    doc1.Delete(guidCollection, true);
                     return;
                 }
 
@@ -217,9 +222,11 @@ namespace RENRITIA.DMComponent
 
             // Export acts on the current selection, so every baked object has to be selected; if
             // the count falls short, nothing is exported.
+            doc1.UnselectAll();
             int cot = doc1.Select(guidCollection);
             if (cot != guidCollection.Count)
             {
+                doc1.Delete(guidCollection, true);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Some invalid objects are NOT exported.");
             }
             else
@@ -241,15 +248,11 @@ namespace RENRITIA.DMComponent
                     // Sequencing starts at "_0" and counts up to the first unused number; if
                     // Model_0 and Model_1 both exist, Model_2 is written.
                     string filestr = string.Format("{0}_0.{1}", file, type);
-                    names.Add(filestr);
                     if (File.Exists(filestr))
                     {
                         for (int i = 1; i < int.MaxValue; i++)
                         {
                             string filestr1 = string.Format("{0}_{1}.{2}", file, i.ToString(), type);
-                            // Every candidate checked, including the ones that already exist, is
-                            // added to the output list, not just the file actually written.
-                            names.Add(filestr1);
                             if (filestr1 == filestr) return;
                             if (!File.Exists(filestr1))
                             {
@@ -261,6 +264,7 @@ namespace RENRITIA.DMComponent
 
                     string Select = "-_Export \"" + filestr + "\" _Enter";
                     RhinoApp.RunScript(Select, false);
+                    names.Add(filestr);
                 }
 
                 // The temporary baked objects are removed once the export is done.

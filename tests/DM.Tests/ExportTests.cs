@@ -44,7 +44,7 @@ namespace DM.Tests
             Assert.Contains("Curve", File.ReadAllText((string)d.Out("c.N").Single()));
             Assert.Contains("Mesh", File.ReadAllText(Path.Combine(dir, "run_0.stl")));
             d.Run("e2 = ExpoBrep B=b.B R=true F*=\"" + dir + "\" N*=\"part\"");
-            Assert.True(File.Exists(Path.Combine(dir, "part_1.stp")));
+            Assert.Equal(new object[] { Path.Combine(dir, "part_1.stp") }, d.Out("e2.N")); // only the file written
             Assert.Empty(new Def("n = Expo3dm E=true").Out("n.N"));
         }
 
