@@ -231,10 +231,12 @@ namespace RENRITIA.DMComponent
 
             }          
             // Selection must cover every added object; otherwise the export stops, and the objects
-            // already added stay in the document.
+            // already added are deleted again.
+            table.UnselectAll();
             int result= table.Select(guids);
             if (result!=guids.Count)
             {
+                table.Delete(guids, true);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Some invalid objects are NOT exported.");
                 return;
             }
@@ -254,15 +256,11 @@ namespace RENRITIA.DMComponent
                 // Sequence numbering starts at _0 and takes the first free index, e.g. with
                 // MyModel_0.igs and MyModel_1.igs present it writes MyModel_2.igs.
                 fullname = String.Format("{0}_0.{1}", fullname, extension); 
-                filenames.Add(fullname);
                 if(System.IO.File.Exists(fullname))
                 {
                     for (int i = 1; i < Int32.MaxValue; i++)
                     {
                         string cookiename = String.Format("{0}_{1}.{2}", basename, i.ToString(), extension); //fullname +sequence
-                        // Every candidate name tried is added to the output list, not just the
-                        // name written.
-                        filenames.Add(cookiename);
                         if (cookiename == fullname)
                             return;
                         if (!System.IO.File.Exists(cookiename))
@@ -274,6 +272,7 @@ namespace RENRITIA.DMComponent
                 }
                 String cmd = "-_Export \"" + fullname + "\" _Enter";
                 Rhino.RhinoApp.RunScript(cmd, false); //Export selected only
+                filenames.Add(fullname);
             }
             // Deletes the temporary objects so the export leaves the document as it was.
             table.Delete(guids, true);
