@@ -185,7 +185,12 @@ namespace RENRITIA.DMComponent
                 else file = Path.Combine(path, fileName);
             }
 
-            // Only the extension is tested for invalid path characters.
+            // The extension and the file path are tested for invalid path characters.
+            if (file.IndexOfAny(Path.GetInvalidPathChars()) >= 0 || file.IndexOf('"') >= 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The input file name is NOT valid.");
+                return;
+            }
             if ((type ?? string.Empty).IndexOfAny(Path.GetInvalidPathChars()) >= 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The input file extension is NOT valid.");
@@ -197,8 +202,8 @@ namespace RENRITIA.DMComponent
             var doc1 = Rhino.RhinoDoc.ActiveDoc.Objects;
 
 
-            // An invalid mesh stops the whole export, but meshes added earlier in this loop are
-            // left in the document.
+            // An invalid mesh stops the whole export, and meshes added earlier in this loop are
+            // deleted again.
             for (int i = 0; i < meshs.Count; i++)
             {
                 var mesh = meshs[i] as Mesh;
@@ -207,6 +212,7 @@ namespace RENRITIA.DMComponent
                     if (mesh is null || !mesh.IsValid)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The Input Mesh is NOT valid.");
+                        doc1.Delete(guidCollection, true);
                         return;
                     }
 
@@ -216,9 +222,11 @@ namespace RENRITIA.DMComponent
             }
 
             // Export works on the selection, so all baked meshes must be selected before it runs.
+            doc1.UnselectAll();
             int cot = doc1.Select(guidCollection);
             if (cot != guidCollection.Count)
             {
+                doc1.Delete(guidCollection, true);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Some invalid objects are NOT exported.");
             }
             else
@@ -236,16 +244,13 @@ namespace RENRITIA.DMComponent
                 else
                 {
                     // The sequence begins at "_0" and takes the first number with no existing
-                    // file, e.g. "Model_3.stl"; every candidate checked is added to the output
-                    // list.
+                    // file, e.g. "Model_3.stl"; only the file written is output.
                     string filestr = string.Format("{0}_0.{1}", file, type);
-                    names.Add(filestr);
                     if (File.Exists(filestr))
                     {
                         for (int i = 1; i < int.MaxValue; i++)
                         {
                             string filestr1 = string.Format("{0}_{1}.{2}", file, i.ToString(), type);
-                            names.Add(filestr1);
                             if (filestr1 == filestr) return;
                             if (!File.Exists(filestr1))
                             {
@@ -257,6 +262,7 @@ namespace RENRITIA.DMComponent
 
                     string Select = "-_Export \"" + filestr + "\" _Enter _Enter";
                     RhinoApp.RunScript(Select, false);
+                    names.Add(filestr);
                 }
 
                 // Removes the temporary baked meshes once the export is done.
