@@ -35,10 +35,9 @@ namespace RENRITIA.DMComponent {
             // the sign.
             digit = Math.Max(1, digit);
 
-            // Round to a whole number first, then to the multiple: 1234.6 with D 100 gives 1235,
-            // 12.35, 12, 1200. A tie such as 250 gives 2.5, which rounds to 2, so the result is
+            // Round to the multiple directly: 1234.6 with D 100 gives 12.346, 12, 1200. A tie
+            // such as 250 gives 2.5, which rounds to 2, so the result is
             // 200.
-            num = Math.Round(num, 0);
             num /= digit;
             num = Math.Round(num, 0);
             num *= digit;

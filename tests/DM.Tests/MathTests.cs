@@ -8,8 +8,8 @@ namespace DM.Tests
         [Fact]
         public void MathRound_RoundsEachNumberToTheDigit()
         {
-            var d = new Def("r = MR N=[1234;5678;15;250] D=100");
-            Assert.Equal(new object[] { 1200.0, 5700.0, 0.0, 200.0 }, d.Out("r.N"));
+            var d = new Def("r = MR N=[1234;5678;15;250;149.6] D=100");
+            Assert.Equal(new object[] { 1200.0, 5700.0, 0.0, 200.0, 100.0 }, d.Out("r.N"));
         }
 
         [Fact]
