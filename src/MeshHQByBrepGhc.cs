@@ -124,8 +124,8 @@ namespace RENRITIA.DMComponent
             if (inputO)
             {
                 Mesh mE = null;
-                // Only modes 0, 1 and 2 assign a mesher; any other mode leaves mE null before
-                // UnifyNormals.
+                // Only modes 0, 1 and 2 assign a mesher; any other mode leaves mE null and stops
+                // the solve with an error.
                 if (inputMode == 0)
                 {
                     modeRe = "默认";
@@ -140,6 +140,11 @@ namespace RENRITIA.DMComponent
                 {
                     modeRe = "自定义";
                     mE = new DM_Mesh().CreateFromBrep(inputB, inputTolerance);
+                }
+                if (mE == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No mesh was created; the input Mode should be 0, 1 or 2.");
+                    return;
                 }
                 // Normals are unified before output, so faces on the returned mesh point
                 // consistently.
