@@ -237,16 +237,16 @@ namespace RENRITIA.DMClass
 
             if (run)
             {
-                var analysisBitmap = bitmap.Bmp;
+                var analysisBitmap = bitmap.Bmp.Clone(new Rectangle(0, 0, bitmap.Bmp.Width, bitmap.Bmp.Height), PixelFormat.Format24bppRgb);
                 var rawImageClone = (Bitmap) analysisBitmap.Clone();
                 // The clone is taken before the colour filter runs, so drawn highlights sit on the
-                // unfiltered image; the filter below changes the input bitmap's own pixels in
-                // place.
+                // unfiltered image; the filter below changes only a 24-bit working copy, never the
+                // input bitmap.
                 if (analysisBitmap.PixelFormat != PixelFormat.Format8bppIndexed || !(analysisBitmap.PixelFormat == PixelFormat.Format24bppRgb))
                     rawImageClone = analysisBitmap.Clone(new Rectangle(0, 0, analysisBitmap.Width, analysisBitmap.Height), PixelFormat.Format24bppRgb);
 
-                // The lock uses the bitmap's own pixel format, so the filter and blob counter see
-                // the source layout rather than the 24-bit copy.
+                // The lock uses the working copy's pixel format, so the filter and blob counter see
+                // a 24-bit layout.
                 var data = analysisBitmap.LockBits(new Rectangle(0, 0,
                   analysisBitmap.Width, analysisBitmap.Height),
                   ImageLockMode.ReadWrite, analysisBitmap.PixelFormat);
@@ -274,6 +274,7 @@ namespace RENRITIA.DMClass
                 // Blob information is read before unlocking because the counter was fed the locked
                 // data; edge points are fetched later from the counter's own stored state.
                 analysisBitmap.UnlockBits(data);
+                analysisBitmap.Dispose();
 
                 using (Graphics g = Graphics.FromImage(rawImageClone))
                 {
