@@ -341,7 +341,7 @@ namespace RENRITIA
                 g.FillRegion(brush, new Region(new System.Drawing.Rectangle(0, 0, newWidth, newHeight)));
                 // The image is offset by the west and north margins so that the added borders stay
                 // outside it.
-                g.DrawImage(bitmap, new System.Drawing.Point(Math.Max(0, westPixels), Math.Max(0, northPixels)));
+                g.DrawImage(bitmap, Math.Max(0, westPixels), Math.Max(0, northPixels), bitmap.Width, bitmap.Height);
 
                 // A negative value n paints |n| pixels along that edge on top of the drawn image.
                 if (eastPixels < 0)
@@ -453,7 +453,7 @@ namespace RENRITIA
             Bitmap newBitmap = new Bitmap(bitmap.Width, bitmap.Height);
             using (Graphics g = Graphics.FromImage(newBitmap))
             {
-                g.DrawImage(bitmap, new System.Drawing.Point(0, 0));
+                g.DrawImage(bitmap, 0, 0, bitmap.Width, bitmap.Height);
 
                 if (eastPixels > 0)
                     g.FillRectangle(eastB, new System.Drawing.Rectangle(width - eastPixels, 0, eastPixels, height));
@@ -1789,21 +1789,21 @@ namespace RENRITIA
 
             Rectangle cropArea = new System.Drawing.Rectangle(
                 surface.Degree(0) + Convert.ToInt32(bmpWidth * compenstionFa),
-                surface.Degree(1) + Convert.ToInt32(heightSrf * compenstionFa),
+                surface.Degree(1) + Convert.ToInt32(bmpHeight * compenstionFa),
                 bmpWidth - Convert.ToInt32(Math.Pow(surface.Degree(0), fitFa)) - Convert.ToInt32(Math.Pow(bmpWidth * compenstionFa, toleFa)),
-                bmpHeight - Convert.ToInt32(Math.Pow(surface.Degree(1), fitFa)) - Convert.ToInt32(Math.Pow(heightSrf * compenstionFa, toleFa)));
+                bmpHeight - Convert.ToInt32(Math.Pow(surface.Degree(1), fitFa)) - Convert.ToInt32(Math.Pow(bmpHeight * compenstionFa, toleFa)));
 
             // A surface closed in one direction drops exactly one unit's worth of pixels on that
             // side instead of using the degree-based trim. When both directions are closed, the v
             // rule replaces the u rule.
             if (surface.IsClosed(0)) cropArea = new Rectangle(
                 surface.Degree(0) + Convert.ToInt32(bmpWidth * compenstionFa),
-                surface.Degree(1) + Convert.ToInt32(heightSrf * compenstionFa),
+                surface.Degree(1) + Convert.ToInt32(bmpHeight * compenstionFa),
                 bmpWidth - pixelSurface,
-                bmpHeight - Convert.ToInt32(Math.Pow(surface.Degree(1), fitFa)) - Convert.ToInt32(Math.Pow(heightSrf * compenstionFa, toleFa)));
+                bmpHeight - Convert.ToInt32(Math.Pow(surface.Degree(1), fitFa)) - Convert.ToInt32(Math.Pow(bmpHeight * compenstionFa, toleFa)));
             if (surface.IsClosed(1)) cropArea = new Rectangle(
                 surface.Degree(0) + Convert.ToInt32(bmpWidth * compenstionFa),
-                surface.Degree(1) + Convert.ToInt32(heightSrf * compenstionFa),
+                surface.Degree(1) + Convert.ToInt32(bmpHeight * compenstionFa),
                 bmpWidth - Convert.ToInt32(Math.Pow(surface.Degree(0), fitFa)) - Convert.ToInt32(Math.Pow(bmpWidth * compenstionFa, toleFa)),
                 bmpHeight - pixelSurface);
 
@@ -2001,7 +2001,7 @@ namespace RENRITIA
 
                 using (var g = Graphics.FromImage(BitmapCloned))
                 {
-                    g.DrawImage(srcImg, new System.Drawing.Point(0, 0));
+                    g.DrawImage(srcImg, 0, 0, srcImg.Width, srcImg.Height);
                 }
             }
 
