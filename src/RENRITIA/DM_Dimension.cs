@@ -36,13 +36,13 @@ namespace RENRITIA
         public DM_Dimension(
           double TextHeight, double EndLineLength, double GapTextToLine, string DimUnit, int Round)
         {
-            // Values are stored as given, without the range check the Round setter applies, so a
-            // Round outside 0 to 10 can only enter through this constructor.
+            // Values are stored as given, except Round, which goes through the Round setter so a
+            // value outside 0 to 10 is ignored.
             textHeight = TextHeight;
             endLineLength = EndLineLength;
             gapTextToLine = GapTextToLine;
             dimUnit = DimUnit;
-            round = Round;
+            this.Round = Round;
         }
 
         #region Variables
