@@ -135,7 +135,7 @@ namespace RENRITIA
                 if (PolygonSegNum == 0)
                 {
                     curve = new DM_Curve().PeriodicCurveByCircle(circle, Degree);
-                    curve.Transform(Transform.Rotation(RotAngle, circle.Center));
+                    curve.Transform(Transform.Rotation(RotAngle, BasePlane.Normal, circle.Center));
                 }
                 
                 if (PolygonSegNum >= 3)
@@ -168,11 +168,12 @@ namespace RENRITIA
                     // The curve is built periodic, so the points form a closed loop with no seam
                     // point.
                     curve = NurbsCurve.Create(true, Degree, divPts);
+                    if (curve == null) return false;
                     // With only midpoints (count 2) this extra half-sector turn is skipped; with
                     // more points per edge the curve is turned back by the same angle used for the
                     // polygon.
                     if (SegmentDivCount > 2) curve.Rotate(-(Math.PI) / Convert.ToDouble(PolygonSegNum), BasePlane.Normal, BasePlane.Origin);
-                    curve.Transform(Transform.Rotation(RotAngle, circle.Center));
+                    curve.Transform(Transform.Rotation(RotAngle, BasePlane.Normal, circle.Center));
                 }
             }
 
@@ -200,15 +201,16 @@ namespace RENRITIA
                 }
 
                 curve = NurbsCurve.Create(true, Degree, divPts);
+                if (curve == null) return false;
             }
 
             #endregion
 
             #region Resize
 
-            // The bounding box is world-aligned, so the width used is the extent along world X,
-            // not along BasePlane's X axis.
-            Box box = new Box(curve.GetBoundingBox(true));
+            // The bounding box is aligned to BasePlane, so the width used is the extent along
+            // BasePlane's X axis.
+            Box box = new Box(BasePlane, curve.GetBoundingBox(BasePlane));
             // The curve's X extent is scaled to the diameter. With Radius 10 and a box 15 wide the
             // ratio is 20 / 15, about 1.33.
             double scaleRatio = Radius * 2 / box.X.Length;

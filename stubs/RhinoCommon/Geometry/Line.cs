@@ -214,6 +214,9 @@ namespace Rhino.Geometry
     {
         private Plane m_plane; private Interval m_x, m_y, m_z;
         public Box(Plane basePlane, Interval xSize, Interval ySize, Interval zSize) { m_plane = basePlane; m_x = xSize; m_y = ySize; m_z = zSize; }
+        /// <summary>The box of a bounding box given in the coordinates of basePlane.</summary>
+        public Box(Plane basePlane, BoundingBox boundingbox)
+            : this(basePlane, new Interval(boundingbox.Min.X, boundingbox.Max.X), new Interval(boundingbox.Min.Y, boundingbox.Max.Y), new Interval(boundingbox.Min.Z, boundingbox.Max.Z)) { }
         public Box(BoundingBox bbox)
         {
             m_plane = Plane.WorldXY;
