@@ -332,10 +332,11 @@ namespace RENRITIA
             #region Create Last U Curve
             bool lastSectionFlag = polygonNurbsCurveTop.ToNurbsCurve(out var lastSectionUCurve, out var _, out var _);
             if (lastSectionFlag == false) return false;
-            lastSectionUCurve.ToNurbsCurve().IncreaseDegree(firstUCurve.Degree);
+            NurbsCurve lastSectionNurbs = lastSectionUCurve.ToNurbsCurve();
+            lastSectionNurbs.IncreaseDegree(firstUCurve.Degree);
             // The top profile is rebuilt onto the bottom's reference and base plane, so its points
             // pair with the bottom points by index.
-            bool lastUFlag = new DM_Curve().RebuildPeriodicCurve(lastSectionUCurve, basePlane, radius, resizedFirstUCurve, out var lastUPts, out var lastUcurve);
+            bool lastUFlag = new DM_Curve().RebuildPeriodicCurve(lastSectionNurbs, basePlane, radius, resizedFirstUCurve, out var lastUPts, out var lastUcurve);
             if (lastUFlag == false) return false;
             BoundingBox lastBBox = lastUcurve.GetBoundingBox(polygonNurbsCurveTop.BasePlane);
             #endregion
