@@ -330,10 +330,9 @@ namespace RENRITIA
                     for (int i = 0; i < basicCurves.Count; i++)
                     {
                         Rhino.Geometry.Point3d ptOrgin = basicCrvPlanes[i].Origin;
-                        // This is distance from the first section's origin, compared with an
-                        // elevation measured from the plane origin. The two agree only when
-                        // ElevationRange starts at 0.
-                        if (ptOrgin.DistanceTo(basicCrvPlanes[0].Origin) >= verifyEle)
+                        // Section height is measured along the normal from the base plane origin,
+                        // the same reference as the floor elevation.
+                        if ((ptOrgin - pt) * v >= verifyEle)
                         {
                             Rhino.Geometry.Plane crvPlane = basicCrvPlanes[i];
                             slctExtremePlanes.Add(crvPlane);
@@ -354,7 +353,7 @@ namespace RENRITIA
                     slctExtremePlanes.Insert(0, slctPlane);
                     innerCurves.Insert(0, _crv_inner);
                     //:scaling innerCurves to fillet the goblet near rim
-                    List<double> sortRadList = radList;
+                    List<double> sortRadList = new List<double>(radList);
                     sortRadList.Sort();
                     double maxRad = sortRadList[sortRadList.Count - 1];
                     // Inner sections shrink so the largest radius loses exactly Thickness. With 45
@@ -466,9 +465,9 @@ namespace RENRITIA
 
                 Rhino.Geometry.Box _box = new Rhino.Geometry.Box(basicBox);
                 Rhino.Geometry.Plane _plane = new Rhino.Geometry.Plane(BasePlane);
-                // This sets an absolute world Z, half the selected station elevation, so it
-                // matches the foot middle only for a base plane at world Z 0.
-                _plane.OriginZ = lstT_basicLoftEle[slctEleIdx] * 0.5;
+                // The plane sits along the base plane normal, halfway between the lowest and the
+                // selected station elevations, so it cuts the foot middle.
+                _plane.Origin = BasePlane.Origin + BasePlane.ZAxis * ((lstT_basicLoftEle[0] + lstT_basicLoftEle[slctEleIdx]) * 0.5);
                 // Takes the first contour. An empty result throws here before the null check is
                 // reached.
                 Rhino.Geometry.Curve footMidSectionCrv = Rhino.Geometry.Brep.CreateContourCurves(basicBrep, _plane)[0];
