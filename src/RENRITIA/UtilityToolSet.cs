@@ -540,7 +540,7 @@ namespace RENRITIA
                                 {
                                     // Geometry is duplicated so the stored copy does not share an
                                     // instance with upstream objects that may change later.
-                                    p.PersistentData.Append(new GH_Curve(curveItem.Value.DuplicateCurve()));
+                                    p.PersistentData.Append(new GH_Curve(curveItem.Value.DuplicateCurve()), items.Paths[index]);
                                 }
                                 else
                                 {
@@ -548,17 +548,17 @@ namespace RENRITIA
                                     // Surface items are stored as duplicated Breps wrapped back in
                                     // a surface goo.
                                     if (surfaceItem != null)
-                                        p.PersistentData.Append(new GH_Surface(surfaceItem.Value.DuplicateBrep()));
+                                        p.PersistentData.Append(new GH_Surface(surfaceItem.Value.DuplicateBrep()), items.Paths[index]);
                                     else
                                     {
                                         GH_Brep brepItem = item as GH_Brep;
                                         if (brepItem != null)
-                                            p.PersistentData.Append(new GH_Brep(brepItem.Value.DuplicateBrep()));
+                                            p.PersistentData.Append(new GH_Brep(brepItem.Value.DuplicateBrep()), items.Paths[index]);
                                         else
                                         {
                                             GH_Mesh meshItem = item as GH_Mesh;
                                             if (meshItem != null)
-                                                p.PersistentData.Append(new GH_Mesh(meshItem.Value.DuplicateMesh()));
+                                                p.PersistentData.Append(new GH_Mesh(meshItem.Value.DuplicateMesh()), items.Paths[index]);
                                             else
                                             {
                                                 GH_SubD subDItem = item as GH_SubD;
@@ -567,10 +567,10 @@ namespace RENRITIA
                                                     var duplicationCopy = subDItem.Value.Duplicate();
                                                     // SubD Duplicate returns a base geometry type, so
                                                     // the cast back to SubD is needed.
-                                                    p.PersistentData.Append(new GH_SubD((SubD)duplicationCopy));
+                                                    p.PersistentData.Append(new GH_SubD((SubD)duplicationCopy), items.Paths[index]);
                                                 }
                                                 else
-                                                    p.PersistentData.Append(item);
+                                                    p.PersistentData.Append(item, items.Paths[index]);
                                             }
                                         }
                                     }
@@ -579,9 +579,12 @@ namespace RENRITIA
                         }
 
                         // 强制更新该 Data 组件
-                        p.ExpireSolution(recompute: true);
-                        // This clear runs after the expire call, in the order written.
-                        p.VolatileData.ClearData();
+                        OnPingDocument()?.ScheduleSolution(1, d =>
+                        {
+                            p.ExpireSolution(false);
+                            // This clear runs after the expire call, in the order written.
+                            p.VolatileData.ClearData();
+                        });
                     }
                 }
             }
