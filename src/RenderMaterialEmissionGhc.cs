@@ -37,18 +37,23 @@ namespace RENRITIA.DMComponent
             bool run = false;
 
             if (!DA.GetData(0, ref col)) { return; }
-            // Intensity and Run are read but never used below, so changing either one changes
-            // nothing in the result.
+            // Nothing is built or added unless Run is true.
             if (!DA.GetData(1, ref intensity)) { return; }
             if (!DA.GetData(2, ref add)) { return; }
             if (!DA.GetData(3, ref run)) { return; }
+            if (!run) { return; }
 
             var renderContent = (RenderMaterial)RenderContentType.NewContentFromTypeId(ContentUuids.PhysicallyBasedMaterialType);
             var material = renderContent.SimulatedMaterial(RenderTexture.TextureGeneration.Allow);
             PhysicallyBasedMaterial pbr = material.PhysicallyBased;
             // Only the emission colour is set; every other PBR property keeps the default of a new
             // content.
-            pbr.Emission = new Rhino.Display.Color4f(col);
+            var baseEmission = new Rhino.Display.Color4f(col);
+            pbr.Emission = new Rhino.Display.Color4f(
+                baseEmission.R * (float)intensity,
+                baseEmission.G * (float)intensity,
+                baseEmission.B * (float)intensity,
+                baseEmission.A);
 
             Material ma = pbr.Material;
 

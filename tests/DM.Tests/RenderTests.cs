@@ -211,11 +211,13 @@ namespace DM.Tests
         [Fact]
         public void RenderMaterialEmission_SetsTheEmissionColour_AndAddsWhenAsked()
         {
-            var d = new Def("c = Swatch V=\"255,0,0\"", "e = RMEmi C=c A=[true;false]");
+            var d = new Def("c = Swatch V=\"255,0,0\"", "e = RMEmi C=c A=[true;false] R=true", "h = RMEmi C=c I=0.5 R=true", "off = RMEmi C=c A=true");
             var r = d.Out("e.R").Cast<RenderMaterial>().ToArray();
             Assert.Contains("<parameter name=\"emission\" value=\"255,255,0,0\" />", r[0].Xml);
             Assert.Contains(r[0], Doc.RenderMaterials);
             Assert.DoesNotContain(r[1], Doc.RenderMaterials);
+            Assert.Contains("<parameter name=\"emission\" value=\"255,128,0,0\" />", (string)d.Out("h.M").Single());
+            Assert.Empty(d.Out("off.R"));
         }
 
         [Fact]
