@@ -44,9 +44,10 @@ namespace RENRITIA.DMComponent
 
             // 查找符合条件的文件
             string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\7.0\Localization\";
-            // Throws if the folder does not exist, because GetFiles does not tolerate a missing
-            // directory.
-            string[] files = Directory.GetFiles(folder, fileName, SearchOption.AllDirectories);
+            // A missing folder finds no file, as GetFiles does not tolerate a missing directory.
+            string[] files = Directory.Exists(folder)
+                             ? Directory.GetFiles(folder, fileName, SearchOption.AllDirectories)
+                             : new string[0];
             // When nothing matches, only an error is shown and both outputs stay empty.
             if (files.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The file is NOT found."); }
             else
@@ -57,7 +58,8 @@ namespace RENRITIA.DMComponent
                 for (int i = 0; i < files.Length; i++)
                 {
                     // 加载为RenderMaterial并添加到RhinoDoc；也可以通过RenderMaterial.Xml获取为xml
-                    var m = (Rhino.Render.RenderMaterial)Rhino.Render.RenderContent.LoadFromFile(files[i]);
+                    var m = Rhino.Render.RenderContent.LoadFromFile(files[i]) as Rhino.Render.RenderMaterial;
+                    if (m == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Not a render material: " + files[i]); continue; }
                     xml.Add(m.Xml);
                     rm.Add(m);
                     // With Add true, every solve adds every loaded match to the document again.
