@@ -147,8 +147,9 @@ namespace RENRITIA.DMComponent
             }
             // With no curves supplied, the component uses a unit circle on world XY. Here the
             // subdivision count is clamped to the range 5 to 11. For example, an input of 20
-            // becomes 11 and an input of 2 becomes 5. The degree passed on is at least that
-            // clamped count. For example, a count of 7 with a degree of 5 gives a degree of 7. The
+            // becomes 11 and an input of 2 becomes 5. The control point count passed on is that
+            // clamped count, raised above the degree when needed. For example, a count of 7 with a
+            // degree of 5 gives 7 control points of degree 5. The
             // clamped count also replaces the interval that is passed to CreateCrvsSection further
             // down.
             if (crvs == null || crvs.Count == 0)
@@ -156,7 +157,7 @@ namespace RENRITIA.DMComponent
                 var c = new Circle(Plane.WorldXY, 1);
                 var un = c.ToNurbsCurve();
                 interval = Math.Max(5, Math.Min(11, interval));
-                var vn = c.ToNurbsCurve(interval, Math.Max(Math.Max(5, interval), degree));
+                var vn = c.ToNurbsCurve(degree, Math.Max(interval, degree + 1));
                 var crv = new DM_Curve();
                 crv.RebuildPeriodicCurve(un, Plane.WorldXY, 1, vn, out var er, out var nn);
                 crvs.Add(nn);
