@@ -68,7 +68,7 @@ namespace RENRITIA.DMComponent
             }
          }
          for (int i = 0; i < constrCurves.BranchCount; i++)
-            allCrvs.Add(Curve.JoinCurves(constrCurves.Branches[i], 1e-06, true)[0]);
+            allCrvs.AddRange(Curve.JoinCurves(constrCurves.Branches[i], 1e-06, true));
 
          DA.SetData(0, inputBrep);
          DA.SetDataList(1, allCrvs);
