@@ -156,9 +156,9 @@ namespace RENRITIA.DMComponent
                         crv.Transform(Transform.PlaneToPlane(textPlane, p));
                     }
 
-                    // The advance comes from the bounding box of the first character, so every
-                    // character takes the same step.
-                    x += new Box(bboxes[0]).X.Length;
+                    // The advance comes from the bounding box of the current character, so each
+                    // character steps by its own width.
+                    x += new Box(bboxes[i]).X.Length;
 
                     // Update overall bouning box
                     BoundingBox thisBox = BoundingBox.Empty;
