@@ -73,7 +73,7 @@ namespace RENRITIA.DMComponent
 
               // This adds curve k, the owner of point k, when point k lies inside curve j or on
               // it; repeatInd stops either curve being added twice within a branch.
-              if (containment == PointContainment.Inside || (containment == PointContainment.Coincident && j != k))
+              if (k < crvDrip.Branches[i].Count && (containment == PointContainment.Inside || (containment == PointContainment.Coincident && j != k)))
               {
                 if (!repeatInd.Contains(k))
                 {
