@@ -508,7 +508,7 @@ namespace RENRITIA.DMComponent {
                     // The phase is control * π / max - π, so control running from 0 to max sweeps
                     // cos from -1 to 1. With max = 10 and step = 1: control 0 gives (-1 + 1) * 5 =
                     // 0, and control 10 gives (1 + 1) * 5 = 10.
-                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + step) * max * 0.5;
+                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + 1) * max * 0.5;
                     if (control > max) {
                         c = max;
                     }
@@ -520,7 +520,7 @@ namespace RENRITIA.DMComponent {
                 // cosine swings back down, and AfterSolveInstance stops the run once control
                 // passes 2 * max.
                 if (mode == 3) {
-                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + step) * max * 0.5;
+                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + 1) * max * 0.5;
                     control += step;
                 }
 
@@ -559,7 +559,7 @@ namespace RENRITIA.DMComponent {
                         c = 0;
                     }
 
-                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + step) * max * 0.5;
+                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + 1) * max * 0.5;
                 }
 
                 if (mode == 7) {
@@ -571,7 +571,7 @@ namespace RENRITIA.DMComponent {
                         c = 0;
                     }
 
-                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + step) * max * 0.5;
+                    c = (Math.Cos((control * 0.5 / max * 2 * Math.PI) - Math.PI) + 1) * max * 0.5;
                 }
 
                 if (mode == 8) {

@@ -27,6 +27,8 @@ namespace DM.Tests
             d.Run("solve", "solve", "solve");
             Assert.Equal(2.0, d.Out("c.C")[0]);
             Assert.Equal(1.0, d.Out("c.R")[0]);
+            var pendulum = new Def("c = AnimCounter 0=10 1=2 3=2 6=true"); // mode 2 with step 2 starts at 0, not at half of max
+            Assert.Equal(0.0, pendulum.Out("c.C")[0]);
         }
 
         [Fact]
