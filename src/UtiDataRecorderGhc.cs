@@ -173,13 +173,13 @@ namespace RENRITIA.DMComponent
             {
                 myTree.MergeStructure(data);
                 count++;
-                // Trims one item per branch from the front, so with max 20 the 21st record leaves
-                // items 2 to 21. This assumes each record adds one item per branch.
+                // Trims the records past max from the front of every branch, so with max 20 the
+                // 21st record leaves items 2 to 21. This assumes each record adds one item per branch.
                 if (count > max)
                 {
                     for (int i = 0; i < myTree.Branches.Count; i++)
                     {
-                        myTree.Branches[i].RemoveAt(0);
+                        myTree.Branches[i].RemoveRange(0, Math.Min(count - max, myTree.Branches[i].Count));
                     }
                     count = max;
                 }
@@ -189,11 +189,12 @@ namespace RENRITIA.DMComponent
             // running on an empty recording.
             if (remove)
             {
-                if (myTree.Branches.Count > 0 && !clean)
+                if (myTree.Branches.Count > 0 && count > 0 && !clean)
                 {
                     for (int i = 0; i < myTree.Branches.Count; i++)
                     {
-                        myTree.Branches[i].RemoveAt(myTree.Branches[i].Count - 1);
+                        if (myTree.Branches[i].Count > 0)
+                            myTree.Branches[i].RemoveAt(myTree.Branches[i].Count - 1);
                     }
                     count--;
                 }

@@ -56,6 +56,14 @@ namespace DM.Tests
             Assert.Equal(new object[] { 1.0, 2.0 }, d.Out("r.D"));
             Assert.Equal(2.0, d.Out("r.C")[0]);
             Assert.Single(d.Messages("bad", GH_RuntimeMessageLevel.Error));
+            var once = new Def("x = DataRecord D=[7] R=true");
+            var x = once["x"];
+            ((Grasshopper.Kernel.Parameters.Param_Boolean)x.Params.Input[2]).SetPersistentData(false);
+            ((Grasshopper.Kernel.Parameters.Param_Boolean)x.Params.Input[3]).SetPersistentData(true);
+            x.ExpireSolution(false); once.Run("solve");
+            x.ExpireSolution(false); once.Run("solve"); // a second remove finds nothing to remove
+            Assert.Empty(once.Messages("x", GH_RuntimeMessageLevel.Error));
+            Assert.Equal(0.0, once.Out("x.C")[0]);
         }
 
         [Fact]
