@@ -22,7 +22,7 @@ namespace RENRITIA.DMComponent
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddGeometryParameter("物件", "G", "Geometry", GH_ParamAccess.item);
-            // Optional input that, when valid and used alone, is measured directly in place of a
+            // Optional input that, when valid, is measured directly in place of a
             // bounding box.
             pManager.AddBoxParameter("框体*", "B", "如果有Box, optional", GH_ParamAccess.item);
 
@@ -55,8 +55,8 @@ namespace RENRITIA.DMComponent
             if (geometry != null && geometry.IsValid && !tempBox.IsValid)
                 box = new Box(geometry.GetBoundingBox(true));
 
-            // When both inputs are set, neither branch runs and box stays Box.Empty.
-            if (tempBox.IsValid && geometry == null)
+            // A valid box input is measured directly, whether or not geometry is also given.
+            if (tempBox.IsValid)
                 box = tempBox;
             
             // The outputs are the lengths of the box intervals, and they are zero while box is

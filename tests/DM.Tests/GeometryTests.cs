@@ -343,9 +343,10 @@ namespace DM.Tests
         public void UtiSizeMeasure_MeasuresGeometryBoxOrPoint()
         {
             // the nickname "Size" belongs to the bitmap-size component too: the class name places this one
-            var d = new Def(Box, "g = UtiSizeMeasureGhc G=bx.B", "b = UtiSizeMeasureGhc B=bx.1", "p = UtiSizeMeasureGhc G={1,2,3}");
+            var d = new Def(Box, "g = UtiSizeMeasureGhc G=bx.B", "b = UtiSizeMeasureGhc B=bx.1", "p = UtiSizeMeasureGhc G={1,2,3}", "both = UtiSizeMeasureGhc G={1,2,3} B=bx.1");
             Assert.Equal(new[] { 10.0, 20.0, 30.0 }, new[] { "X", "Y", "Z" }.Select(n => Math.Round((double)d.Out("g." + n)[0], 9)));
             Assert.Equal(30.0, (double)d.Out("b.Z")[0], 9);
+            Assert.Equal(30.0, (double)d.Out("both.Z")[0], 9); // a box given with the geometry is measured
             Assert.False(Errors(d, "p"));
             Assert.Equal(0.0, d.Out("p.X")[0]);
         }
