@@ -96,10 +96,13 @@ namespace RENRITIA.DMComponent
             // Postprocessing stays on and realtime passes are capped at 2 with the view paused
             // during capture. MaxPasses is saved first so it can be restored afterwards.
             RealtimeDisplayMode realTimeMode = v.RealtimeDisplayMode;
-            int lastPasses = realTimeMode.MaxPasses;
-            realTimeMode.PostEffectsOn = true;
-            realTimeMode.MaxPasses = 2;
-            realTimeMode.Paused = true;
+            int lastPasses = realTimeMode != null ? realTimeMode.MaxPasses : 0;
+            if (realTimeMode != null)
+            {
+                realTimeMode.PostEffectsOn = true;
+                realTimeMode.MaxPasses = 2;
+                realTimeMode.Paused = true;
+            }
             ViewCapture vc = new ViewCapture();
             vc.Width = width;
             vc.Height = height;
@@ -145,8 +148,11 @@ namespace RENRITIA.DMComponent
             bmp.Dispose();
             // This restores the pass count and unpauses the view. Any early return or exception
             // between the pause and this point leaves the view paused with MaxPasses at 2.
-            realTimeMode.MaxPasses = lastPasses;
-            realTimeMode.Paused = false;
+            if (realTimeMode != null)
+            {
+                realTimeMode.MaxPasses = lastPasses;
+                realTimeMode.Paused = false;
+            }
             DA.SetDataList(0, paths);
         }
         protected override System.Drawing.Bitmap Icon { get => null; }
