@@ -282,11 +282,14 @@ namespace RENRITIA.DMComponent
                 var rtdm = view.RealtimeDisplayMode;
 
                 // The realtime pass limit is saved here so it can be put back after the captures.
-                int maxPasses1 = rtdm.MaxPasses;
+                int maxPasses1 = rtdm?.MaxPasses ?? 0;
                 // While capturing, the realtime display is limited to two passes and paused; the
                 // capture itself asks for 10 passes.
-                rtdm.MaxPasses = 2;
-                rtdm.Paused = true;
+                if (rtdm != null)
+                {
+                    rtdm.MaxPasses = 2;
+                    rtdm.Paused = true;
+                }
 
                 var cap = new Rhino.Display.ViewCapture();
                 cap.Width = width;
@@ -316,9 +319,10 @@ namespace RENRITIA.DMComponent
                     // the enum order starting at the member with value 1; the suffix in each file
                     // name depends on it.
                     Rhino.Display.DefinedViewportProjection viewType = (Rhino.Display.DefinedViewportProjection)(i + 1);
-                    // Every pass reprojects the same view and keeps its name, so each capture
-                    // reuses the zoom and display mode set before the loop.
+                    // Every pass reprojects the same view and keeps its name, then zooms onto the
+                    // inflated box again; the display mode set before the loop is reused.
                     view.ActiveViewport.SetProjection(viewType, "Patent_TwoPointPerspective", true);
+                    view.ActiveViewport.ZoomBoundingBox(boxObj.BoundingBox);
 
 
                     var filename = string.Format("{0}_{1}.png", path, views2[i]);
@@ -334,8 +338,11 @@ namespace RENRITIA.DMComponent
                 // passes are just replaced in the loop.
                 bmp.Dispose();
 
-                rtdm.MaxPasses = maxPasses1;
-                rtdm.Paused = false;
+                if (rtdm != null)
+                {
+                    rtdm.MaxPasses = maxPasses1;
+                    rtdm.Paused = false;
+                }
                 // The view is closed after the capture, so the next run that captures has to add
                 // it again through the branch above.
                 view.Close();
