@@ -394,10 +394,13 @@ namespace RENRITIA.DMComponent
                 // paused, so its own progressive redraw does not run during the capture. The
                 // original pass count is kept here and restored after the bitmap is saved.
                 RealtimeDisplayMode m = vp.RealtimeDisplayMode;
-                int actualPasses = m.MaxPasses;
-                m.PostEffectsOn = true;
-                m.MaxPasses = 2;
-                m.Paused = true;
+                int actualPasses = m != null ? m.MaxPasses : 0;
+                if (m != null)
+                {
+                    m.PostEffectsOn = true;
+                    m.MaxPasses = 2;
+                    m.Paused = true;
+                }
                 ViewCapture capture = new ViewCapture();
                 capture.Width = Width;
                 capture.Height = Height;
@@ -450,8 +453,11 @@ namespace RENRITIA.DMComponent
                 // The viewport's original pass limit and unpaused state are restored only after
                 // the capture and the redraw.
                 vp.Redraw();
-                m.MaxPasses = actualPasses;
-                m.Paused = false;
+                if (m != null)
+                {
+                    m.MaxPasses = actualPasses;
+                    m.Paused = false;
+                }
                 var activeViewport = vp.ActiveViewport;
                 var dMode = activeViewport.DisplayMode;
                 // In Raytraced mode the view is switched to "Rendered", the preview is expired,

@@ -358,10 +358,13 @@ namespace RENRITIA.DMComponent
                     // capture itself uses P passes. The previous limit is restored afterwards, but
                     // only if nothing throws in between.
                     var realtime = view.RealtimeDisplayMode;
-                    int passesOri = realtime.MaxPasses;
-                    realtime.PostEffectsOn = true;
-                    realtime.MaxPasses = 2;
-                    realtime.Paused = true;
+                    int passesOri = realtime != null ? realtime.MaxPasses : 0;
+                    if (realtime != null)
+                    {
+                        realtime.PostEffectsOn = true;
+                        realtime.MaxPasses = 2;
+                        realtime.Paused = true;
+                    }
                     //截图
                     ViewCapture viewCapture = new ViewCapture();
                     viewCapture.Width = width;
@@ -417,8 +420,11 @@ namespace RENRITIA.DMComponent
                     // viewport restore below.
                     image.Dispose();
                     //还原视图，后置
-                    realtime.MaxPasses = passesOri;
-                    realtime.Paused = false;
+                    if (realtime != null)
+                    {
+                        realtime.MaxPasses = passesOri;
+                        realtime.Paused = false;
+                    }
                 }
             }
             DA.SetDataList(0, outNamefull);//图片名称推送
