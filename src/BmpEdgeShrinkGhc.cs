@@ -282,10 +282,10 @@ namespace RENRITIA.DMComponent
                 {
                     // Background first, then the shrunk image on top; swapping the order would
                     // hide the image.
-                    graph.DrawImage(fillB, new Point(0, 0));
+                    graph.DrawImage(fillB, 0, 0, fillB.Width, fillB.Height);
                     // The shrunk image's top-left lands at (nw, nn), so W offsets horizontally and
                     // N vertically.
-                    graph.DrawImage(thinB, new Point(nw, nn));
+                    graph.DrawImage(thinB, nw, nn, thinB.Width, thinB.Height);
                 }
                 fillB.Dispose();
                 thinB.Dispose();
