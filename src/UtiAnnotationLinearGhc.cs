@@ -137,8 +137,8 @@ namespace RENRITIA.DMComponent
 
       if (!DA.GetData(0, ref box)) { return; }
       if (!DA.GetData(1, ref offset)) { return; }
-      if (!DA.GetData(2, ref endLength)) { return; }
-      if (!DA.GetData(3, ref textHeight)) { return; }
+      if (!DA.GetData(2, ref textHeight)) { return; }
+      if (!DA.GetData(3, ref endLength)) { return; }
       if (!DA.GetData(4, ref textGap)) { return; }
       if (!DA.GetData(5, ref unit)) { return; }
       if (!DA.GetData(6, ref round)) { return; }
@@ -160,7 +160,7 @@ namespace RENRITIA.DMComponent
       BoundingBox global = box.BoundingBox;
       // One dimension style is shared by all four measurements, so text and end lines match across
       // both views.
-      DM_Dimension dimSet = new DM_Dimension(endLength, textHeight, textGap, unit, round);
+      DM_Dimension dimSet = new DM_Dimension(textHeight, endLength, textGap, unit, round);
 
       // Create dimension lineset general from global box
       #region Solving
