@@ -161,8 +161,8 @@ namespace RENRITIA.DMComponent
                     using (Graphics graph = Graphics.FromImage(b))
                     {
                         // A is drawn first as the base; B drawn second lies on top.
-                        graph.DrawImage(dmgrA.Bmp, 0f, 0f, (float)dmgrA.Bmp.Width, (float)dmgrA.Bmp.Height);
-                        graph.DrawImage(dmgrB.Bmp, (float)p, (float)q, (float)dmgrB.Bmp.Width, (float)dmgrB.Bmp.Height);
+                        graph.DrawImage(dmgrA.Bmp, 0, 0, dmgrA.Bmp.Width, dmgrA.Bmp.Height);
+                        graph.DrawImage(dmgrB.Bmp, (float)p, (float)q, dmgrB.Bmp.Width, dmgrB.Bmp.Height);
                     }
 
                     dmgrA = new DM_Bitmap(b);
