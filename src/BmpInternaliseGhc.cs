@@ -223,11 +223,10 @@ namespace RENRITIA.DMComponent
                     }
                     // The target is expired first and its volatile data cleared afterwards, in
                     // that order.
-                    var target = bmpParam;
                     OnPingDocument()?.ScheduleSolution(1, d =>
                     {
-                        target.ExpireSolution(false);
-                        target.VolatileData.ClearData();
+                        bmpParam.ExpireSolution(false);
+                        bmpParam.VolatileData.ClearData();
                     });
                 }
             }
