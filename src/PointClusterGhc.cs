@@ -244,16 +244,15 @@ namespace RENRITIA.DMComponent
                     for (int i = 0; i < recursiveTime; i++)
                     {
                         var tempPoint = new GH_Structure<GH_Point>();
-                        // The averaged points of all clusters are appended under every input path,
-                        // so with N input branches each pass clusters N copies of the same
-                        // averages. For example, 2 input branches and 3 clusters give 6 points
-                        // across 2 paths.
+                        // Each cluster's averaged point goes back under the input path it came from
+                        // (its path less the cluster label), so branches are clustered apart.
                         for (int j = 0; j < ghPoints.PathCount; j++)
                         {
                             for (int k = 0; k < resultPoint.PathCount; k++)
                             {
                                 var point = new DM_Point().PointsAvg(resultPoint.Branches[k], pTwo);
-                                tempPoint.Append(point, ghPoints.Paths[j]);
+                                if (resultPoint.Paths[k].CullElement().Equals(ghPoints.Paths[j]))
+                                    tempPoint.Append(point, ghPoints.Paths[j]);
                             }
                         }
 

@@ -127,7 +127,9 @@ namespace DM.Tests
         public void PointCluster_GroupsByRadius_AverageOnRecursion_AndRejectsBadTolerance()
         {
             const string pts = "P=[{0,0,0};{1,0,0};{0,1,0};{20,0,0};{21,1,0};{50,50,0}] R=5 6=true";
-            var d = new Def("c = PtCluster " + pts, "r = PtCluster Re=1 " + pts, "bad = PtCluster P={0,0,0} T=-1 6=true");
+            var d = new Def("c = PtCluster " + pts, "r = PtCluster Re=1 " + pts, "bad = PtCluster P={0,0,0} T=-1 6=true", "t = PtCluster P=c.P Re=1 R=5 6=true");
+            // Each branch of a tree is averaged and clustered apart: one point per branch of c.
+            Assert.Equal(new object[] { new Point3d(1 / 3.0, 1 / 3.0, 0), new Point3d(20.5, 0.5, 0), new Point3d(50, 50, 0) }, d.Out("t.P"));
             Assert.Equal(new[] { 3, 2, 1 }, d["c"].Params.Output[0].VolatileData.Paths.Select(p => d["c"].Params.Output[0].VolatileData.get_Branch(p).Count));
             Assert.Equal(new Point3d(20.5, 0.5, 0), d.Out("r.P")[1]);
             Assert.True(Errors(d, "bad"));

@@ -18,6 +18,7 @@ namespace Grasshopper.Kernel.Data
         public int[] Indices => (int[])m_idx.Clone();
         public GH_Path AppendElement(int e) => new GH_Path(m_idx.Concat(new[] { e }).ToArray());
         public GH_Path PrependElement(int e) => new GH_Path(new[] { e }.Concat(m_idx).ToArray());
+        public GH_Path CullElement() => new GH_Path(m_idx.Take(m_idx.Length - 1).ToArray());
         public int CompareTo(GH_Path o)
         {
             for (int i = 0; i < Math.Min(m_idx.Length, o.m_idx.Length); i++) if (m_idx[i] != o.m_idx[i]) return m_idx[i].CompareTo(o.m_idx[i]);
