@@ -171,16 +171,13 @@ namespace RENRITIA.DMComponent
                 scd.GeometricalThreshold = kGeometricThreshold;
 
                 CornersMarker cm = new CornersMarker(scd, kColor);
-                // Marking happens before detection, so ProcessImage below runs on the image that
-                // already carries red marks; corners are therefore found on the marked copy, not
-                // the original.
+                // Corners are found before the marks are drawn, so they come from the image itself.
+                List<Accord.IntPoint> points = scd.ProcessImage(source_bmp);
                 cm.ApplyInPlace(source_bmp);
                 
                 // The output bitmap is replaced only when running; with R false the input bitmap
                 // is passed through unchanged and the point list is empty.
                 dmbmp = new DM_Bitmap(source_bmp);
-
-                List<Accord.IntPoint> points = scd.ProcessImage(source_bmp);
 
                 foreach (var item in points)
                 {

@@ -233,9 +233,8 @@ namespace DM.Tests
         {
             var d = D("c = BmpPtCD B=sq.B R=true");
             var pts = d.Out("c.P").Cast<Point3d>().ToArray();
-            Assert.Equal(4, pts.Length);
-            foreach (var corner in new[] { new Point3d(10, -10, 0), new Point3d(19, -10, 0), new Point3d(10, -19, 0), new Point3d(19, -19, 0) })
-                Assert.Contains(pts, p => p.DistanceTo(corner) <= 1.5);
+            // Found on the image itself, not on the copy that carries the red marks.
+            Assert.Equal(new[] { new Point3d(10, -10, 0), new Point3d(19, -10, 0), new Point3d(10, -19, 0), new Point3d(19, -19, 0) }, pts.OrderByDescending(p => p.Y).ThenBy(p => p.X));
             var b = Bmp(d, "c.B");
             Assert.Contains(Enumerable.Range(0, 40 * 30), i => b.GetPixel(i % 40, i / 40).ToArgb() == Color.Red.ToArgb());
         }
