@@ -17,6 +17,7 @@ namespace RENRITIA.DMComponent
         private Bitmap bmp;
         private string filename = null;
         private DM_Bitmap bmpGoo = null;
+        private Bitmap imgBmp = null;
         /// <summary>
         /// Each implementation of GH_Component must provide a public 
         /// constructor without any arguments.
@@ -66,7 +67,6 @@ namespace RENRITIA.DMComponent
             DA.GetData(0, ref open);
             DA.GetData(1, ref I);
 
-            Bitmap imgBmp = null;
             if (open)
             {
                 using (OpenFileDialog openDialog = new OpenFileDialog())
@@ -87,8 +87,7 @@ namespace RENRITIA.DMComponent
                     }
                 }
             }
-            // Embedding needs Open and Internalise pressed in the same solution, since imgBmp
-            // holds only what was loaded in this run.
+            // Internalise embeds the image that the last Open loaded, in this or an earlier run.
             if (I)
             {
                 if (imgBmp != null)
