@@ -202,10 +202,7 @@ namespace RENRITIA
             // To Age
             if (typeof(TQ) == typeof(int))
             {
-                // Both values are assigned to the same target, so the one that remains is the last
-                // one written.
                 target = (TQ)(object)Value.Age;
-                target = (TQ)(object)Value.Year;
                 return true;
             }
 
@@ -213,7 +210,6 @@ namespace RENRITIA
             if (typeof(TQ) == typeof(GH_Integer))
             {
                 target = (TQ)(object)new GH_Integer(Value.Age);
-                target = (TQ)(object)new GH_Integer(Value.Year);
                 return true;
             }
 
@@ -221,7 +217,6 @@ namespace RENRITIA
             if (typeof(TQ) == typeof(double))
             {
                 target = (TQ)(object)(double)Value.Age;
-                target = (TQ)(object)(double)Value.Year;
                 return true;
             }
 
@@ -229,7 +224,6 @@ namespace RENRITIA
             if (typeof(TQ) == typeof(GH_Number))
             {
                 target = (TQ)(object)new GH_Number(Value.Age);
-                target = (TQ)(object)new GH_Number(Value.Year);
                 return true;
             }
 

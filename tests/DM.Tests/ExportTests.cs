@@ -118,7 +118,9 @@ namespace DM.Tests
         [Fact]
         public void Person_TravelsThroughItsParameterAndBack()
         {
-            var d = new Def("c = PersonCreate Name=\"Ann\" Money=[1;2;3]", "p = Person 0=c.Person", "r = PersonReader Person=p");
+            var d = new Def("c = PersonCreate Name=\"Ann\" Money=[1;2;3]", "p = Person 0=c.Person", "r = PersonReader Person=p", "m = MR N=c.Person D=1");
+            // A person cast to a number gives the age.
+            Assert.Equal(new object[] { 39.0 }, d.Out("m.N"));
             Assert.Equal(new object[] { "Ann" }, d.Out("r.Name"));
             Assert.Equal(new object[] { 1.0, 2.0, 3.0 }, d.Out("r.Money"));
         }
