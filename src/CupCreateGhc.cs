@@ -63,7 +63,7 @@ namespace RENRITIA.DMComponent
             // lookup returns null. This keeps repeated menu clicks from stacking duplicates.
             if (brepExist.Count > 0)
             {
-                var panel = OnPingDocument().FindObject<GH_Panel>(brepExist[0].InstanceGuid, false);
+                var panel = OnPingDocument().FindObject<Param_Brep>(brepExist[0].InstanceGuid, false);
                 if (panel == null)
                 {
                     brepExist[0].Name = objs.Name;

@@ -37,6 +37,13 @@ namespace DM.Tests
             Assert.Equal(new Interval(0, 0), ((DM_Cup)d.Out("c.DM_C").Single()).RotationRange);
             Assert.Contains(d.Out("c.DF"), o => o.ToString().Contains("\"100mm\""));
             Assert.Contains("between (0, 1)", Errors(d, "bad"));
+            // The menu's Brep param, still on the canvas, is found again: a second click leaves it as the user moved it.
+            d.Run("menu c \"自动展开电池\"");
+            var param = d.Added<Grasshopper.Kernel.Parameters.Param_Brep>().Single();
+            param.Attributes.Pivot = new System.Drawing.PointF(-500, -500);
+            d.Run("menu c \"自动展开电池\"");
+            Assert.Equal(new System.Drawing.PointF(-500, -500), param.Attributes.Pivot);
+            Assert.Same(d["c"].Params.Output[15], param.Sources.Single());
         }
 
         [Fact]
