@@ -593,7 +593,7 @@ namespace RENRITIA
             for (int i = 0; i < cutterBreps.Count; i++)
             {
                 Brep[] differenceBrep = Brep.CreateBooleanDifference(carvedBrep, cutterBreps[i], tolerance);
-                if (differenceBrep.Length == 0) return false;
+                if (differenceBrep == null || differenceBrep.Length == 0) return false;
                 carvedBrep = differenceBrep[0];
             }
             return true;
