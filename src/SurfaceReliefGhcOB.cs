@@ -842,7 +842,7 @@ namespace RENRITIA.DMComponent
                             // this index equals v * (bmpWidth + 1) + u. With bmpWidth = 9 and v =
                             // 2, u = 3, it picks entry 2 * 10 + 3 = 23.
                             double brightTemp = brightList[v + (bmpWidth + 1 - 1) * v + u];
-                            heightTemp = (t1 - t0) / (brightMax - brightMin) * brightTemp + t0;
+                            heightTemp = (t1 - t0) / (brightMax - brightMin) * (brightTemp - brightMin) + t0;
                         }
 
                         // 如果打开了边缘保护，检测这个点的 u v是否在内容边缘领域，如果是，则堆高等于 depth.T1 乘以对齐高度;
