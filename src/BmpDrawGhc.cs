@@ -112,6 +112,7 @@ namespace RENRITIA.DMComponent
                     {
                         var pre = Params.Input[0];
                         var cre = new BmpCreateGhc();
+                        cre.CreateAttributes();
                         cre.Attributes.Pivot = new PointF(pre.Attributes.Pivot.X - 250, pre.Attributes.Pivot.Y - 0);
                         ghd.AddObject(cre, false, int.MaxValue);
                         pre.AddSource(cre.Params.Output[0]);

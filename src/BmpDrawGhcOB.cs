@@ -99,6 +99,7 @@ namespace RENRITIA.DMComponent
                         IGH_Param param = Params.Input[0];
 
                         BmpCreateGhcOB BmpCrtOB = new BmpCreateGhcOB();
+                        BmpCrtOB.CreateAttributes();
                         BmpCrtOB.Attributes.Pivot = new PointF(param.Attributes.Pivot.X - 250, param.Attributes.Pivot.Y - 40);
                         Doc.AddObject(BmpCrtOB, false);
                         param.AddSource(BmpCrtOB.Params.Output[0]);
