@@ -250,9 +250,9 @@ namespace RENRITIA.DMComponent
                         {
                             for (int k = 0; k < resultPoint.PathCount; k++)
                             {
+                                if (!resultPoint.Paths[k].CullElement().Equals(ghPoints.Paths[j])) continue;
                                 var point = new DM_Point().PointsAvg(resultPoint.Branches[k], pTwo);
-                                if (resultPoint.Paths[k].CullElement().Equals(ghPoints.Paths[j]))
-                                    tempPoint.Append(point, ghPoints.Paths[j]);
+                                tempPoint.Append(point, ghPoints.Paths[j]);
                             }
                         }
 
