@@ -697,11 +697,10 @@ namespace RENRITIA.DMComponent
             {
                 if (isDiffuseAlphaTransparent || opacityTextureOn)
                 {
-                    // Only the base colour slot name and the slot name for the subsurface child
-                    // are used below: the opacity texture goes into the slot named for subsurface.
-                    // The third name is never read.
+                    // Only the base colour and opacity slot names are used below. The third name is
+                    // never read.
                     string texturePosSlotName = renderMaterialPhysics.TextureChildSlotName(RenderMaterial.StandardChildSlots.PbrBaseColor);
-                    string textureOpacitySlotName = renderMaterialPhysics.TextureChildSlotName(RenderMaterial.StandardChildSlots.PbrSubsurface);
+                    string textureOpacitySlotName = renderMaterialPhysics.TextureChildSlotName(RenderMaterial.StandardChildSlots.PbrOpacity);
                     string textureBumpSlotName = renderMaterialPhysics.TextureChildSlotName(RenderMaterial.StandardChildSlots.PbrSubsurfaceScattering);
                     // The clone below is the working copy that later steps filter and then
                     // dispose; the input bitmap itself is left untouched.

@@ -118,8 +118,8 @@ namespace RENRITIA.DMComponent
                 Interval dom1 = nsrf.Domain(0);
                 Interval dom2 = nsrf.Domain(1);
 
-                // The number of knots is used as the number of samples. For example, 8 knots give
-                // steps of 0.125 and samples at 0 to 0.875, so the far edge at 1 is never sampled.
+                // The number of knots is used as the number of steps. For example, 8 knots give
+                // steps of 0.125 and samples at 0 to 1, the far edge included.
                 int SpansCountU = nsrf.KnotsU.Count;
                 int SpansCountV = nsrf.KnotsV.Count;
 
@@ -127,9 +127,9 @@ namespace RENRITIA.DMComponent
                 double stepV = 1.0 / Convert.ToDouble(SpansCountV);
 
                 double allowedAngleRad = RhinoMath.ToRadians(normalAllowed);
-                for (int u = 0; u < SpansCountU; u++)
+                for (int u = 0; u <= SpansCountU; u++)
                 {
-                    for (int v = 0; v < SpansCountV; v++)
+                    for (int v = 0; v <= SpansCountV; v++)
                     {
                         Plane location;
                         double u0 = u * stepU;
@@ -181,19 +181,18 @@ namespace RENRITIA.DMComponent
             }
 
             string draftIsOk = null;
-            // Only the first non-negative angle sets the message. The summary uses exact zero for
-            // scratch, unlike the tolerance band used for the arrows.
+            // Any blocked angle sets the message; otherwise any angle in the scratch band does. The
+            // summary uses the same tolerance band as the arrows.
             for (int i = 0; i < draftAngles.Count; i++)
             {
-                if (draftAngles[i] > 0)
+                if (draftAngles[i] > 0.0000000002328306D)
                 {
                     draftIsOk = "Cannot pull out";
                     break;
                 }
-                else if (draftAngles[i] == 0)
+                else if (draftAngles[i] >= 0)
                 {
                     draftIsOk = "Scratch";
-                    break;
                 }
             }
             if (draftIsOk == null) draftIsOk = "OK";

@@ -798,11 +798,12 @@ namespace RENRITIA.DMComponent
             if (!uClosed) stepU = 1 / Convert.ToDouble(bmpWidth);
             double stepV = 1 / Convert.ToDouble(bmpHeight);
 
-            // Integer division gives the pixel stride between samples, and the remainder is
-            // dropped. A 100 px wide image with bmpWidth = 11 gives a stride of 9, so column 11
-            // reads pixel 99. A stride of 0 means every sample reads pixel 0.
-            int widthPs = bitmap.Width / bmpWidth;
-            int heightPs = bitmap.Height / bmpHeight;
+            // Integer division of the last pixel index gives the pixel stride between samples, and
+            // the remainder is dropped. A 100 px wide image with bmpWidth = 11 gives a stride of 9,
+            // so column 11 reads pixel 99; with bmpWidth = 10 the stride is 9 as well, so the last
+            // column stays inside the image. A stride of 0 means every sample reads pixel 0.
+            int widthPs = (bitmap.Width - 1) / bmpWidth;
+            int heightPs = (bitmap.Height - 1) / bmpHeight;
 
             if (depthRemap)
             {
@@ -942,7 +943,7 @@ namespace RENRITIA.DMComponent
             result = DM_Brep.Loft(crvList, degreeV);
             // This transposes back a surface that was transposed earlier, so the output keeps the
             // input's u and v orientation.
-            if (putBack) result.Faces[0].Transpose();
+            if (putBack) result = result.Faces[0].Transpose().ToBrep();
             // The curve list is cleared after lofting, so the out parameter always comes back
             // empty from this method.
             crvList.Clear();

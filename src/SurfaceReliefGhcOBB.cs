@@ -1006,8 +1006,9 @@ namespace RENRITIA.DMComponent
             if (!uClosed) { uDom = (1d / (double)(rectX)); }
             // 1.4像素值与曲面分割之比
             //从位图大小计算缩放比率 Scale factor from the bitmap size
-            int xRatio = bitmap.Width / rectX;
-            int yRatio = bitmap.Height / rectY;
+            // The last pixel index is divided, so the last sample stays inside the image.
+            int xRatio = (bitmap.Width - 1) / rectX;
+            int yRatio = (bitmap.Height - 1) / rectY;
             if (depthRemap)
             {
                 // All brightness values are gathered first, because the min and max must be known
@@ -1127,7 +1128,7 @@ namespace RENRITIA.DMComponent
             surfaceOut = DM_Brep.Loft(crvList, degreeV);
             // The transpose is undone only when the input was closed in v, so the u and v of the
             // result match the source face.
-            if (flip) surfaceOut.Faces[0].Transpose();
+            if (flip) surfaceOut = surfaceOut.Faces[0].Transpose().ToBrep();
             // The curve list is emptied before returning, so the construction-curves output is
             // empty whenever this method builds the relief.
             crvList.Clear();

@@ -316,8 +316,8 @@ namespace RENRITIA.DMComponent
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning,
                     "视图未输入。Input View CANNOT find.");
             }
-            DA.GetData(1, ref imageFolder);
-            DA.GetData(2, ref imageName);
+            if (!DA.GetData(1, ref imageFolder)) imageFolder = null;
+            if (!DA.GetData(2, ref imageName)) imageName = null;
             // If any of W, H, P, T, S or C cannot be read, the solve ends here and no output is
             // set.
             if (!DA.GetData(3, ref Width)) { return; }
@@ -415,12 +415,15 @@ namespace RENRITIA.DMComponent
                 System.Drawing.Bitmap image = capture.CaptureToBitmap(vp);
 
                 string savedImage;
-                // When S is false, every capture writes the same "<name>_Snapshot_.jpg" file and
-                // replaces the previous one.
+                // A transparent background is kept in a PNG, as JPEG has no alpha channel.
+                string extension = Tran ? "png" : "jpg";
+                ImageFormat imageFormat = Tran ? ImageFormat.Png : ImageFormat.Jpeg;
+                // When S is false, every capture writes the same "<name>_Snapshot_.jpg" (or .png)
+                // file and replaces the previous one.
                 if (!Sequence)
                 {
-                    savedImage = String.Format("{0}_Snapshot_.jpg", imageFullName);
-                    image.Save(savedImage, ImageFormat.Jpeg);
+                    savedImage = String.Format("{0}_Snapshot_.{1}", imageFullName, extension);
+                    image.Save(savedImage, imageFormat);
                     imageList.Add(savedImage);
                 }
                 else
@@ -429,13 +432,13 @@ namespace RENRITIA.DMComponent
                     // example, if _0 and _1 exist, the capture is saved as
                     // "<name>_Snapshot_2.jpg". Every name checked is added to imageList, so N
                     // lists the earlier snapshots plus the new one.
-                    savedImage = String.Format("{0}_Snapshot_0.jpg", imageFullName);
+                    savedImage = String.Format("{0}_Snapshot_0.{1}", imageFullName, extension);
                     imageList.Add(savedImage);
                     if (File.Exists(savedImage))
                     {
                         for (int i = 1; i < int.MaxValue; i++)
                         {
-                            string imageTemp = String.Format("{0}_Snapshot_{1}.jpg", imageFullName, i.ToString());
+                            string imageTemp = String.Format("{0}_Snapshot_{1}.{2}", imageFullName, i.ToString(), extension);
                             imageList.Add(imageTemp);
                             if (imageTemp == savedImage)
                                 return;
@@ -446,7 +449,7 @@ namespace RENRITIA.DMComponent
                             }
                         }
                     }
-                    image.Save(savedImage, ImageFormat.Jpeg);
+                    image.Save(savedImage, imageFormat);
                 }
                 image.Dispose();
 

@@ -295,8 +295,8 @@ namespace RENRITIA.DMComponent
             if (!DA.GetData(0, ref view)){
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "视图未输入。Input View CANNOT find.");
             }
-            DA.GetData(1, ref imageFolder);
-            DA.GetData(2, ref imageName);
+            if (!DA.GetData(1, ref imageFolder)) imageFolder = null;
+            if (!DA.GetData(2, ref imageName)) imageName = null;
             // Any unreadable numeric or boolean input ends the solve before any output is set.
             if (!DA.GetData(3, ref width)) return;
             if (!DA.GetData(4, ref height)) return;

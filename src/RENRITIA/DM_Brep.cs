@@ -170,7 +170,9 @@ namespace RENRITIA
             }
             
             // output            
-            splitted = splitted.OrderByDescending(b => b.GetBoundingBox(true).Volume).ToArray();
+            // Pieces of a flat surface in a world plane all have a box volume of 0; their area
+            // decides then.
+            splitted = splitted.OrderByDescending(b => b.GetBoundingBox(true).Volume).ThenByDescending(b => b.GetArea()).ToArray();
             largestSrf = new GH_Surface(splitted[0]);
             for (int i = 1; i < splitted.Length; i++)
             {
@@ -2540,7 +2542,7 @@ namespace RENRITIA
 
             brep = Loft(crvList, degreeV);
 
-            if (transposed) brep.Faces[0].Transpose();
+            if (transposed) brep = brep.Faces[0].Transpose().ToBrep();
 
             crvList.Clear();
 

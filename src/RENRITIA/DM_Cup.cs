@@ -1207,7 +1207,7 @@ namespace RENRITIA
         /// <summary>
         /// Builds the outer wall, outer floor, inner cavity and rim, then joins them into
         /// noFilletBrep. innerComputeMode 0 uses InnerBrepByScaleBC and 1 uses InnerBrepByScaleBB.
-        /// Any other mode leaves the inner outputs null.
+        /// Any other mode leaves the inner outputs null and returns false.
         /// </summary>
         public bool ComputeCup(bool alignSeamToEast, int innerComputeMode,
             out List<Circle> controlHoops, out List<double> eleList, out List<double> radList,
@@ -1269,6 +1269,7 @@ namespace RENRITIA
                 var flagC1 = vas.InnerBrepByScaleBB(basicCrvPlanes[0], basicCrvPlanes[basicCrvPlanes.Count - 1], basicBrep,
              out innerBasicCurves, out innerBasicBrep, out innerBrepNoCap, out volBrep);
             }
+            if (innerBasicCurves == null) return false;
             // The rim joins the wall's last profile to the inner cavity's last curve, which is its
             // top loop in both modes.
             bool flagD = vas.RimBrep(basicCurves[basicCurves.Count - 1], innerBasicCurves[innerBasicCurves.Count - 1],

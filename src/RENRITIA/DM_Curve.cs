@@ -49,15 +49,17 @@ namespace RENRITIA
                 }
                 double num4 = Math.Min(y, y2);
                 double num5 = Math.Max(y, y2);
-                // The y-range is inclusive, so a ray passing exactly through a shared vertex is
-                // tested against both edges that meet there.
+                // The y-range is inclusive, so a point at either end of an edge is still found on
+                // it. A crossing is counted only below the edge's upper end (see below), so a ray
+                // passing exactly through a shared vertex counts once, and one that only touches a
+                // corner counts none or two.
                 if (ptr.Y < num4 || ptr.Y > num5)
                 {
                     continue;
                 }
                 // A horizontal edge cannot be intersected by the division below because y2 - y
                 // would be near zero. It is handled here instead: a point within its x-span is on
-                // the boundary, and an edge wholly to the right counts as one crossing.
+                // the boundary. It adds no crossing, as the edges at its two ends count the ray.
                 if (Math.Abs(num4 - num5) < Tolerance)
                 {
                     double num6 = Math.Min(x, x2);
@@ -65,10 +67,6 @@ namespace RENRITIA
                     if (ptr.X >= num6 && ptr.X <= num7)
                     {
                         return PointContainment.Coincident;
-                    }
-                    if (ptr.X < num6)
-                    {
-                        num++;
                     }
                     continue;
                 }
@@ -79,7 +77,7 @@ namespace RENRITIA
                 {
                     return PointContainment.Coincident;
                 }
-                if (ptr.X < num8)
+                if (ptr.X < num8 && ptr.Y < num5)
                 {
                     num++;
                 }
@@ -466,8 +464,7 @@ namespace RENRITIA
             List<int> crvsIntersample = new List<int>();
             for (int i = 0; i < curves.Count; i++)
             {
-                // The upper bound shrinks as i grows, so only pairs with j < Count - i are tested.
-                for (int j = i; j < curves.Count - i; j++)
+                for (int j = i; j < curves.Count; j++)
                 {
                     if (j == i) continue; // ignore the same curves
                     CurveIntersections curveInter = Intersection.CurveCurve(curves[i], curves[j], tolerance, tolerance);
@@ -987,7 +984,7 @@ namespace RENRITIA
             Point3d polyStart = polycrv.PointAtStart;
             Point3d polyEnd = polycrv.PointAtEnd;
             Vector3d polyVec = polycrv.TangentAtEnd;
-            polyVec.Transform(Transform.Rotation(-Math.PI * 0.5, polyEnd));
+            polyVec.Transform(Transform.Rotation(-Math.PI * 0.5, basePlane.Normal, polyEnd));
 
             // scale custom length, get custom length End pt
             BoundingBox b01 = customSeg.GetBoundingBox(true);
@@ -999,9 +996,9 @@ namespace RENRITIA
             Point3d pt4 = polyEnd + polyVec * len0;
             customSeg.Transform(Transform.Scale(box.Center, (polycrv.GetLength() / box.X.Length)));
             b01 = customSeg.GetBoundingBox(true);
-            // The segment end is mapped to the polygon edge start, with the frame X axis toward
-            // the edge end.
-            Plane pln1 = new Plane(customSeg.PointAtEnd, basePlane.Normal);
+            // The segment, drawn in world XY, has its end mapped to the polygon edge start, with
+            // the frame X axis toward the edge end.
+            Plane pln1 = new Plane(customSeg.PointAtEnd, Vector3d.ZAxis);
 
             // move custom seg
             customSeg.Transform(Transform.PlaneToPlane(pln1, new Plane(polyStart, polyEnd, pt4)));
@@ -1010,7 +1007,7 @@ namespace RENRITIA
             for (int i = 0; i < polygonSegNum; i++)
             {
                 Curve crv2 = customSeg.DuplicateCurve();
-                crv2.Transform(Transform.Rotation(rotateStep * i, basePlane.Origin));
+                crv2.Transform(Transform.Rotation(rotateStep * i, basePlane.Normal, basePlane.Origin));
                 polyCusSegList.Add(crv2);
             }
             poly = Curve.JoinCurves(polyCusSegList, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, true).ToList();

@@ -26,7 +26,7 @@ namespace DM.Tests
         [Fact]
         public void CupCreate_BuildsAClosedCupAndItsVolume_DemoKeepsTheHoopsLevel()
         {
-            var d = new Def(Cup + " RR=\"0 To 1\" tR=[0;1;0;1;0;1;0;1;0] 33=true", "bad = CupCreateComplete BFOut=1");
+            var d = new Def(Cup + " RR=\"0 To 1\" tR=[0;1;0;1;0;1;0;1;0] 33=true", "bad = CupCreateComplete BFOut=1", "icm = CupCreateComplete ICM=2");
             Assert.Contains("DEMO", Warnings(d, "c"));
             var bj = (Brep)d.Out("c.BJ").Single(); var bv = (Brep)d.Out("c.BV").Single();
             Assert.True(bj.IsSolid && bv.IsSolid);
@@ -37,6 +37,7 @@ namespace DM.Tests
             Assert.Equal(new Interval(0, 0), ((DM_Cup)d.Out("c.DM_C").Single()).RotationRange);
             Assert.Contains(d.Out("c.DF"), o => o.ToString().Contains("\"100mm\""));
             Assert.Contains("between (0, 1)", Errors(d, "bad"));
+            Assert.Equal("FAILED", Errors(d, "icm")); // no inner wall for a mode other than 0 or 1
             // The menu's Brep param, still on the canvas, is found again: a second click leaves it as the user moved it.
             d.Run("menu c \"自动展开电池\"");
             var param = d.Added<Grasshopper.Kernel.Parameters.Param_Brep>().Single();

@@ -30,9 +30,16 @@ namespace DM.Tests
         [Fact]
         public void CurvePolygonCustomSeg_JoinsRotatedSegments_AndRejectsNonPlanarCurve()
         {
-            var d = new Def("m = CMP P=[{3,0,0};{2,1,0};{1,1,0}]", "p = PCS R=10 S=5 C=m.C", "sp = Spiral R0=5 R1=10 L=20 N=4", "bad = PCS C=sp.C");
+            var d = new Def("m = CMP P=[{3,0,0};{2,1,0};{1,1,0}]", "p = PCS R=10 S=5 C=m.C", "sp = Spiral R0=5 R1=10 L=20 N=4", "bad = PCS C=sp.C",
+                "y = CMP P=[{0,3,0};{0,2,1};{0,1,1}]", "yz = CPl C=y.C", "t = PCS P=yz.P R=10 S=5 C=m.C");
             Assert.Equal("Closed curve", d.Out("p.R")[0]);
             Assert.True(One<Curve>(d, "p.C").IsClosed);
+            // On a plane standing upright the polygon lies in that plane, around its origin.
+            var tilted = One<Curve>(d, "t.C").GetBoundingBox(true);
+            Assert.True(One<Curve>(d, "t.C").IsClosed);
+            Assert.Equal(0, tilted.Min.X, 6);
+            Assert.Equal(0, tilted.Max.X, 6);
+            Assert.True(tilted.Center.DistanceTo(One<Plane>(d, "yz.P").Origin) < 3);
             Assert.Equal(6, One<Curve>(d, "m.C").PointAtEnd.DistanceTo(One<Curve>(d, "m.C").PointAtStart), 9); // the input is not changed
             Assert.True(Errors(d, "bad"));
         }
@@ -115,10 +122,14 @@ namespace DM.Tests
         [Fact]
         public void CurveShatter_SplitsCrossingCurves()
         {
-            var d = new Def("a = PNCreate R=10 S=4", "b = PNCreate R=10 S=4 P={0,5,0}", "s = CrvShr C=a.Crv C=b.Crv");
+            var d = new Def("a = PNCreate R=10 S=4", "b = PNCreate R=10 S=4 P={0,5,0}", "s = CrvShr C=a.Crv C=b.Crv",
+                "far = PNCreate R=10 S=4 P={100,0,0}", "three = CrvShr C=far.Crv C=a.Crv C=b.Crv");
             var parts = d.Out("s.C").Cast<Curve>().ToArray();
             Assert.Equal(4, parts.Length);
             Assert.True(parts.All(c => !c.IsClosed));
+            // The second and third of three curves cross: both are split, the first is kept whole.
+            Assert.Equal(1, d.Out("three.C").Cast<Curve>().Count(c => c.IsClosed));
+            Assert.Equal(5, d.Out("three.C").Length);
         }
 
         // ---- points ----

@@ -276,7 +276,7 @@ namespace DM.Tests
             var textured = (RenderMaterial)d.Out("p.R*")[0];
             var plain = (RenderMaterial)d.Out("p.R")[0];
             Assert.Contains("<child slot=\"pbr-base-color\" on=\"true\" amount=\"50\">", textured.Xml);
-            Assert.Contains("<child slot=\"pbr-subsurface\" on=\"true\" amount=\"50\">", textured.Xml);
+            Assert.Contains("<child slot=\"pbr-opacity\" on=\"true\" amount=\"50\">", textured.Xml);
             Assert.DoesNotContain("<child", plain.Xml);
             Assert.Contains("<parameter name=\"pbr-Metallic\" value=\"0.8\" />", plain.Xml);
             Assert.Contains(textured, Doc.RenderMaterials);
@@ -368,10 +368,19 @@ namespace DM.Tests
             string dir = TempDir();
             string[] lines = { "c = ViewCamera", "v = ViewAdd C=c.C N=\"T-Cap\" A=true", "k = ViewCapture V=v.V W=64 H=48 C=true" };
             Def.At(Path.Combine(dir, "run.def"), lines);
-            var d = Def.At(Path.Combine(dir, "run.def"), lines.Concat(new[] { "m = ViewCapture V=v.V F*=\"/no/such/folder\" C=true", "n = ViewCapture C=true" }).ToArray());
+            var d = Def.At(Path.Combine(dir, "run.def"), lines.Concat(new[] { "m = ViewCapture V=v.V F*=\"/no/such/folder\" C=true", "n = ViewCapture C=true",
+                $"t = ViewCapture V=v.V F*=\"{dir}\" N*=\"a\" W=8 H=6 T=true S=false C=true" }).ToArray());
             string snap = Path.Combine(dir, "Snapshot");
             Assert.Equal(new object[] { Path.Combine(snap, "run_Snapshot_0.jpg"), Path.Combine(snap, "run_Snapshot_1.jpg") }, d.Out("k.N"));
             Assert.Equal(new Size(64, 48), SizeOf(Path.Combine(snap, "run_Snapshot_1.jpg")));
+            // A transparent background is saved as a PNG that keeps it.
+            Assert.Equal(new object[] { Path.Combine(dir, "a_Snapshot_.png") }, d.Out("t.N"));
+            using (var bmp = new Bitmap(Path.Combine(dir, "a_Snapshot_.png"))) Assert.Equal(0, bmp.GetPixel(0, 0).A);
+            // Once the folder and name are cleared, the defaults apply again.
+            ((Grasshopper.Kernel.Parameters.Param_String)d["t"].Params.Input[1]).PersistentData.Clear();
+            ((Grasshopper.Kernel.Parameters.Param_String)d["t"].Params.Input[2]).PersistentData.Clear();
+            d["t"].ExpireSolution(false); d.Run("solve");
+            Assert.Equal(new object[] { Path.Combine(snap, "run_Snapshot_.png") }, d.Out("t.N"));
             Assert.Equal("The input Path does NOT exist.", Errors(d, "m"));
             Assert.Single(d.Messages("n", GH_RuntimeMessageLevel.Warning));
             Assert.Empty(d.Out("n.N"));
@@ -413,6 +422,11 @@ namespace DM.Tests
             Assert.Equal(new object[] { Path.Combine(dir, "m_0.png") }, d.Out("k.N"));
             Assert.Equal(new Size(30, 20), SizeOf(Path.Combine(dir, "m_0.png")));
             Assert.Equal(new object[] { dir }, d.Out("k.F"));
+            // A folder once given and then cleared falls back to the definition's folder.
+            d.Run($"o = ViewCaptureOBB V=v.V F*=\"{TempDir()}\" W=30 H=20 C=true");
+            ((Grasshopper.Kernel.Parameters.Param_String)d["o"].Params.Input[1]).PersistentData.Clear();
+            d["o"].ExpireSolution(false); d.Run("solve");
+            Assert.Equal(new object[] { dir }, d.Out("o.F"));
         }
 
         [Fact]

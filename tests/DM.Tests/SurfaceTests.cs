@@ -243,12 +243,16 @@ namespace DM.Tests
         public void DraftAngle_FindsWallsThatScratchOrBlock()
         {
             var d = With("w1 = CMP P=[{-5,0,0};{-2,0,0}]", "w2 = CMP P=[{-5,0,5};{-2,0,5}]", "w = BFLoft Cs=w1.C Cs=w2.C Dv=1",
-                "scratch = BFDraftAngle F=w.S", "block = BFDraftAngle F=w.S A=5", "ok = BFDraftAngle F=f.S", "ok2 = BFDraftAngle F=f.S R=true");
+                "scratch = BFDraftAngle F=w.S", "block = BFDraftAngle F=w.S A=5", "ok = BFDraftAngle F=f.S", "ok2 = BFDraftAngle F=f.S R=true",
+                "b3 = CMP P=[{-5,7.5,-3};{-2,7.5,-3}]", "bend = BFLoft Cs=l1.C Cs=l2.C Cs=b3.C Dv=2", "edge = BFDraftAngle F=bend.S", "mix = BFDraftAngle F=w.S F=f.S R=true");
             Assert.Equal(new object[] { "Scratch" }, d.Out("scratch.I"));
             Assert.Equal(d.Out("scratch.D").Length, d.Out("scratch.F").Length);
             Assert.All(d.Out("scratch.D"), a => Assert.Equal(0.0, (double)a, 9));
             Assert.Equal(new object[] { "Cannot pull out" }, d.Out("block.I"));
             Assert.Equal(new[] { "OK", "Cannot pull out" }, new[] { d.Out("ok.I")[0], d.Out("ok2.I")[0] }.Cast<string>().OrderByDescending(x => x == "OK").ToArray());
+            // A face that curls under only at its far edge, and a scratching wall listed before a blocked face.
+            Assert.Equal(new object[] { "Cannot pull out" }, d.Out("edge.I"));
+            Assert.Equal(new object[] { "Cannot pull out" }, d.Out("mix.I"));
         }
 
         [Fact]
@@ -265,7 +269,8 @@ namespace DM.Tests
             string img = "b = BmpRead P=\"" + Dome() + "\"";
             var d = With(img, "r = BFRelief 0=f.S B=b.B R=true WH=1 De=3 AI=false", "r3 = BFReliefOBBB 0=f.S B=b.B R=true WH=1 De=3",
                 "none = BFRelief", "off = BFRelief 0=f.S B=b.B", "pn = PNCreate R=5 S=6", "flat = BrepProtrude P={0,0,0} C=pn.Crv H=0", "trim = BFRelief 0=flat.BJ B=b.B R=true De=2",
-                "split = BFRelief 0=flat.BJ B=b.B R=true De=2 26=true");
+                "split = BFRelief 0=flat.BJ B=b.B R=true De=2 26=true",
+                "pc = PNCreate P=[{0,0,0};{0,0,5}] R=5 S=6", "tube = BFLoft Cs=pc.Cir Dv=1", "tv = U<>V S=tube.S", "rv = BFRelief 0=tv.S B=b.B R=true WH=1 De=1 AI=false");
             var n = N(d, "r.S"); var u = n.Domain(0); var v = n.Domain(1);
             Assert.InRange(n.PointAt(u.Mid, v.Mid).Z, 0.8, 1);
             Assert.Equal(0, n.PointAt(u.T0, v.T0).Z, 2);
@@ -279,6 +284,8 @@ namespace DM.Tests
             Assert.True(MaxZ(N(d, "trim.S")) > 0.1);
             // Split along the trimmed face's edge projected onto the relief: its inside and the rest.
             Assert.Equal(2, OutAt(d, "split", 27).Length);
+            // A surface closed in v keeps its u and v.
+            Assert.True(N(d, "tv.S").IsClosed(1) && N(d, "rv.S").IsClosed(1) && !N(d, "rv.S").IsClosed(0));
         }
 
         [Fact]

@@ -141,7 +141,7 @@ namespace Rhino.Render
         private Material m_material;
         internal RenderMaterial(string typeName, Material material) : base("material", typeName) { m_material = material ?? new Material(); Name = m_material.Name; }
 
-        public enum StandardChildSlots { Diffuse, Transparency, Bump, Environment, PbrBaseColor, PbrSubsurface, PbrSubsurfaceScattering }
+        public enum StandardChildSlots { Diffuse, Transparency, Bump, Environment, PbrBaseColor, PbrSubsurface, PbrSubsurfaceScattering, PbrOpacity }
 
         /// <summary>A basic material made from the material: its colours and settings, its textures in the child slots.</summary>
         public static RenderMaterial CreateBasicMaterial(Material material, RhinoDoc doc) => Create("Basic Material", material);
@@ -171,6 +171,7 @@ namespace Rhino.Render
                 case StandardChildSlots.Diffuse: return pbr ? (TextureType?)null : TextureType.Bitmap;
                 case StandardChildSlots.PbrBaseColor: return pbr ? TextureType.Bitmap : (TextureType?)null;
                 case StandardChildSlots.Transparency: return TextureType.Transparency;
+                case StandardChildSlots.PbrOpacity: return pbr ? TextureType.Transparency : (TextureType?)null;
                 case StandardChildSlots.Bump: return TextureType.Bump;
                 case StandardChildSlots.Environment: return TextureType.Emap;
                 default: return null;
